@@ -1,0 +1,21 @@
+using UnityEngine;
+
+// - - - - - - - - - - - - - - - -
+
+[System.Serializable]
+public class ActionPlayerSetExternalLookSpeedFactor : ActionPlayerSetExternalFactor
+{
+	// - - -
+
+	public override void CheckAndWork()
+	{
+		if (!on)
+		{
+			return;
+		}
+		
+		PlayerController play = PlayerController.Get();
+		// Replaces the factor outright; it is not multiplied with any earlier value.
+		play.attributes.lookSpeedFactor = value;
+	}	
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+// - - - - - - - - - - - - - - - -
+
+[System.Serializable]
+public class ActionPlayerSetExternalStrengthFactor : ActionPlayerSetExternalFactor
+{
+	// - - -
+		
+
+	public override void CheckAndWork()
+	{
+		if (!on)
+		{
+			return;
+		}
+		
+		PlayerController play = PlayerController.Get();
+		// Replaces the factor outright; it is not multiplied with any earlier value.
+		play.attributes.strengthFactor = value;
+	}	
+}
