@@ -823,10 +823,10 @@ public class ActionsOverWorlds
 public class ActionsOverWorldCave
 {
     public bool on;
-    public CaveTorch[] torchesToTurnOn;
-    public CaveTorch[] torchesToTurnOff;
-    public CaveTorchGroup[] groupOfTorchesToTurnOn;
-    public CaveTorchGroup[] groupOfTorchesToTurnOff;
+    public StakesTorch[] torchesToTurnOn;
+    public StakesTorch[] torchesToTurnOff;
+    public StakesTorchGroup[] groupOfTorchesToTurnOn;
+    public StakesTorchGroup[] groupOfTorchesToTurnOff;
         
     /// <summary>
     /// All four arrays must exist and hold no null entries once on is set.

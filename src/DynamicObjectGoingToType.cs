@@ -16,7 +16,7 @@ public class DynamicObjectGoingToType {
 			timeCurrent = timeEnd;
 		}
 		
-		if(moveStyle == DynamicObjectGoingToStyle.StartToEndWithConstantSpeed){
+		if(moveStyle == DynamicObjectGoingToStyle.StartToEndLinear){
 			return SSUtils.LinearTween (timeCurrent, startLocation, endLocation, timeEnd);
 		}
 		else if(moveStyle == DynamicObjectGoingToStyle.StartToEndWithAcceleration){

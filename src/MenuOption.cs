@@ -42,11 +42,11 @@ public class MenuOption : BasicObject
 	
 	public bool isImportant = false;
 	public bool isASpace = false;
-	public Menu.Action actionEnter = null;
+	public Menu.Action actionEnter = Menu.Action.None;
 	public int actionEnterSection;
 	public Language actionEnterLanguage;
-	public Menu.Action actionLeft = null;
-	public Menu.Action actionRight = null;
+	public Menu.Action actionLeft = Menu.Action.None;
+	public Menu.Action actionRight = Menu.Action.None;
 	
 	public Renderer[] renderers;
 	public LanguageRenderer languageRenderers = null;

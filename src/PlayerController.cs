@@ -2564,7 +2564,7 @@ public class PlayerController: BasicObject
 							// A usable item hides the others and stays in hand. Otherwise the next
 							// page is tried, and the cannot-interact sound plays only when the
 							// page did not change.
-							if(itemCurrent.usableType != UsableType.None) {
+							if(itemCurrent.usableType != Item.UsableType.None) {
 								if(onPickup == OnPickup.Idle) {
 									onPickup = OnPickup.Hiding;
 									HideItems();
@@ -2582,7 +2582,7 @@ public class PlayerController: BasicObject
 							}
 						}
 						else if(itemCurrent.HasPages() && keyCodes.inventoryItemPagePrevious.KeyDown()) {
-							if(itemCurrent.usableType == UsableType.None) {
+							if(itemCurrent.usableType == Item.UsableType.None) {
 								if(itemCurrent.GoToPreviousPage(!showingAll)) {
 									if(onPickup == OnPickup.Idle) {
 										onPickup = OnPickup.Hiding;
@@ -2600,7 +2600,7 @@ public class PlayerController: BasicObject
 								onPickup = OnPickup.Hiding;
 								itemCurrent.Save();
 							}
-							else if(itemCurrent.usableType != UsableType.None) {
+							else if(itemCurrent.usableType != Item.UsableType.None) {
 								itemCurrent.StartUsing();
 								HideItems(itemCurrent);
 							}

@@ -47,8 +47,8 @@ public class StakesTorch : BasicObject
 
     private void ChangeStateEffects(bool on)
     {
-        // Beating is the only lit style; off means AlwaysOff.
-        LightObject.ShiningType shiningType = on ? LightObject.ShiningType.Beating : LightObject.ShiningType.AlwaysOff;
+        // On flickers the lights; off means Off, which fades them to zero.
+        LightObject.ShiningType shiningType = on ? LightObject.ShiningType.On : LightObject.ShiningType.Off;
         foreach (LightObject light in lights)
         {
             light.shining = shiningType;

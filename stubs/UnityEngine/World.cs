@@ -1,0 +1,228 @@
+// Stand-in for the Unity engine: the scene, the frame loop, destruction and level loading.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	internal static class World
+	{
+		internal static List<GameObject> roots = new List<GameObject>();
+		internal static List<Object> destroyQueue = new List<Object>();
+		internal static List<Component> pendingFill = new List<Component>();
+		internal static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		internal static string levelToLoad;
+		internal static string loadedLevel;
+		internal static int frame;
+
+		/// <summary>Every component of the scene, parents before children, in creation order.</summary>
+		internal static List<T> All<T>() where T : Component
+		{
+			List<T> found = new List<T>();
+			foreach (GameObject root in roots.ToArray())
+			{
+				found.AddRange(root.GetComponentsInChildren<T>(true));
+			}
+			return found;
+		}
+
+		static bool IsLive(Behaviour behaviour)
+		{
+			return !behaviour.destroyed && behaviour.enabled && behaviour.gameObject.activeInHierarchy;
+		}
+
+		internal static void Step()
+		{
+			Input.NextFrame();
+			GUI.draws.Clear();
+			FillPending();
+			Awaken(roots.ToArray());
+			List<MonoBehaviour> behaviours = All<MonoBehaviour>();
+			foreach (MonoBehaviour behaviour in behaviours)
+			{
+				if (!behaviour.started && IsLive(behaviour))
+				{
+					behaviour.started = true;
+					Send(behaviour, "Start");
+				}
+			}
+			foreach (MonoBehaviour behaviour in behaviours)
+			{
+				if (behaviour.started && IsLive(behaviour))
+				{
+					Send(behaviour, "Update");
+				}
+			}
+			float dt = Time.deltaTime;
+			foreach (Component component in All<Component>())
+			{
+				IClocked clocked = component as IClocked;
+				if (clocked != null && component.gameObject.activeInHierarchy)
+				{
+					clocked.Advance(dt);
+				}
+			}
+			foreach (MovieTexture movie in MovieTexture.playing.ToArray())
+			{
+				movie.Advance(dt);
+			}
+			foreach (MonoBehaviour behaviour in behaviours)
+			{
+				if (behaviour.started && IsLive(behaviour))
+				{
+					Send(behaviour, "LateUpdate");
+				}
+			}
+			foreach (MonoBehaviour behaviour in behaviours)
+			{
+				if (behaviour.started && IsLive(behaviour))
+				{
+					GUI.color = Color.white;
+					GUI.depth = 0;
+					Send(behaviour, "OnGUI");
+				}
+			}
+			foreach (Object obj in destroyQueue.ToArray())
+			{
+				DestroyNow(obj);
+			}
+			destroyQueue.Clear();
+			if (levelToLoad != null)
+			{
+				LoadNow();
+			}
+			frame++;
+		}
+
+		/// <summary>Awake, once, for each behaviour of an active object, disabled ones included.</summary>
+		internal static void Awaken(params GameObject[] objects)
+		{
+			foreach (GameObject go in objects)
+			{
+				foreach (MonoBehaviour behaviour in go.GetComponentsInChildren<MonoBehaviour>(false))
+				{
+					if (!behaviour.awoken && !behaviour.destroyed)
+					{
+						behaviour.awoken = true;
+						Send(behaviour, "Awake");
+					}
+				}
+			}
+		}
+
+		static void Send(MonoBehaviour behaviour, string message)
+		{
+			try
+			{
+				Messages.Send(behaviour, message);
+			}
+			catch (Exception e)
+			{
+				if (EngineHost.throwErrors)
+				{
+					throw;
+				}
+				EngineHost.errors.Add(behaviour.GetType().Name + "." + message + ": " + e);
+			}
+		}
+
+		internal static void FillPending()
+		{
+			foreach (Component component in pendingFill.ToArray())
+			{
+				if (!component.destroyed)
+				{
+					Serializer.Fill(component);
+				}
+			}
+			pendingFill.Clear();
+		}
+
+		internal static void DestroyNow(Object obj)
+		{
+			if (Object.IsNull(obj))
+			{
+				return;
+			}
+			GameObject go = obj as GameObject;
+			if (go != null)
+			{
+				Transform t = go.transform;
+				if (t.parentTransform != null)
+				{
+					t.parentTransform.children.Remove(t);
+				}
+				roots.Remove(go);
+				MarkDestroyed(go);
+				return;
+			}
+			Component component = obj as Component;
+			if (component is Transform)
+			{
+				return;
+			}
+			if (component != null)
+			{
+				component.owner.components.Remove(component);
+			}
+			obj.destroyed = true;
+		}
+
+		static void MarkDestroyed(GameObject go)
+		{
+			go.destroyed = true;
+			foreach (Component component in go.components)
+			{
+				component.destroyed = true;
+			}
+			foreach (Transform child in go.transform.children)
+			{
+				MarkDestroyed(child.owner);
+			}
+		}
+
+		/// <summary>Every root not kept by DontDestroyOnLoad goes; the registered scene is built.</summary>
+		internal static void LoadNow()
+		{
+			string name = levelToLoad;
+			levelToLoad = null;
+			Action build;
+			if (!scenes.TryGetValue(name, out build))
+			{
+				throw new InvalidOperationException("No scene registered as " + name);
+			}
+			foreach (GameObject root in roots.ToArray())
+			{
+				if (!root.keptOnLoad)
+				{
+					DestroyNow(root);
+				}
+			}
+			loadedLevel = name;
+			EngineHost.events.Add("load " + name);
+			build();
+			FillPending();
+			Awaken(roots.ToArray());
+		}
+
+		internal static void Clear()
+		{
+			foreach (GameObject root in roots.ToArray())
+			{
+				DestroyNow(root);
+			}
+			roots.Clear();
+			destroyQueue.Clear();
+			pendingFill.Clear();
+			scenes.Clear();
+			levelToLoad = null;
+			loadedLevel = null;
+			frame = 0;
+		}
+	}
+
+	/// <summary>A component whose clock runs each frame (sound, animation, particles, bodies).</summary>
+	internal interface IClocked
+	{
+		void Advance(float dt);
+	}
+}
