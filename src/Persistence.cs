@@ -99,7 +99,7 @@ public class Persistence
 
 	private static string GetFileLocation()
 	{
-		return Application.dataPath + "\\" + fileName;
+		return Application.dataPath + "/" + fileName;
 	}
 
 	/// <summary>

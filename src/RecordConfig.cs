@@ -55,9 +55,9 @@ public class RecordConfig
 	
 	private static string GetFileLocation ()
 	{
-		// A backslash separator is joined onto the data path, so the path is built the same on
-		// every platform.
-		return Application.dataPath + "\\" + fileName;
+		// A slash separator is joined onto the data path, which every platform reads, so the path
+		// is built the same everywhere.
+		return Application.dataPath + "/" + fileName;
 	}
 	
 	private static string UTF8ByteArrayToString (byte [] characters)

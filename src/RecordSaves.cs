@@ -83,7 +83,7 @@ public class RecordSaves
 	
 	private static string GetFileLocation ()
 	{
-		return Application.dataPath + "\\" + fileName;
+		return Application.dataPath + "/" + fileName;
 	}
 	
 	private static string UTF8ByteArrayToString (byte [] characters)
