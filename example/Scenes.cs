@@ -169,7 +169,15 @@ public static class Scenes
 		return section;
 	}
 
-	/// <summary>Main: Play, Options, Language, Quit; Options: mouse, video, volume, keys; Language: both.</summary>
+	/// <summary>The menu's sounds run outside a playing game, as its scene sets them.</summary>
+	static Sound MenuSoundPrefab(string clip)
+	{
+		Sound sound = SoundPrefab(clip, 0.2f);
+		sound.updateOnlyWhenGameIsPlaying = false;
+		return sound;
+	}
+
+	/// <summary>Main: Play, Language, Quit; Options: mouse, video, volume, keys; Language: both.</summary>
 	public static Menu BuildMenu()
 	{
 		Menu menu = Add<Menu>("Menu", null);
@@ -179,10 +187,10 @@ public static class Scenes
 		menu.controls.down = Keys(KeyCode.DownArrow);
 		menu.controls.left = Keys(KeyCode.LeftArrow);
 		menu.controls.right = Keys(KeyCode.RightArrow);
-		menu.soundOptionSelect = SoundPrefab("option select", 0.2f);
-		menu.soundOptionEnter = SoundPrefab("option enter", 0.2f);
-		menu.soundSectionBack = SoundPrefab("section back", 0.2f);
-		menu.soundSetKey = SoundPrefab("key set", 0.2f);
+		menu.soundOptionSelect = MenuSoundPrefab("option select");
+		menu.soundOptionEnter = MenuSoundPrefab("option enter");
+		menu.soundSectionBack = MenuSoundPrefab("section back");
+		menu.soundSetKey = MenuSoundPrefab("key set");
 		menu.optionsOffset = V3.SetYResetXZ(-1);
 
 		Transform main = Make("Main", menu.transform).transform;
@@ -221,14 +229,19 @@ public static class Scenes
 		return option;
 	}
 
+	/// <summary>The chosen language's label gets the marker appended; the others keep their text.</summary>
 	static MenuOption LanguageOption(Menu menu, Transform section, string english, string spanish, Language language)
 	{
-		MenuOption option = Option(menu, section, english, spanish, Menu.Action.None, Menu.Action.None, LanguageRendererGroup.TextModifier.Type.Language);
-		option.actionEnter = Menu.Action.ChangeLanguage;
+		MenuOption option = Option(menu, section, english, spanish, Menu.Action.ChangeLanguage, 0);
 		option.actionEnterLanguage = language;
 		foreach (LanguageRendererGroup group in option.languageRenderers.GetComponentsInChildren<LanguageRendererGroup>(true))
 		{
-			group.textModifiers[0].fromLanguage = language;
+			LanguageRendererGroup.TextModifier modifier = new LanguageRendererGroup.TextModifier();
+			modifier.text = group.GetComponent<TextMesh>();
+			modifier.type = LanguageRendererGroup.TextModifier.Type.Language;
+			modifier.applyInCharacter = "";
+			modifier.fromLanguage = language;
+			group.textModifiers = new LanguageRendererGroup.TextModifier[] { modifier };
 		}
 		return option;
 	}
