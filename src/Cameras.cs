@@ -107,6 +107,31 @@ public class Cameras : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Draws the masks of the camera on over the whole screen, at the masks depth of the settings.
+	/// </summary>
+	void OnGUI()
+	{
+		CameraObject cameraOn = GetCameraOn();
+		Settings settings = Settings.Get();
+
+		if (cameraOn == null || settings == null)
+		{
+			return;
+		}
+
+		int defaultGuiDepth = GUI.depth;
+		GUI.depth = settings.cameras.masksDepth;
+
+		foreach (CameraObject.Mask mask in cameraOn.masks)
+		{
+			GUI.color = mask.color;
+			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), mask.texture);
+		}
+
+		GUI.depth = defaultGuiDepth;
+	}
+
 	//cameras
 
 	/// <summary>
