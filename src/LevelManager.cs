@@ -380,7 +380,7 @@ public class LevelManager : MonoBehaviour {
 				if (settings.game.replaying) {
 					GameController.SaveDataReplay();
 					nextSceneToLoad = null;
-					plotEffectPrefabNew = null;
+					plotEffectPrefab = null;
 				} else {
 					nextSceneToLoad = nextSceneToLoadNew;
 					if (nextSceneToLoad != null) {
