@@ -170,6 +170,23 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
+	public void ACheckpointSaveWaitsWhileTheInventoryIsOpen()
+	{
+		PlayStage();
+		Press(KeyCode.Escape);
+		Step(30);
+		PlayerController.Get().transform.position = new Vector3(0, 0, 10);
+		Step(60);
+		Assert.False(EngineHost.FindAll<TriggerCylinder>().First(t => t.name == "Trigger Hall").checking);
+		Assert.False(File.Exists(Path.Combine(data, "saves")));
+
+		Press(KeyCode.Return);
+		Assert.True(StepUntil(() => Drawn("checkpoint saved", 0.01f), 60));
+		Assert.True(StepUntil(() => File.Exists(Path.Combine(data, "saves")), 30));
+		Assert.Equal(1, RecordSaves.Load().location.checkpointIndex);
+	}
+
+	[Fact]
 	public void AFallFadesOutAndRestartsAtTheCheckpointWithTheWorldAsItWas()
 	{
 		PlayStage();
