@@ -401,7 +401,8 @@ public static class Scenes
 		LevelManager level = BuildLevel(ScenePrefab(1, Stage), start, hall);
 		level.initializations.actions = new Action[] { GiveItemGroups(ItemGroup.Type.Notes, ItemGroup.Type.Tools, ItemGroup.Type.Collectibles) };
 		BuildCameras();
-		BuildPlayer(0, 0);
+		// The player lives in the dynamic world, so a restart clones it back at the checkpoint.
+		BuildPlayer(0, 0).transform.parent = game.dynamicWorld.transform;
 
 		Action save = new Action();
 		save.saveCheckpoint = new ActionSaveCheckpoint();

@@ -266,6 +266,8 @@ public class CameraTests : GameTest
 		Assert.False(view.SettingsAreActive());
 		Assert.True(cameras.IsMoving());
 		Assert.True(StepUntil(() => cameras.IsFollowingPlayer(), 200));
+		// The restarted player, cloned from the backup, starts on the next frame.
+		Step(2);
 		AssertNear(Vector3.zero, night.ovrCameraController.transform.localEulerAngles);
 		AssertNear(PlayerController.Get().structure.eyes.position, cameras.transform.position);
 		Assert.Same(night.cameraSettings, cameras.GetCurrentCameraSettings());

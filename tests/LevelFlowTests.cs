@@ -38,7 +38,7 @@ public class LevelFlowTests : GameTest
 	}
 
 	/// <summary>
-	/// The example's stage with the player inside the dynamic world, as the checkpoint backup clones it, a door
+	/// The example's stage with a door
 	/// that a lever trigger past the hall opens, a goal that opens it at a start, and the in-game menu.
 	/// </summary>
 	static void BuildStage()
@@ -46,7 +46,6 @@ public class LevelFlowTests : GameTest
 		Scenes.BuildStage();
 		Transform world = EngineHost.FindAll<GameWorldDynamic>()[0].transform;
 		PlayerController player = EngineHost.FindAll<PlayerController>()[0];
-		player.transform.parent = world;
 		Scenes.Trigger("Trigger Lever", world, 0, 14, 2, Open(Scenes.Make("Door", world, 0, 0, 16).AddComponent<BasicObject>()));
 		GoalManager goals = Scenes.Add<GoalManager>("Goals", null);
 		GoalManager.Goal key = new GoalManager.Goal();
