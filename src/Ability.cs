@@ -99,8 +99,8 @@ public class Ability : BasicObject
 	{
 		// Returns on the first input set that matches, testing down, press, then up.
 		if(keyCodesDown.KeyDown()) return true;
-		if(keyCodesPress.KeyDown()) return true;
-		if(keyCodesUp.KeyDown()) return true;
+		if(keyCodesPress.KeyPress()) return true;
+		if(keyCodesUp.KeyUp()) return true;
 		
 		return false;
 	}

@@ -24,8 +24,7 @@ public class InteractiveAbility : Interactive
 	}
 
 	/// <summary>
-	/// Each call instantiates a fresh copy at this object's position and rotation; null when no
-	/// prefab is set.
+	/// The prefab itself; the player's abilities make the copy. Null when no prefab is set.
 	/// </summary>
 	public Ability TakeAbility()
 	{
@@ -34,7 +33,6 @@ public class InteractiveAbility : Interactive
 			return null;
 		}
 
-		Ability newAbility = Instantiate(ability, transform.position, transform.rotation) as Ability;
-		return newAbility;
+		return ability;
 	}
 }

@@ -248,7 +248,10 @@ public class PlayerController: BasicObject
 		
 		AreaPlayerBase[] areaPlayerList = AreaManager.CheckAndGetAreaPlayer(this);
 
+		// With no area there is nothing to drop, and a restore would undo what actions run in
+		// this update change (health, locks from an ability or a button).
 		if(areaPlayerList == null) {
+			attributesPrevious = null;
 			return;
 		}
 
@@ -1687,6 +1690,10 @@ public class PlayerController: BasicObject
 		if(setRotationZ) {
 			transform.eulerAngles = V3.SetZ(transform.eulerAngles, newTransform.eulerAngles.z);
 		}
+		// The look keeps turning the body to its own target, so the new rotation becomes it.
+		if(setRotationX || setRotationY || setRotationZ) {
+			StopLookValues();
+		}
 	}
 
 	public void LookAt(Transform target, bool dynamicTarget, float duration, bool useGameSpeed, InterpolationType style, bool goBackToControllsWhenFinish, Shooter whenFinish) {
@@ -2361,7 +2368,8 @@ public class PlayerController: BasicObject
 
 		/// <summary>
 		/// Ignores an id the player already has. Otherwise it appends a new instance of the ability
-		/// under the given parent.
+		/// under the given parent. Update above drives the copy, so its own Update is turned off
+		/// and one press fires it once.
 		/// </summary>
 		public void Add(Ability newAbility, Transform parent) {
 			int a;
@@ -2387,6 +2395,7 @@ public class PlayerController: BasicObject
 			abilities[a] = Instantiate(newAbility) as Ability;
 			abilities[a].transform.parent = parent;
 			abilities[a].transform.localEulerAngles = V3.Reset();
+			abilities[a].ownUpdate = false;
 		}
 		
 		/// <summary>
