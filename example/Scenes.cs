@@ -111,6 +111,7 @@ public static class Scenes
 		settings.interactives = go.AddComponent<InteractivesSettings>();
 		settings.items = go.AddComponent<ItemsSettings>();
 		settings.debugs = go.AddComponent<DebugsSettings>();
+		settings.items.referencesNotes = new Item[] { StageNote() };
 
 		Settings.Controls controls = settings.controls;
 		controls.inventoryOpen = Keys(KeyCode.Tab);
@@ -345,7 +346,7 @@ public static class Scenes
 		player.controller.radius = 0.4f;
 		PlayerController.Structure s = player.structure;
 		s.root = Make("Root", t).transform;
-		s.body = Make("Body", s.root).transform;
+		s.body = Make("Body", s.root, x, 2, z).transform;
 		s.torso = Make("Torso", s.body).transform;
 		s.neck = Make("Neck", s.torso, x, 1.6f, z).transform;
 		s.head = Make("Head", s.neck).transform;
@@ -388,7 +389,7 @@ public static class Scenes
 		LevelManager level = BuildLevel(ScenePrefab(1, Stage), start, hall);
 		level.initializations.actions = new Action[] { GiveItemGroups(ItemGroup.Type.Notes, ItemGroup.Type.Tools, ItemGroup.Type.Collectibles) };
 		BuildCameras();
-		BuildPlayer(0, 0);
+		PlayerController player = BuildPlayer(0, 0);
 
 		Action save = new Action();
 		save.saveCheckpoint = new ActionSaveCheckpoint();
@@ -396,5 +397,116 @@ public static class Scenes
 		save.saveCheckpoint.useEffect = true;
 		Trigger("Trigger Hall", game.dynamicWorld.transform, 0, 10, 2, save);
 		Trigger("Trigger Exit", game.dynamicWorld.transform, 0, 20, 2, Plot(global::Action.Plot.ChangeScene));
+
+		// One note to pick up a few metres ahead, read on pickup, and recorded for the saves.
+		PlayerInventory(player);
+		BuildCircuits();
+		RecordPickups(8, InteractiveItem.PickupType.Group.Notes);
+		ItemToPickUp("Note", game.dynamicWorld.transform, StageNote(), InteractiveItem.PickupType.Group.Notes, 0, 5);
+	}
+
+	/// <summary>The stage's note, id 0 of the notes that the settings list for the saves.</summary>
+	public static Item StageNote()
+	{
+		return NotePrefab(0, "The door is behind you.", "La puerta esta detras de ti.", "Do not look back.", "No mires atras.");
+	}
+
+	// Items
+
+	/// <summary>
+	/// The player's inventory as its prefab holds it: keys (pages turn with Down and Up, so that Left
+	/// and Right still move between notes), sounds, the mask, and the volume lowered while a note is read.
+	/// </summary>
+	public static void PlayerInventory(PlayerController player)
+	{
+		PlayerController.KeyCodes keys = player.keyCodes;
+		keys.inventoryOpenMenu = Keys(KeyCode.Escape);
+		keys.inventoryClose = Keys(KeyCode.Tab, KeyCode.Escape);
+		keys.inventoryEnter = Keys(KeyCode.Return);
+		keys.inventoryBack = Keys(KeyCode.Backspace);
+		keys.inventoryLeft = Keys(KeyCode.LeftArrow);
+		keys.inventoryRight = Keys(KeyCode.RightArrow);
+		keys.inventoryItemPageNext = Keys(KeyCode.DownArrow);
+		keys.inventoryItemPagePrevious = Keys(KeyCode.UpArrow);
+		PlayerController.Inventory inventory = player.inventory;
+		inventory.soundShow = SoundPrefab("inventory open", 0.2f);
+		inventory.soundHide = SoundPrefab("inventory close", 0.2f);
+		inventory.soundCanNotInteract = SoundPrefab("cannot", 0.2f);
+		inventory.soundItemNext = SoundPrefab("item next", 0.2f);
+		inventory.soundItemPrevious = SoundPrefab("item previous", 0.2f);
+		inventory.maskTexture = EngineHost.Texture("inventory mask");
+		inventory.maskTextureOpacityMax = 0.8f;
+		inventory.volumeChangeItemGroups = new ItemGroup.Type[] { ItemGroup.Type.Notes };
+	}
+
+	/// <summary>The manager of the points the view turns to while an item is shown.</summary>
+	public static CircuitManager BuildCircuits()
+	{
+		CircuitManager circuits = Add<CircuitManager>("Circuits", null);
+		circuits.locationTemplate = EngineHost.CreatePrefab("Location").AddComponent<CircuitLocation>();
+		circuits.autoStartLocation = Make("Starts", circuits.transform).transform;
+		circuits.autoEndLocation = Make("Ends", circuits.transform).transform;
+		return circuits;
+	}
+
+	/// <summary>The level's record of picked-up items that checkpoint saves keep: a row of ids for each pickup group.</summary>
+	public static void RecordPickups(int ids, params InteractiveItem.PickupType.Group[] groups)
+	{
+		InteractiveManager manager = EngineHost.FindAll<InteractiveManager>()[0];
+		manager.interactiveItemsPickuped = new InteractiveManager.InteractiveItemsPickuped[groups.Length];
+		for (int i = 0; i < groups.Length; i++)
+		{
+			manager.interactiveItemsPickuped[i] = new InteractiveManager.InteractiveItemsPickuped();
+			manager.interactiveItemsPickuped[i].group = groups[i];
+			manager.interactiveItemsPickuped[i].ids = new bool[ids];
+		}
+	}
+
+	/// <summary>An item of a group, with its sounds and presentation, kept as a prefab that pickups copy.</summary>
+	public static Item ItemPrefab(string name, ItemGroup.Type group, int id)
+	{
+		Item item = EngineHost.CreatePrefab(name).AddComponent<Item>();
+		item.groupType = group;
+		item.itemId = id;
+		item.showingPresentation = Make("Presentation", item.transform).transform;
+		item.soundPickup = SoundPrefab(name + " pickup", 0.5f);
+		item.soundSave = SoundPrefab(name + " away", 0.5f);
+		return item;
+	}
+
+	/// <summary>A note of the Notes group: its pages given as pairs of English and Spanish text, each with its narration.</summary>
+	public static Item NotePrefab(int id, params string[] pages)
+	{
+		Item note = ItemPrefab("note " + id, ItemGroup.Type.Notes, id);
+		note.soundPageNext = SoundPrefab("page next", 0.3f);
+		note.soundPagePrevious = SoundPrefab("page previous", 0.3f);
+		note.pages = new ItemPage[pages.Length / 2];
+		for (int i = 0; i < note.pages.Length; i++)
+		{
+			ItemPage page = new ItemPage();
+			page.languagesRenderers = new LanguageRenderer[] { Text("Page " + i, note.transform, pages[2 * i], pages[2 * i + 1]) };
+			page.sound = SoundPrefab("narration " + id + "." + i, 3);
+			note.pages[i] = page;
+		}
+		return note;
+	}
+
+	/// <summary>An interactive on the floor, which the player reaches within a metre and a half of its checker.</summary>
+	public static T InteractiveAt<T>(string name, Transform parent, float x, float z) where T : Interactive
+	{
+		T interactive = Make(name, parent, x, 0, z).AddComponent<T>();
+		interactive.checker = Make("Checker", interactive.transform, x, 1, z).transform;
+		interactive.checker.localScale = V3.SetXYZ(2, 2, 2);
+		return interactive;
+	}
+
+	/// <summary>What the player picks up: its item prefab, and the group and id that the saves record it by.</summary>
+	public static InteractiveItem ItemToPickUp(string name, Transform parent, ItemBase item, InteractiveItem.PickupType.Group group, float x, float z)
+	{
+		InteractiveItem interactive = InteractiveAt<InteractiveItem>(name, parent, x, z);
+		interactive.item = item;
+		interactive.pickupType.group = group;
+		interactive.pickupType.id = item is Item ? ((Item)item).itemId : 0;
+		return interactive;
 	}
 }

@@ -2788,8 +2788,9 @@ public class PlayerController: BasicObject
 		}
 		
 		/// <summary>
-		/// Lowers the global volume while a group of the listed types, or a freshly picked-up item
-		/// of those types, is on screen. It uses unscaled time so it still fades while paused.
+		/// Lowers the global volume while an item of a group of the listed types is open, or a
+		/// freshly picked-up item of those types is on screen. It uses unscaled time so it still
+		/// fades while paused.
 		/// Fully faded with volumeChangeFactor 0.375, the volume is 1 - 0.625 × 1 = 0.375.
 		/// </summary>
 		private void UpdateVolumeChange() {
@@ -2797,7 +2798,7 @@ public class PlayerController: BasicObject
 			
 			if(itemCurrent != null) {
 				if(itemGroupCurrent != null) {
-					if(!itemGroupCurrent.IsSaving() && !itemGroupCurrent.IsHiding() && !itemGroupCurrent.IsHidden()) {
+					if(!itemCurrent.IsSaving() && !itemCurrent.IsHiding() && !itemCurrent.IsHidden()) {
 						foreach(ItemGroup.Type volumeChangeItemGroupCurrent in volumeChangeItemGroups) {
 							if(itemGroupCurrent.groupType == volumeChangeItemGroupCurrent) {
 								volumeChange = true;
