@@ -1,0 +1,285 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>W1 to W7: shooters and shots, circuits, the path grid, sectors, areas, characters, transform helpers.</summary>
+public class WorldTests : GameTest
+{
+	static Transform World { get { return GameController.GetDynamicWorld().transform; } }
+
+	static T Put<T>(string name, float x, float y, float z) where T : Component
+	{
+		return Scenes.Make(name, World, x, y, z).AddComponent<T>();
+	}
+
+	static ActionsGroup Group(params Action[] actions)
+	{
+		ActionsGroup group = new ActionsGroup();
+		group.actions = actions;
+		return group;
+	}
+
+	/// <summary>An action that drops a sound, heard as "play clip".</summary>
+	static Action Sound(string clip)
+	{
+		Action action = new Action();
+		action.dropSounds = new[] { new ActionDropSound { sound = Scenes.SoundPrefab(clip, 0.1f) } };
+		return action;
+	}
+
+	static int Heard(string clip)
+	{
+		return EngineHost.Events.Count(e => e == "play " + clip);
+	}
+
+	static Shooter Shooter(string name, float z, params Action[] actions)
+	{
+		Shooter shooter = Put<Shooter>(name, 0, 1, z);
+		shooter.useTimeToShoot = false;
+		shooter.actions = Group(actions);
+		return shooter;
+	}
+
+	[Fact]
+	public void ShooterFiresOnItsTimerWithItsChainAndItsShotFliesThenIsGone()
+	{
+		PlayStage();
+		Scenes.Add<ShotsBox>("Shots", World);
+		Shot shot = EngineHost.CreatePrefab("Shot").AddComponent<Shot>();
+		shot.speed = 6;
+		shot.aliveDuration = 0.5f;
+		shot.actions = new[] { Group(Sound("whoosh")) };
+		Shooter chained = Shooter("Chained", 0, Sound("bang"));
+		Action drop = new Action();
+		Shooter shooter = Shooter("Shooter", 5, drop);
+		drop.dropShots = new[] { new ActionDropShot { shot = shot, position = shooter.transform, rotation = shooter.transform } };
+		shooter.useTimeToShoot = true;
+		shooter.timeToShoot.min = shooter.timeToShoot.max = 1;
+		shooter.shooters.shooters = new[] { null, chained };
+
+		Step(50);
+		Assert.Empty(EngineHost.FindAll<Shot>());
+		Assert.Equal(0, Heard("bang"));
+		Step(15);
+		Shot flying = EngineHost.FindAll<Shot>().Single();
+		Assert.Same(ShotsBox.Get().transform, flying.transform.parent);
+		Assert.Equal(1, Heard("whoosh"));
+		Assert.Equal(1, Heard("bang"));
+		Step(15);
+		Assert.InRange(flying.transform.position.y, 2, 3);
+		Assert.Equal(5f, flying.transform.position.z, 3);
+		Step(20);
+		Assert.False(flying);
+		Assert.Equal(1, Heard("bang"));
+	}
+
+	[Fact]
+	public void ShooterFiresOnlyWhenEveryConditionPassesAndThroughItsReferenceOrIndex()
+	{
+		PlayStage();
+		Switch gate = Put<Switch>("Gate", 0, 0, 0);
+		TriggerCondition condition = Put<TriggerCondition>("Condition", 0, 0, 0);
+		condition.conditions = new[] { new TriggerConditionIndividual { switchesOn = new[] { gate } } };
+		Shooter target = Shooter("Target", 0, Sound("bang"));
+		target.triggersCondition = new[] { condition };
+		target.shootOnNextFrame = true;
+		Shooter proxy = Shooter("Proxy", 0, Sound("never"));
+		proxy.selfReference = target;
+		Put<ShooterManager>("Shooters", 0, 0, 0).indexedShooters = new[] { proxy };
+		Action byIndex = new Action();
+		byIndex.shootMapIndexed = new[] { 0, 3 };
+		Shooter caller = Shooter("Caller", 0, byIndex);
+		Shooter dropping = Shooter("Dropping", 0, Sound("drip"));
+		dropping.useTimeToShoot = true;
+		dropping.startType = global::Shooter.StartType.Dropping;
+		dropping.timeToShoot.min = dropping.timeToShoot.max = 10;
+		Step(2);
+		Assert.Equal(1, Heard("drip"));
+
+		caller.Shoot();
+		Step(2);
+		Assert.Equal(0, Heard("bang"));
+		gate.on = true;
+		caller.Shoot();
+		Assert.Equal(0, Heard("bang"));
+		Step(1);
+		Assert.Equal(1, Heard("bang"));
+		Step(60);
+		Assert.Equal(1, Heard("bang"));
+		Assert.Equal(0, Heard("never"));
+		Assert.Equal(1, Heard("drip"));
+	}
+
+	static Action StartTimer(Timer timer)
+	{
+		Action action = new Action();
+		action.resetTimers = new[] { timer };
+		action.turnOnTimers = new[] { timer };
+		return action;
+	}
+
+	static DynamicObjectCircuit Circuit(Transform from, Transform to, float seconds, params Action[] whenStart)
+	{
+		DynamicObjectCircuit circuit = new DynamicObjectCircuit { startLocation = from, endLocation = to };
+		circuit.timer = Put<Timer>("Timer", 0, 0, 0);
+		circuit.timer.timeEnd = seconds;
+		circuit.actionsWhenStart = Group(whenStart.Concat(new[] { StartTimer(circuit.timer) }).ToArray());
+		return circuit;
+	}
+
+	[Fact]
+	public void DynamicObjectEasesAlongItsCircuitGoesOnToTheNextAndRunsItsActions()
+	{
+		PlayStage();
+		DynamicObject door = Put<DynamicObject>("Door", 0, 0, 8);
+		Transform a = Scenes.Make("A", World, 0, 0, 8).transform;
+		Transform b = Scenes.Make("B", World, 4, 0, 8).transform;
+		DynamicObjectCircuit open = Circuit(a, b, 1, Sound("creak"));
+		open.nextStateWhenFinish = DynamicObjectState.InCircuit;
+		open.nextCircuitIndex = 1;
+		open.actionsWhenFinish = Group(Sound("open"));
+		DynamicObjectCircuit close = Circuit(b, a, 0.5f);
+		close.goToNextCircuitWhenFinish = false;
+		close.actionsWhenFinish = Group(Sound("thud"));
+		door.circuits = new[] { open, close };
+		Action turnOn = new Action();
+		turnOn.turnOnDynamicObjectsCircuit = new[] { door };
+		Scenes.Trigger("Trigger Door", World, 0, 3, 2, turnOn);
+
+		Step(30);
+		Assert.True(door.IsIdle());
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => Heard("creak") == 1, 120));
+		EngineHost.ReleaseAll();
+		Step(30);
+		Assert.InRange(door.transform.position.x, 1.5f, 2.5f);
+		Step(32);
+		Assert.Equal(1, Heard("open"));
+		Assert.Equal(1, door.currentCircuitIndex);
+		Assert.False(door.IsIdle());
+		Step(40);
+		Assert.Equal(1, Heard("thud"));
+		Assert.True(door.IsIdle());
+		Assert.Equal(0f, door.transform.position.x, 3);
+		Assert.Equal(1, Heard("creak"));
+	}
+
+	static PathCell CellPrefab(PathCell.PathCellType type, PathCell.PathCellStyle style)
+	{
+		PathCell cell = EngineHost.CreatePrefab("Cell " + style).AddComponent<PathCell>();
+		cell.cellType = type;
+		cell.cellStyle = style;
+		return cell;
+	}
+
+	/// <summary>A 5 x 5 grid of 2 m cells, row 0 at z 10 and rows going to -z, columns x -4 to 4; a
+	/// column placed at (0, 6), cell (2, 2); made and set on the map by an action at the start.</summary>
+	static PathManager Grid()
+	{
+		PathManager path = Put<PathManager>("Path", 0, 0, 10);
+		path.rowsQuantity = 5;
+		path.columnsQuantity = 5;
+		path.rowBase = EngineHost.CreatePrefab("Row").AddComponent<PathRow>();
+		path.cellsToGenerate.basic = CellPrefab(PathCell.PathCellType.Available, PathCell.PathCellStyle.Floor);
+		path.cellsToGenerate.borderLeft = path.cellsToGenerate.borderRight = CellPrefab(PathCell.PathCellType.Unavailable, PathCell.PathCellStyle.Hole);
+		path.cellsToGenerate.frameCenter = CellPrefab(PathCell.PathCellType.Available, PathCell.PathCellStyle.Frame);
+		path.cellsToGenerate.frameCenterDetection = CellPrefab(PathCell.PathCellType.Unavailable, PathCell.PathCellStyle.Column);
+		PathCell column = Put<PathCell>("Column", 0, 0, 6);
+		column.cellType = PathCell.PathCellType.Unavailable;
+		column.cellStyle = PathCell.PathCellStyle.Column;
+		column.addToManager = path;
+		Action make = new Action();
+		make.createPaths = new[] { path };
+		make.map = new ActionsOverMap { on = true, setNewPath = true, newPath = path };
+		Scenes.Trigger("Trigger Grid", World, 0, 0, 2, make);
+		return path;
+	}
+
+	[Fact]
+	public void GridIsBuiltByItsActionWithPlacedCellsAndTheMapKnowsThePlayersCell()
+	{
+		PlayStage();
+		MapManager map = Put<MapManager>("Map", 0, 0, 0);
+		PathManager path = Grid();
+		Step(2);
+		Assert.Same(path, map.pathCurrent);
+		Assert.Equal(5, path.GetRowsLength());
+		Assert.Equal(5, path.GetColumnsLength());
+		PathCell placed = EngineHost.FindAll<PathCell>().Single(c => c.cellStyle == PathCell.PathCellStyle.Column);
+		Assert.Same(placed, path.GetCell(2, 2));
+		Assert.Same(path.cellRows[2].transform, placed.transform.parent);
+		Assert.Equal(new Vector3(-4, 0, 10), path.GetCellPosition(0, 0));
+		Assert.False(map.PlayerIsOnRange());
+
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 3.2f, 200));
+		Assert.Equal(3, map.playerRow);
+		Assert.Equal(2, map.playerColumn);
+		Assert.True(map.PlayerIsInAvailableCell());
+		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 5.2f, 200));
+		Assert.True(map.PlayerIsInCell(2, 2));
+		Assert.False(map.PlayerIsInAvailableCell());
+		Assert.Null(map.GetPlayerLocationIfIsInCell(2, 2, false));
+		Assert.Same(PlayerController.Get().transform, map.GetPlayerLocationIfIsInCell(2, 2, true));
+	}
+
+	[Fact]
+	public void GridFramesThePlacedColumnAndTheMapFindsTheFarthestFreeCells()
+	{
+		PlayStage();
+		MapManager map = Put<MapManager>("Map", 0, 0, 0);
+		PathManager path = Grid();
+		Step(2);
+		string[] styles = Enumerable.Range(0, 5).Select(row => string.Concat(Enumerable.Range(0, 5).Select(column => path.GetCell(column, row).cellStyle.ToString()[0]))).ToArray();
+		Assert.Equal(new[] { "HFFFH", "HFFFH", "HFCFH", "HFFFH", "HFFFH" }, styles);
+		Assert.False(path.CellIsAvailable(0, 1));
+		Assert.Null(path.GetCellIfAvailable(2, 2));
+		Assert.Null(path.GetCell(5, 0));
+		Assert.Equal(3, map.GetFarthestAvailableCellColumnFromLeft(4, 2));
+		Assert.Equal(1, map.GetFarthestAvailableCellColumnFromLeft(3, 3));
+		Assert.Equal(3, map.GetFarthestAvailableCellColumnFromRight(1, 3));
+		Assert.Equal(3, map.GetFarthestAvailableCellRowFromUp(2, 4));
+		Assert.Equal(4, map.GetFarthestAvailableCellRowFromDown(1, 0));
+		Assert.Equal(7, map.GetFarthestAvailableCellRowFromDown(1, 7));
+	}
+
+	static T Half<T>(Transform sectors) where T : Sector
+	{
+		T half = Scenes.Add<T>(typeof(T).Name, sectors);
+		Scenes.Add<TextMesh>("Sign", half.transform).text = typeof(T).Name;
+		half.ownActivated = false;
+		half.gameObject.SetActive(false);
+		half.whenActivatesActions = Group(Sound(typeof(T).Name + " on"));
+		return half;
+	}
+
+	static Action Sectors(ActionsSectors.Type type, Sector.InfluenceType influence, Sector sector)
+	{
+		Action action = new Action();
+		action.sectors = new[] { new ActionsSectors { sectors = new[] { sector }, type = type, influenceType = influence } };
+		return action;
+	}
+
+	[Fact]
+	public void SectorsDynamicAndStaticHalvesSwitchTogether()
+	{
+		PlayStage();
+		SectorDynamic dynamicHalf = Half<SectorDynamic>(GameController.GetDynamicWorld().sectors);
+		SectorStatic staticHalf = Half<SectorStatic>(GameController.GetStaticWorld().sectors);
+		dynamicHalf.staticReference = staticHalf;
+		staticHalf.dynamicReference = dynamicHalf;
+		Scenes.Trigger("Trigger On", World, 0, 3, 1, Sectors(ActionsSectors.Type.Activate, Sector.InfluenceType.DynamicAndStatic, staticHalf));
+		Scenes.Trigger("Trigger Off", World, 0, 6, 1, Sectors(ActionsSectors.Type.Deactivate, Sector.InfluenceType.DynamicAndStatic, dynamicHalf));
+		Step(2);
+		Assert.DoesNotContain(EngineHost.Texts(), t => t.text.StartsWith("Sector"));
+
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => EngineHost.Texts().Count(t => t.text.StartsWith("Sector")) == 2, 200));
+		Step(2);
+		Assert.Equal(1, Heard("SectorDynamic on"));
+		Assert.Equal(1, Heard("SectorStatic on"));
+		Assert.True(StepUntil(() => !dynamicHalf.gameObject.activeSelf, 200));
+		Assert.False(staticHalf.gameObject.activeSelf);
+		Assert.DoesNotContain(EngineHost.Texts(), t => t.text.StartsWith("Sector"));
+	}
+}
