@@ -49,6 +49,9 @@ public class WorldTests : GameTest
 		shot.speed = 6;
 		shot.aliveDuration = 0.5f;
 		shot.actions = new[] { Group(Sound("whoosh")) };
+		ParticleEmitter trail = shot.gameObject.AddComponent<ParticleEmitter>();
+		trail.minEnergy = trail.maxEnergy = 0.25f;
+		shot.particleSystems = new[] { trail };
 		Shooter chained = Shooter("Chained", 0, Sound("bang"));
 		Action drop = new Action();
 		Shooter shooter = Shooter("Shooter", 5, drop);
@@ -69,6 +72,10 @@ public class WorldTests : GameTest
 		Assert.InRange(flying.transform.position.y, 2, 3);
 		Assert.Equal(5f, flying.transform.position.z, 3);
 		Step(20);
+		Assert.False(flying.GetComponent<ParticleEmitter>().emit);
+		Assert.True(flying.GetComponent<ParticleEmitter>().particleCount > 0);
+		Assert.Equal(3.9f, flying.transform.position.y, 1);
+		Step(10);
 		Assert.False(flying);
 		Assert.Equal(1, Heard("bang"));
 	}
@@ -162,6 +169,45 @@ public class WorldTests : GameTest
 		Assert.True(door.IsIdle());
 		Assert.Equal(0f, door.transform.position.x, 3);
 		Assert.Equal(1, Heard("creak"));
+	}
+
+	[Fact]
+	public void CircuitWithoutLocationsOrTimerEndsInPlaceAndActionsChainOrSetCircuits()
+	{
+		PlayStage();
+		CircuitManager manager = Put<CircuitManager>("Circuits", 0, 0, 0);
+		manager.locationTemplate = EngineHost.CreatePrefab("Location").AddComponent<CircuitLocation>();
+		manager.autoStartLocation = Scenes.Make("Starts", manager.transform).transform;
+		manager.autoEndLocation = Scenes.Make("Ends", manager.transform).transform;
+		DynamicObject lift = Put<DynamicObject>("Lift", 2, 0, 4);
+		DynamicObjectCircuit stay = new DynamicObjectCircuit { actionsWhenFinish = Group(Sound("stay")) };
+		DynamicObjectCircuit rise = new DynamicObjectCircuit { endLocation = Scenes.Make("Top", World, 2, 5, 4).transform, goToNextCircuitWhenFinish = false };
+		lift.circuits = new[] { stay, rise };
+		Action turnOn = new Action();
+		turnOn.turnOnDynamicObjectsCircuit = new[] { lift };
+
+		Run(turnOn);
+		Step(2);
+		Assert.Equal(1, Heard("stay"));
+		Assert.True(lift.IsIdle());
+		Assert.Equal(new Vector3(2, 0, 4), lift.transform.position);
+		Assert.Equal("LiftStartLocation", manager.autoStartLocation.GetComponentsInChildren<CircuitLocation>().Single().name);
+
+		Action chain = new Action();
+		chain.setDynamicObjectsNextCircuit = new[] { new ActionSetDynamicObjectsNextCircuit { dynamicObjects = new[] { lift }, newCircuitIndex = 1 } };
+		Run(chain, turnOn);
+		Step(2);
+		Assert.Equal(2, Heard("stay"));
+		Assert.True(lift.IsIdle());
+		Assert.Equal(1, lift.currentCircuitIndex);
+		Assert.Equal(new Vector3(2, 5, 4), lift.transform.position);
+
+		Action back = new Action();
+		back.setDynamicObjectsCurrentCircuit = new[] { new ActionSetDynamicObjectsCurrentCircuit { dynamicObjects = new[] { lift }, newCircuitIndex = 3 } };
+		back.setDynamicObjectsCurrentStartLocation = new[] { lift };
+		Run(back);
+		Assert.Equal(1, lift.currentCircuitIndex);
+		Assert.Equal(new Vector3(2, 0, 4), lift.transform.position);
 	}
 
 	static PathCell CellPrefab(PathCell.PathCellType type, PathCell.PathCellStyle style)
@@ -281,5 +327,214 @@ public class WorldTests : GameTest
 		Assert.True(StepUntil(() => !dynamicHalf.gameObject.activeSelf, 200));
 		Assert.False(staticHalf.gameObject.activeSelf);
 		Assert.DoesNotContain(EngineHost.Texts(), t => t.text.StartsWith("Sector"));
+	}
+
+	static Environment Ground(string name)
+	{
+		Environment ground = Scenes.Add<Environment>(name, null);
+		ground.playerSoundSteps.sounds = new[] { Scenes.SoundPrefab(name + " step", 0.1f) };
+		return ground;
+	}
+
+	static float Stride()
+	{
+		float z = PlayerController.Get().transform.position.z;
+		Step(6);
+		return PlayerController.Get().transform.position.z - z;
+	}
+
+	[Fact]
+	public void AreaChangesThePlayersSpeedCameraListeningLayerMusicAndGroundWhileThePlayerIsInIt()
+	{
+		PlayStage();
+		Scenes.Add<AreaManager>("Areas", null);
+		Scenes.Add<EnvironmentManager>("Environments", null).currentEnvironment = Ground("stone");
+		Cameras cameras = Cameras.Get();
+		CameraObject view = Scenes.Add<CameraObject>("Area view", cameras.transform);
+		view.cameraSettings = view.gameObject.AddComponent<Camera>();
+		view.cameraSettings.enabled = false;
+		view.manager = cameras;
+		AudioSource theme = Scenes.Add<AudioSource>("Music", null);
+		theme.clip = EngineHost.AudioClip("theme", 100);
+		Action music = new Action();
+		music.playMusic = theme;
+		Scenes.Trigger("Trigger Music", World, 0, 0, 1, music);
+		Sound drips = (Sound)Object.Instantiate(Scenes.SoundPrefab("drips", 100));
+		drips.audioSource.loop = drips.playOnAwake = true;
+		drips.layerFilters = new[] { new Sound.ListeningLayerFilter { layers = new[] { AudioManager.ListeningLayer.Cave01 }, volumeFactor = 0.25f } };
+
+		AreaPlayer area = Scenes.Make("Area", World, 0, 0, 8).AddComponent<AreaPlayer>();
+		area.transform.localScale = new Vector3(4, 4, 4);
+		area.checking = true;
+		area.modifiers.on = area.modifiers.factors.on = area.modifiers.factors.setMoveSpeed = true;
+		area.modifiers.factors.moveSpeed = 0.5f;
+		Area.CommonModifiers common = area.commonModifiers;
+		common.on = common.turnOnCameras.on = common.turnOnAudioListeningLayer.on = common.changeMusic.on = common.changeEnvironment.on = true;
+		common.turnOnCameras.camera = view;
+		common.turnOnAudioListeningLayer.layer = AudioManager.ListeningLayer.Cave01;
+		AudioManager.MusicExternalAttributes.Factor volume = common.changeMusic.attributes.volumeFactor;
+		volume.on = volume.useFadeOn = true;
+		volume.value = 0.5f;
+		volume.fadeOnSpeed = 100;
+		common.changeEnvironment.changeTo = Ground("gravel");
+
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 3.5f, 100));
+		Assert.Equal(1f, Stride(), 2);
+		Assert.Same(Cameras.Get().cameraCurrent.cameraSettings, cameras.GetCurrentCameraSettings());
+		float loud = theme.volume, dripping = drips.audioSource.volume;
+		Assert.True(theme.isPlaying && loud > 0.5f && dripping > 0.5f);
+		Assert.True(Heard("stone step") > 0);
+		Assert.Equal(0, Heard("gravel step"));
+
+		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 6.5f, 100));
+		Assert.Equal(0.5f, Stride(), 2);
+		Assert.Same(view.cameraSettings, cameras.GetCurrentCameraSettings());
+		Assert.False(Cameras.Get().cameraCurrent.cameraSettings.enabled);
+		Assert.Equal(dripping / 4, drips.audioSource.volume, 3);
+		Assert.Equal(loud / 2, theme.volume, 3);
+		int stone = Heard("stone step");
+		Assert.True(StepUntil(() => Heard("gravel step") > 1, 60));
+		Assert.Equal(stone, Heard("stone step"));
+
+		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 11, 100));
+		Step(30);
+		Assert.Equal(1f, Stride(), 2);
+		Assert.Same(Cameras.Get().cameraCurrent.cameraSettings, cameras.GetCurrentCameraSettings());
+		Assert.Equal(dripping, drips.audioSource.volume, 3);
+		Assert.Equal(loud, theme.volume, 3);
+		Assert.True(Heard("stone step") > stone);
+	}
+
+	/// <summary>Runs the actions through a shooter, as a trigger or a timer would.</summary>
+	static void Run(params Action[] actions)
+	{
+		Shooter shooter = Shooter("Run", 0, actions);
+		Step(1);
+		shooter.Shoot();
+	}
+
+	static AreaPlayerPlane Plane(AreaPlayerPlane.Side side, AudioManager.ListeningLayer layer)
+	{
+		AreaPlayerPlane plane = Scenes.Make("Plane " + side, World, 0, 3, 0).AddComponent<AreaPlayerPlane>();
+		plane.transform.localScale = new Vector3(10, 1, 10);
+		plane.side = side;
+		plane.checking = true;
+		plane.modifiers.on = plane.modifiers.controls.on = true;
+		plane.modifiers.controls.setDisplacement = PlayerController.Modifiers.Controls.Type.Lock;
+		plane.commonModifiers.on = plane.commonModifiers.turnOnAudioListeningLayer.on = true;
+		plane.commonModifiers.turnOnAudioListeningLayer.layer = layer;
+		return plane;
+	}
+
+	[Fact]
+	public void PlaneAreaWorksOnItsSideOnlyAndWhileItIsChecking()
+	{
+		PlayStage();
+		Scenes.Add<AreaManager>("Areas", null);
+		AreaPlayerPlane below = Plane(AreaPlayerPlane.Side.Bottom, AudioManager.ListeningLayer.Cave01);
+		Plane(AreaPlayerPlane.Side.Top, AudioManager.ListeningLayer.Cave02);
+		Hold(KeyCode.W, 30);
+		Assert.Equal(0f, PlayerController.Get().transform.position.z, 3);
+		Assert.Equal(AudioManager.ListeningLayer.Cave01, AudioManager.Get().listeningLayer);
+
+		Action stop = new Action();
+		stop.turnOffAreasChecking = new[] { below };
+		Run(stop);
+		Hold(KeyCode.W, 30);
+		Assert.True(PlayerController.Get().transform.position.z > 2);
+		Assert.Equal(AudioManager.ListeningLayer.Default, AudioManager.Get().listeningLayer);
+	}
+
+	static AuditoriumEnemyRigid Sentry(string name, Transform parent, float x, float y)
+	{
+		AuditoriumEnemyRigid sentry = Scenes.Make(name, parent, x, y, 6).AddComponent<AuditoriumEnemyRigid>();
+		sentry.controller = sentry.gameObject.AddComponent<CharacterController>();
+		sentry.controller.center = new Vector3(0, 1, 0);
+		sentry.useGravity = true;
+		sentry.warningArea = Scenes.Make("Warning", sentry.transform).transform;
+		sentry.warningArea.localScale = new Vector3(30, 1, 30);
+		return sentry;
+	}
+
+	static Action Characters(ActionsOverCharacters.ActionsOverCharactersChangeState change, CharactersGroup group, params Character[] characters)
+	{
+		Action action = new Action();
+		ActionsOverCharacters over = new ActionsOverCharacters { changeState = change, characters = characters };
+		over.characterGroups = group == null ? new CharactersGroup[0] : new[] { group };
+		action.characters = new[] { over };
+		return action;
+	}
+
+	[Fact]
+	public void CharactersWakeSleepAndDieAloneOrByGroupAndFallToTheFloor()
+	{
+		PlayStage();
+		AuditoriumEnemyRigid falling = Sentry("Falling", World, 3, 3);
+		CharactersGroup group = Put<CharactersGroup>("Group", 0, 0, 0);
+		AuditoriumEnemyRigid member = Sentry("Member", group.transform, -3, 0);
+		AuditoriumEnemyRigid hidden = Sentry("Hidden", group.transform, -5, 0);
+		hidden.ownActivated = false;
+		hidden.gameObject.SetActive(false);
+		Step(60);
+		Assert.Equal(0f, falling.transform.position.y, 3);
+		Assert.True(falling.controller.isGrounded);
+		Assert.True(falling.stateTimeCurrent > 0.5f);
+
+		Run(Characters(ActionsOverCharacters.ActionsOverCharactersChangeState.Sleep, null, falling));
+		Assert.Equal(0f, falling.stateTimeCurrent);
+		Assert.True(member.stateTimeCurrent > 0.5f);
+		Run(Characters(ActionsOverCharacters.ActionsOverCharactersChangeState.WakeUp, group));
+		Assert.True(hidden.gameObject.activeSelf);
+		Run(Characters(ActionsOverCharacters.ActionsOverCharactersChangeState.Kill, group));
+		Step(1);
+		Assert.False(member);
+		Assert.False(hidden);
+		Assert.True(falling);
+		Run(Characters(ActionsOverCharacters.ActionsOverCharactersChangeState.Kill, null, falling));
+		Step(1);
+		Assert.False(falling);
+	}
+
+	[Fact]
+	public void HelpersFollowLookKeepTheirParentDissociateAndLayerColliders()
+	{
+		PlayStage();
+		Follower lantern = Put<Follower>("Lantern", 0, 2, 0);
+		lantern.takePositionY = false;
+		lantern.takeRotationY = true;
+		LookAt statue = Put<LookAt>("Statue", 5, 0, 5);
+		statue.y.type = LookAt.Movement.Type.Instant;
+		Transform keeper = Scenes.Make("Keeper", World).transform;
+		ParentSet kept = Scenes.Add<ParentSet>("Kept", null);
+		kept.parent = keeper;
+		Transform bundle = Scenes.Make("Bundle", World).transform;
+		Scenes.Make("Left", bundle, -1, 0, 0);
+		Scenes.Make("Right", bundle, 1, 0, 0);
+		bundle.gameObject.AddComponent<Dissociator>();
+		BasicObjectCollision wall = Put<BasicObjectCollision>("Wall", 0, 0, 0);
+		Collider brick = Scenes.Make("Brick", wall.transform, 0, 1, 9).AddComponent<Collider>();
+		brick.transform.localScale = new Vector3(2, 1, 1);
+		wall.layers = new[] { new BasicObjectCollision.Layer { colliders = new[] { brick }, quantity = 2, offsetY = 1 } };
+		EngineHost.SetAxis("Mouse X", 1);
+		Hold(KeyCode.W, 30);
+		EngineHost.SetAxis("Mouse X", 0);
+		Step(30);
+
+		Transform player = PlayerController.Get().transform;
+		Assert.True(player.position.z > 1 && player.position.x != 0);
+		Assert.Equal(new Vector3(player.position.x, 2, player.position.z), lantern.transform.position);
+		Assert.Equal(player.eulerAngles.y, lantern.transform.eulerAngles.y, 1);
+		Vector3 toPlayer = player.position - statue.transform.position;
+		Assert.Equal(Mathf.Atan2(toPlayer.x, toPlayer.z) * Mathf.Rad2Deg, (statue.transform.eulerAngles.y + 540) % 360 - 180, 1);
+		Assert.Equal(0f, statue.transform.eulerAngles.x, 3);
+		Assert.Same(keeper, kept.transform.parent);
+		kept.transform.parent = null;
+		Step(1);
+		Assert.Same(keeper, kept.transform.parent);
+		Assert.False(bundle);
+		Assert.Equal(2, World.GetComponentsInChildren<Transform>().Count(t => t.parent == World && (t.name == "Left" || t.name == "Right")));
+		Assert.Equal(new[] { 1f, 2f, 3f }, wall.Get().Select(c => c.transform.position.y).OrderBy(y => y).ToArray());
+		Assert.All(wall.Get(), c => Assert.Equal(2f, c.transform.lossyScale.x));
 	}
 }
