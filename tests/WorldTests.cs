@@ -329,6 +329,31 @@ public class WorldTests : GameTest
 		Assert.DoesNotContain(EngineHost.Texts(), t => t.text.StartsWith("Sector"));
 	}
 
+	[Fact]
+	public void SectorInfluenceReachesOnlyTheNamedHalfAndTheirActionsRunOnce()
+	{
+		PlayStage();
+		SectorDynamic dynamicHalf = Half<SectorDynamic>(GameController.GetDynamicWorld().sectors);
+		SectorStatic staticHalf = Half<SectorStatic>(GameController.GetStaticWorld().sectors);
+		dynamicHalf.staticReference = staticHalf;
+		staticHalf.dynamicReference = dynamicHalf;
+		Run(Sectors(ActionsSectors.Type.Activate, Sector.InfluenceType.Dynamic, staticHalf));
+		Step(2);
+		Assert.True(dynamicHalf.gameObject.activeSelf);
+		Assert.False(staticHalf.gameObject.activeSelf);
+
+		Run(Sectors(ActionsSectors.Type.Deactivate, Sector.InfluenceType.Static, dynamicHalf), Sectors(ActionsSectors.Type.Activate, Sector.InfluenceType.Static, dynamicHalf));
+		Step(2);
+		Assert.True(dynamicHalf.gameObject.activeSelf && staticHalf.gameObject.activeSelf);
+		Assert.Equal(1, Heard("SectorDynamic on"));
+		Assert.Equal(1, Heard("SectorStatic on"));
+
+		Run(Sectors(ActionsSectors.Type.Destroy, Sector.InfluenceType.DynamicAndStatic, staticHalf));
+		Step(1);
+		Assert.False(dynamicHalf);
+		Assert.False(staticHalf);
+	}
+
 	static Environment Ground(string name)
 	{
 		Environment ground = Scenes.Add<Environment>(name, null);
@@ -536,5 +561,42 @@ public class WorldTests : GameTest
 		Assert.Equal(2, World.GetComponentsInChildren<Transform>().Count(t => t.parent == World && (t.name == "Left" || t.name == "Right")));
 		Assert.Equal(new[] { 1f, 2f, 3f }, wall.Get().Select(c => c.transform.position.y).OrderBy(y => y).ToArray());
 		Assert.All(wall.Get(), c => Assert.Equal(2f, c.transform.lossyScale.x));
+	}
+
+	static RenderersWithFade Page(Panel panel, string text, RenderersWithFade.State state)
+	{
+		RenderersWithFade page = Scenes.Add<RenderersWithFade>(text, panel.transform);
+		page.state = state;
+		Scenes.Add<TextMesh>("Text", page.transform).text = text;
+		EngineHost.SetMaterials(page.transform.GetComponentsInChildren<TextMesh>()[0].gameObject.AddComponent<Renderer>(), EngineHost.Material(text, Color.white));
+		return page;
+	}
+
+	static string[] Shown()
+	{
+		return EngineHost.Texts().Where(t => t.GetComponent<Renderer>().material.color.a > 0.01f).Select(t => t.text).ToArray();
+	}
+
+	[Fact]
+	public void PanelFadesOutItsPageBeforeTheNextFadesIn()
+	{
+		PlayStage();
+		Panel panel = Put<Panel>("Panel", 0, 2, 5);
+		panel.content = new[] { Page(panel, "Page one", RenderersWithFade.State.Visible), Page(panel, "Page two", RenderersWithFade.State.Hidden) };
+		Action change = new Action();
+		change.scenary = new ActionsOverScenary { on = true };
+		change.scenary.changePanelsContentTo = new[] { new ActionsOverScenary.PanelContentChangeTo { panels = new[] { panel }, index = 1 } };
+		Step(2);
+		Assert.Equal(new[] { "Page one" }, Shown());
+
+		Run(change);
+		Step(30);
+		Assert.Equal(new[] { "Page one" }, Shown());
+		Step(45);
+		Assert.Equal(new[] { "Page two" }, Shown());
+		Assert.Equal(0, panel.contentIndexCurrent);
+		Step(60);
+		Assert.Equal(1, panel.contentIndexCurrent);
+		Assert.Equal(1f, panel.content[1].opacity);
 	}
 }
