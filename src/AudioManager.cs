@@ -559,11 +559,11 @@ public class AudioManager : MonoBehaviour {
 		// ---
 		
 		float musicFadeNewVolumePercentOriginal;
-		// Zero or negative duration: the volume is set at once with no tween, and the fade stays
-		// on only for a reset.
+		// Zero or negative duration: the volume is set at once with no tween; the fade stays on to
+		// hold the new percent, unless it is to return to the original at once.
 		if (this.musicFadeTimeDuration <= 0) {
 			musicFadeNewVolumePercentOriginal = this.musicFadeNewVolumePercent;
-			this.musicFadeOn = this.musicFadeReturnToOriginalVolumeWhenEnd;
+			this.musicFadeOn = !this.musicFadeReturnToOriginalVolumeWhenEnd;
 		} else {
 			musicFadeNewVolumePercentOriginal = 100;
 			this.musicFadeOn = true;
@@ -722,7 +722,7 @@ public class AudioManager : MonoBehaviour {
 					if (this.valueCurrent == this.value) {
 						return this.valueCurrent;
 					} else if (!this.useFadeOn) {
-						return this.valueCurrent;
+						return this.valueCurrent = this.value;
 					} else if (this.fadeOnSpeed <= 0) {
 						return this.valueCurrent;
 					}
@@ -751,7 +751,7 @@ public class AudioManager : MonoBehaviour {
 				} else {
 					if (this.valueCurrent == 1) {
 						return this.valueCurrent;
-					} else if (!this.useFadeOn) {
+					} else if (!this.useFadeOff) {
 						return this.valueCurrent;
 					} else if (this.fadeOffSpeed <= 0) {
 						return this.valueCurrent;
