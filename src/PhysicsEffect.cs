@@ -160,6 +160,9 @@ public class PhysicsEffect : BasicObject {
 	void Start () {
 		
 		StartBase();
+		
+		// The first speed reading starts from here, not from the world origin.
+		SetPreviousPosition();
 	}
 	
 	void Update () {
