@@ -7,12 +7,11 @@ public class PlayerTests : GameTest
 {
 	static Transform World { get { return GameController.GetDynamicWorld().transform; } }
 
-	/// <summary>The stage's player, with its eyes 1.6 above the feet and the interactor just ahead of them.</summary>
+	/// <summary>The stage's player, with the interactor just ahead of its eyes.</summary>
 	static PlayerController StagePlayer()
 	{
 		PlayStage();
 		PlayerController player = PlayerController.Get();
-		player.structure.neck.localPosition = new Vector3(0, -0.4f, 0);
 		player.structure.interactor.localPosition = new Vector3(0, 0, 0.8f);
 		return player;
 	}
@@ -225,8 +224,8 @@ public class PlayerTests : GameTest
 		PlayStage();
 		PlayerController player = PlayerController.Get();
 		Transform t = player.transform;
-		// The example's eyes are 3.6 above the feet; after the turn the mouse has the view again.
-		Transform target = Scenes.Make("Target", World, 10, 3.6f, 10).transform;
+		// The example's eyes are 1.6 above the feet; after the turn the mouse has the view again.
+		Transform target = Scenes.Make("Target", World, 10, 1.6f, 10).transform;
 		Underfoot(PlayerAction(a => a.turnTo = new ActionPlayerTurnTo { target = target, duration = 0.5f }));
 		Step(40);
 		Assert.Equal(45f, t.eulerAngles.y, 1);

@@ -459,6 +459,7 @@ public class WorldTests : GameTest
 		Scenes.Add<AreaManager>("Areas", null);
 		AreaPlayerPlane below = Plane(AreaPlayerPlane.Side.Bottom, AudioManager.ListeningLayer.Cave01);
 		Plane(AreaPlayerPlane.Side.Top, AudioManager.ListeningLayer.Cave02);
+		Step(1);
 		Hold(KeyCode.W, 30);
 		Assert.Equal(0f, PlayerController.Get().transform.position.z, 3);
 		Assert.Equal(AudioManager.ListeningLayer.Cave01, AudioManager.Get().listeningLayer);
