@@ -97,6 +97,9 @@ public class Action
     // Scenary
     public ActionsOverScenary scenary;
 
+    // Environment
+    public ActionsEnvironment environment;
+
     // Camera
     public ActionCameraGoTo cameraGoTo;
     public ActionCameraGoBackToPlayer cameraGoBackToPlayer;
@@ -157,7 +160,7 @@ public class Action
     /// turn on and turn off checking ends with checking false. The plot change runs last, so every
     /// effect above is applied before the scene can end or change. Every array field except videos
     /// and setGoals must be non-null, because their length is read without a check. In the same
-    /// way, map, worlds, player and every camera, shake, push, render, speed, music and
+    /// way, map, worlds, player, environment and every camera, shake, push, render, speed, music and
     /// global-change field must be assigned, because their members are read directly.
     /// </summary>
     public void Make()
@@ -461,6 +464,9 @@ public class Action
         if(scenary != null){
             scenary.Check();
         }
+
+        // ENVIRONMENT
+        environment.CheckAndWork();
 
         // CAMERA GO TO
         if(cameraGoTo.location != null){

@@ -67,7 +67,11 @@ public class TriggerCounter : Trigger {
 		}
 		
 		
-		CheckAndWorkAll();
+		// Only a reached target is worked here, as the other triggers do; the points entries
+		// would otherwise fire again on every frame that the count rests on one of them.
+		if (Check()) {
+			CheckAndWorkAll();
+		}
 	}
 	
 	

@@ -67,12 +67,30 @@ public class TriggerSphere : Trigger {
 	}
 	
 	
+	/// <summary>
+	/// As in Cylinder, the character's position is its feet and the controller goes up by height
+	/// times its Y scale, its radius scaled by the larger horizontal scale. The capsule's axis runs
+	/// one radius in from each end; it hits when that axis comes within both radii of the centre.
+	/// </summary>
 	public bool CheckCollisionWithCharacterController (
 		Transform chracterTransform,
 		CharacterController chracterController
 	) {
 		
-		return false;
+		if (chracterController == null) {
+			return false;
+		}
+		
+		Vector3 characterPosition = chracterTransform.position;
+		float radius = chracterController.radius * SSUtils.GetBiggestScale2D(chracterTransform.lossyScale);
+		float height = chracterController.height * chracterTransform.lossyScale.y;
+		float axisY = Mathf.Clamp(transform.position.y, characterPosition.y + radius, characterPosition.y + Mathf.Max(radius, height - radius));
+		
+		return SSUtils.CheckDistance3D(
+			transform.position,
+			V3.SetXYZ(characterPosition.x, axisY, characterPosition.z),
+			GetBiggestScale2D() + radius
+		);
 	}
 	
 	
