@@ -40,7 +40,7 @@ public class TriggerTests : GameTest
 		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
-	/// <summary>Walks up the stage about 7 m, short of the hall's checkpoint, and waits a second.</summary>
+	/// <summary>From a standstill, walks about 7 m up the stage (short of the hall's checkpoint) and waits a second.</summary>
 	static void Walk()
 	{
 		Hold(KeyCode.W, 55);
@@ -86,11 +86,6 @@ public class TriggerTests : GameTest
 		Assert.Equal(new[] { 0, 1, 0, 1, 0 }, new[] { "over", "head", "beside", "touching", "top" }.Select(Played).ToArray());
 	}
 
-	static TriggerConditionIndividual Condition()
-	{
-		return new TriggerConditionIndividual();
-	}
-
 	[Fact]
 	public void ConditionTriggersFireWhenAnyOfTheirConditionsHoldsInFull()
 	{
@@ -100,13 +95,13 @@ public class TriggerTests : GameTest
 		zone.checking = false;
 		TriggerCondition condition = Scenes.Add<TriggerCondition>("Condition", World());
 		condition.actions.actions = new[] { Sound("condition") };
-		TriggerConditionIndividual open = Condition();
+		TriggerConditionIndividual open = new TriggerConditionIndividual();
 		open.switchesOn = new[] { door };
 		open.playerHasItemGroupTypes = new[] { ItemGroup.Type.Notes };
-		TriggerConditionIndividual jumpInZone = Condition();
+		TriggerConditionIndividual jumpInZone = new TriggerConditionIndividual();
 		jumpInZone.triggering = new Trigger[] { zone };
 		jumpInZone.playerIsOnTheAir = true;
-		TriggerConditionIndividual withoutKey = Condition();
+		TriggerConditionIndividual withoutKey = new TriggerConditionIndividual();
 		withoutKey.switchesOn = new[] { door };
 		withoutKey.playerHasItemTypes = new[] { Item.Type.CaveCenterDoorKey };
 		condition.conditions = new[] { open, jumpInZone, withoutKey };
@@ -124,13 +119,13 @@ public class TriggerTests : GameTest
 		PlayStage();
 		TriggerCondition following = Scenes.Add<TriggerCondition>("Following", World());
 		following.checking = false;
-		TriggerConditionIndividual grounded = Condition();
+		TriggerConditionIndividual grounded = new TriggerConditionIndividual();
 		grounded.playerIsGrounded = true;
 		grounded.checkCameraState = TriggerConditionIndividual.CheckCameraState.FollowingPlayer;
 		following.conditions = new[] { grounded };
 		TriggerCondition moving = Scenes.Add<TriggerCondition>("Moving", World());
 		moving.checking = false;
-		TriggerConditionIndividual cut = Condition();
+		TriggerConditionIndividual cut = new TriggerConditionIndividual();
 		cut.checkCameraState = TriggerConditionIndividual.CheckCameraState.Moving;
 		moving.conditions = new[] { cut };
 		TriggerCondition empty = Scenes.Add<TriggerCondition>("Empty", World());
@@ -241,7 +236,7 @@ public class TriggerTests : GameTest
 		Switch door = Part<Switch>("Door");
 		TriggerCondition always = Part<TriggerCondition>("Always");
 		always.checking = false;
-		always.conditions = new[] { Condition() };
+		always.conditions = new[] { new TriggerConditionIndividual() };
 		always.actions.actions = new[] { Sound("checked") };
 		TriggerCylinder later = Scenes.Trigger("Later", World(), 0, 5, 1, Sound("later"));
 		later.checking = false;
@@ -394,5 +389,147 @@ public class TriggerTests : GameTest
 		Assert.Equal(1f, panel.content[1].GetComponentsInChildren<Renderer>()[0].material.color.a, 3);
 		Assert.Equal(7f, depth.value);
 		Assert.True(Played("gravel") > 0);
+	}
+
+	static ActionsOverPlayer OverPlayer(Action action)
+	{
+		return action.player = new ActionsOverPlayer();
+	}
+
+	static float MostHeight(int frames)
+	{
+		float most = 0;
+		for (int i = 0; i < frames; i++)
+		{
+			Step(1);
+			most = Mathf.Max(most, PlayerController.Get().transform.position.y);
+		}
+		return most;
+	}
+
+	[Fact]
+	public void PlayerActionsLockControlsAndSetFactorsAndAttributes()
+	{
+		PlayStage();
+		PlayerController player = PlayerController.Get();
+		Action slow = new Action();
+		ActionsOverPlayer over = OverPlayer(slow);
+		over.setJump = ActionsOverPlayer.ActionPlayerControls.Lock;
+		over.setExternalMoveSpeedFactor = new ActionPlayerSetExternalMoveSpeedFactor();
+		over.setExternalMoveSpeedFactor.on = true;
+		over.setExternalMoveSpeedFactor.value = 0.5f;
+		over.attributes = new PlayerController.Modifiers();
+		over.attributes.controls = new PlayerController.Modifiers.Controls();
+		over.attributes.factors = new PlayerController.Modifiers.Factors();
+		over.attributes.on = over.attributes.controls.on = over.attributes.factors.on = true;
+		over.attributes.controls.setCrouch = PlayerController.Modifiers.Controls.Type.Lock;
+		over.attributes.factors.setJumpPower = true;
+		over.attributes.factors.jumpPower = 0.5f;
+		RunAt(1, slow);
+		Action stop = new Action();
+		OverPlayer(stop).setDisplacement = ActionsOverPlayer.ActionPlayerControls.Lock;
+		RunAt(7, stop);
+		Press(KeyCode.Space);
+		Assert.True(MostHeight(30) > 0.2f);
+		Assert.True(StepUntil(player.IsGrounded, 300));
+
+		Walk();
+		float z = player.transform.position.z;
+		Assert.InRange(z, 3, 5.5f);
+		Press(KeyCode.Space);
+		Assert.Equal(0f, MostHeight(30), 3);
+		EngineHost.Hold(KeyCode.LeftControl);
+		Step(30);
+		Assert.False(player.IsCrouch());
+		EngineHost.Release(KeyCode.LeftControl);
+		Assert.Equal(0.5f, player.attributes.jumpPowerFactor);
+
+		Walk();
+		z = player.transform.position.z;
+		Assert.InRange(z, 6, 6.5f);
+		Walk();
+		Assert.Equal(z, player.transform.position.z, 3);
+		Assert.True(player.attributes.lockJump);
+	}
+
+	static Item ItemPrefab(string name, Item.Type type)
+	{
+		Item item = EngineHost.CreatePrefab(name).AddComponent<Item>();
+		item.groupType = ItemGroup.Type.Tools;
+		item.itemType = type;
+		item.showingPresentation = Scenes.Make("Presentation", item.transform).transform;
+		return item;
+	}
+
+	[Fact]
+	public void PlayerActionsGiveAndRemoveItemsAndHandleTheItemInUse()
+	{
+		PlayStage();
+		PlayerController player = PlayerController.Get();
+		Action give = new Action();
+		ActionsOverPlayer over = OverPlayer(give);
+		over.giveItemGroups = new ActionPlayerGiveItemGroups();
+		over.giveItemGroups.on = true;
+		over.giveItemGroups.itemGroups = new[] { Scenes.ItemGroupPrefab(ItemGroup.Type.Menu) };
+		over.giveItems = new ActionPlayerGiveItems();
+		over.giveItems.on = true;
+		Item key = ItemPrefab("Key", Item.Type.CaveCenterDoorKey);
+		key.modifierActions.actions = new[] { Sound("glow") };
+		over.giveItems.items = new[] { ItemPrefab("Rune", Item.Type.AuditoriumRune01), key };
+		RunAt(1, give);
+		Hold(KeyCode.W, 15);
+		Step(30);
+		Assert.True(player.HasItemGroupTypes(new[] { ItemGroup.Type.Menu, ItemGroup.Type.Tools }));
+		Assert.True(player.HasItemTypes(new[] { Item.Type.AuditoriumRune01, Item.Type.CaveCenterDoorKey }));
+		Press(KeyCode.Alpha1);
+		Step(30);
+		Item inUse = player.inventory.itemCurrent;
+		Assert.Equal("Key(Clone)", inUse.name);
+		Assert.True(player.IsUsingItem());
+
+		Action modify = new Action();
+		over = OverPlayer(modify);
+		over.modifyCurrentItem = new ActionPlayerModifyCurrentItem();
+		over.modifyCurrentItem.on = true;
+		ActionPlayerModifyCurrentItem.Group glow = new ActionPlayerModifyCurrentItem.Group();
+		glow.types = new[] { Item.Type.CaveCenterDoorKey };
+		glow.applyModifier = glow.changeMoment = true;
+		glow.moment = 3;
+		over.modifyCurrentItem.items = new[] { glow };
+		over.removeItems = new ActionPlayerRemoveItems();
+		over.removeItems.on = true;
+		over.removeItems.itemTypes = new[] { Item.Type.AuditoriumRune01 };
+		RunAt(player.transform.position.z + 1.5f, modify);
+		Action hide = new Action();
+		over = OverPlayer(hide);
+		over.hideUsingItem = new ActionPlayerHideUsingItem();
+		over.hideUsingItem.on = true;
+		RunAt(player.transform.position.z + 3, hide);
+		Walk();
+		Assert.Equal(1, Played("glow"));
+		Assert.Equal(3, inUse.moment);
+		Assert.False(player.HasItemTypes(new[] { Item.Type.AuditoriumRune01 }));
+		Assert.False(player.IsUsingItem());
+		Assert.True(inUse.IsHidden());
+	}
+
+	[Fact]
+	public void PlayerZonesRunTheirPlayerActionsOnceWhenThePlayerEnters()
+	{
+		PlayStage();
+		PlayerController player = PlayerController.Get();
+		TriggerForPlayerCylinder zone = Place<TriggerForPlayerCylinder>("Zone", 0, 0, 3, 1);
+		zone.transform.localScale = V3.SetXYZ(1, 4, 1);
+		zone.actions.setDisplacement = ActionsOverPlayer.ActionPlayerControls.Lock;
+		zone.actions.setExternalLookSpeedFactor.on = true;
+		zone.actions.setExternalLookSpeedFactor.value = 0.25f;
+		Walk();
+		Assert.InRange(player.transform.position.z, 2, 2.5f);
+		Assert.Equal(0.25f, player.attributes.lookSpeedFactor);
+		Assert.False(zone.checking);
+
+		player.attributes.lockDisplacement = false;
+		Walk();
+		Assert.True(player.transform.position.z > 5);
 	}
 }
