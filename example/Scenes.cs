@@ -395,7 +395,10 @@ public static class Scenes
 	public static void BuildStage()
 	{
 		BuildSettings();
-		BuildAudio();
+		AudioManager audio = BuildAudio();
+		audio.startingMusic = Add<AudioSource>("Music", audio.transform);
+		audio.startingMusic.clip = EngineHost.AudioClip("stage music", 120);
+		audio.startingMusic.loop = true;
 		GameController game = BuildGame();
 		CheckPoint start = CheckPoint("CheckPoint Start", game, 0, 0);
 		CheckPoint hall = CheckPoint("CheckPoint Hall", game, 0, 10);

@@ -52,7 +52,7 @@ public class CameraTests : GameTest
 
 	static string[] Played()
 	{
-		return EngineHost.Events.Where(e => e.StartsWith("play ") && e != "play option enter").ToArray();
+		return EngineHost.Events.Where(e => e.StartsWith("play ") && e != "play option enter" && e != "play stage music").ToArray();
 	}
 
 	static void AssertNear(Vector3 expected, Vector3 actual)
