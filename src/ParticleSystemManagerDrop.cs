@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// One-shot particle systems: Drop plays them and each ends its own emission, so only their
-/// particles are watched.
+/// One-shot particle systems: Drop plays them and each ends its own emission; each is watched
+/// until it has stopped playing and its last particle has died.
 /// </summary>
 [System.Serializable]
 public class ParticleSystemManagerDrop
@@ -18,13 +18,14 @@ public class ParticleSystemManagerDrop
 	}
 
 	/// <summary>
-	/// True while any of them still has particles.
+	/// True while any of them still plays or still has particles, so a system dropped this frame,
+	/// with no particle born yet, counts.
 	/// </summary>
 	public bool IsAlive()
 	{
 		foreach (ParticleSystem particleSystem in this.particleSystems)
 		{
-			if (particleSystem.particleCount > 0)
+			if (particleSystem.IsAlive())
 			{
 				return true;
 			}

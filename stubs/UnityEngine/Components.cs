@@ -710,6 +710,12 @@ namespace UnityEngine
 			this.time = 0;
 		}
 
+		/// <summary>Still playing, so more particles will be born, or some still live.</summary>
+		public bool IsAlive()
+		{
+			return this.playing || this.particles.Count > 0;
+		}
+
 		public int GetParticles(Particle[] particles)
 		{
 			int count = Math.Min(particles.Length, this.particles.Count);
