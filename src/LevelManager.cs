@@ -32,7 +32,6 @@ public class LevelManagerFade {
 		// colorRoom places progress on the color list. With 3 colors at progress 0.75 it is 1.5,
 		// so the blend runs from color 1 toward color 2.
 		float room = GetValue(currentTime);
-		float stepDuration = duration / (float)colorsTransition.Length;
 		float colorRoom = room * (colorsTransition.Length - 1);
 		int colorIndex = 0;
 		// Picks the last index not greater than colorRoom, which is the color the blend starts
@@ -48,9 +47,8 @@ public class LevelManagerFade {
 		if (colorNextIndex >= colorsTransition.Length)
 			return colorCurrent;
 		Color colorNext = colorsTransition[colorNextIndex];
-		// The amount removed here is stepDuration, which is duration divided by the color count,
-		// so the blend factor passed on depends on duration and not only on progress.
-		colorRoom -= stepDuration * (float)colorIndex;
+		// What is left past the start color's index is the blend factor toward the next color.
+		colorRoom -= (float)colorIndex;
 		float r = Interpolation.GetValue(colorsTransitionStyle, colorRoom,
 			colorCurrent.r, colorNext.r, 1f);
 		float g = Interpolation.GetValue(colorsTransitionStyle, colorRoom,

@@ -24,6 +24,15 @@ public class ScreenTests : GameTest
 		return new ActionsGroup { actions = actions };
 	}
 
+	/// <summary>A shooter in the stage that fires only when told.</summary>
+	static Shooter Shooter(params Action[] actions)
+	{
+		Shooter shooter = Scenes.Add<Shooter>("Shooter", GameController.GetDynamicWorld().transform);
+		shooter.useTimeToShoot = false;
+		shooter.actions = Actions(actions);
+		return shooter;
+	}
+
 	static bool Played(string clip)
 	{
 		return EngineHost.Events.Contains("play " + clip);
@@ -112,5 +121,105 @@ public class ScreenTests : GameTest
 		Assert.True(effect != null);
 		Assert.True(smoke.particleCount > 0);
 		Assert.True(StepUntil(() => effect == null, 60));
+	}
+
+	static EngineHost.Draw[] Drawn(string texture)
+	{
+		return EngineHost.Draws.Where(d => d.texture != null && d.texture.name == texture).ToArray();
+	}
+
+	[Fact]
+	public void FlashDrawsOverTheScreenFromItsStartToItsEndColourThenFiresItsActions()
+	{
+		PlayStage();
+		Scenes.Add<Flash>("Flash", null).defaultImage = EngineHost.Texture("flash");
+		Step(1);
+		Action flash = new Action();
+		flash.dropFlashes = new[] { new FlashAttributes { duration = 1, colorStart = new Color(1, 0, 0, 1), colorEnd = new Color(1, 0, 0, 0), shooters = new Shooter.Group { shooters = new[] { Shooter(DropSound("flash end")) } } } };
+		Run(flash);
+
+		EngineHost.Draw draw = Drawn("flash").Single();
+		Assert.Equal(128, draw.depth);
+		Assert.Equal(new Rect(0, 0, 1280, 720), draw.rect);
+		Assert.Equal(1f, draw.color.r, 2);
+		Assert.Equal(1f, draw.color.a, 1);
+		Step(29);
+		Assert.Equal(0.5f, Drawn("flash").Single().color.a, 1);
+		Assert.False(Played("flash end"));
+		Step(31);
+		Assert.Empty(Drawn("flash"));
+		Assert.True(Played("flash end"));
+	}
+
+	/// <summary>The example's stage, with more of a scene's parts added when it is built.</summary>
+	static void StageWith(System.Action<LevelManager> more)
+	{
+		EngineHost.RegisterScene(Scenes.Stage, () =>
+		{
+			Scenes.BuildStage();
+			more(EngineHost.FindAll<LevelManager>().Single());
+		});
+	}
+
+	[Fact]
+	public void LevelFadeDrawsTheLevelManagersFadeColourAndAScreenCoverTints()
+	{
+		StageWith(level => level.startFadeIn = Scenes.Fade(1, new Color(0, 0, 0, 1), new Color(1, 0, 0, 1), new Color(1, 0, 0, 0)));
+		StartMainMenu();
+		Press(KeyCode.Return);
+		Assert.True(StepUntil(() => LevelManager.Get() != null && LevelManager.Get().GetState() == LevelManager.State.FadeIn, 200));
+		LevelManager level = LevelManager.Get();
+		StepUntil(() => level.GetTimeCurrent() >= 0.24f, 30);
+		EngineHost.Draw fade = Drawn("fade").Single();
+		Assert.Equal(1, fade.depth);
+		Assert.Equal(0.5f, fade.color.r, 1);
+		Assert.Equal(1f, fade.color.a, 1);
+		StepUntil(() => level.GetTimeCurrent() >= 0.49f, 30);
+		Assert.Equal(1f, Drawn("fade").Single().color.r, 1);
+		StepUntil(() => level.GetTimeCurrent() >= 0.74f, 30);
+		Assert.Equal(0.5f, Drawn("fade").Single().color.a, 1);
+		Assert.True(StepUntil(() => level.InIdleState(), 30));
+		Step(1);
+		Assert.Empty(Drawn("fade"));
+
+		ScreenCover cover = Scenes.Add<ScreenCover>("Cover", GameController.GetDynamicWorld().transform);
+		Renderer window = Scenes.Add<Renderer>("Window", cover.transform);
+		EngineHost.SetMaterials(window, EngineHost.Material("window", Color.white));
+		cover.renderers = new[] { window };
+		cover.screens = new[] { EngineHost.Texture("cover") };
+		cover.color = new Color(0, 0, 1, 0.5f);
+		Step(1);
+		Assert.Equal(cover.color, Drawn("cover").Single().color);
+		Assert.Equal(cover.color, window.material.color);
+		cover.color = new Color(0, 0, 1, 0);
+		Step(1);
+		Assert.Empty(Drawn("cover"));
+		Assert.Equal(0f, window.material.color.a);
+	}
+
+	[Fact]
+	public void BrightnessSetInTheMenuReachesTheCamerasImageEffect()
+	{
+		StageWith(level =>
+		{
+			level.variables.map.brightnessFactor = 0.5f;
+			GameObject view = EngineHost.FindAll<CameraObject>().Single().gameObject;
+			view.AddComponent<CameraScreenOverlay>();
+			view.AddComponent<BrightnessEffect>();
+		});
+		StartMainMenu();
+		Press(KeyCode.DownArrow);
+		Press(KeyCode.Return);
+		Step(40);
+		Press(KeyCode.DownArrow);
+		Press(KeyCode.DownArrow);
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Escape);
+		Step(40);
+		Press(KeyCode.Return);
+		Step(150);
+		Assert.Equal(Scenes.Stage, EngineHost.LoadedScene);
+		Assert.Equal(2 + 0.2f * 8 * 0.5f, EngineHost.FindAll<BrightnessEffect>().Single().intensity, 3);
 	}
 }
