@@ -222,4 +222,134 @@ public class ScreenTests : GameTest
 		Assert.Equal(Scenes.Stage, EngineHost.LoadedScene);
 		Assert.Equal(2 + 0.2f * 8 * 0.5f, EngineHost.FindAll<BrightnessEffect>().Single().intensity, 3);
 	}
+
+	static Action Scenary(System.Action<ActionsOverScenary> set)
+	{
+		Action action = new Action();
+		action.scenary = new ActionsOverScenary { on = true };
+		set(action.scenary);
+		return action;
+	}
+
+	[Fact]
+	public void LightImpulseRampsItsLightsAndAShiningLightFlickersWithinItsRange()
+	{
+		PlayStage();
+		Transform world = GameController.GetDynamicWorld().transform;
+		LightImpulse impulse = Scenes.Add<LightImpulse>("Impulse", world);
+		Light lamp = impulse.gameObject.AddComponent<Light>();
+		impulse.lights = new[] { lamp };
+		impulse.turningOnSpeed = 2;
+		impulse.TurnOffNow();
+		LightObject torch = Scenes.Add<LightObject>("Torch", world);
+		Light flame = torch.gameObject.AddComponent<Light>();
+		torch.lights = new[] { flame };
+		torch.shiningRange = new RangeFloat { min = 0.5f, max = 1.5f };
+		Step(1);
+		Assert.Equal(0f, lamp.intensity);
+
+		Run(Scenary(s =>
+		{
+			s.turnOnLightImpulses = new[] { new ActionsOverScenary.TurnOnLightImpulse { lightImpulses = new[] { impulse } } };
+			s.turnOnLights = new[] { torch };
+		}));
+		Step(14);
+		Assert.Equal(0.5f, lamp.intensity, 1);
+		Step(30);
+		Assert.Equal(1f, lamp.intensity);
+		Assert.Equal(LightImpulse.State.Idle, impulse.state);
+
+		float[] flicker = new float[120];
+		for (int i = 0; i < flicker.Length; i++)
+		{
+			Step(1);
+			flicker[i] = flame.intensity;
+		}
+		Assert.All(flicker, f => Assert.InRange(f, 0.5f, 1.5f));
+		Assert.True(flicker.Max() - flicker.Min() > 0.3f);
+
+		Run(Scenary(s =>
+		{
+			s.turnOffLightImpulses = new[] { new ActionsOverScenary.TurnOffLightImpulse { lightImpulses = new[] { impulse }, speedType = ActionsOverScenary.ActionLightImpulse.SpeedType.SetSpecific, speedSpecific = 4 } };
+			s.turnOffLights = new[] { torch };
+		}));
+		Step(7);
+		Assert.Equal(0.5f, lamp.intensity, 1);
+		Step(30);
+		Assert.Equal(0f, lamp.intensity);
+		Assert.Equal(0f, flame.intensity);
+	}
+
+	/// <summary>A video in the stage with its movie and sound in each language, 2 s long.</summary>
+	static Video Video()
+	{
+		Video video = Scenes.Add<Video>("Video", GameController.GetDynamicWorld().transform);
+		video.guiDepth = 5;
+		video.movies = new[] { Movie(video, Language.English, "intro en"), Movie(video, Language.Spanish, "intro es") };
+		return video;
+	}
+
+	static Video.Movie Movie(Video video, Language language, string name)
+	{
+		AudioSource sound = Scenes.Add<AudioSource>("Sound " + name, video.transform);
+		sound.clip = EngineHost.AudioClip(name + " sound", 2);
+		return new Video.Movie { language = language, video = EngineHost.Movie(name, 2), audio = sound };
+	}
+
+	static Action Videos(Video[] play, Video[] pause, Video[] stop)
+	{
+		Action action = new Action();
+		action.videos = new[] { new ActionOverVideos { play = play, pause = pause, stop = stop } };
+		return action;
+	}
+
+	[Fact]
+	public void VideoPlaysTheLanguagesMovieFullScreenWithItsSoundPausesAndStops()
+	{
+		PlayStage();
+		Video video = Video();
+		Video[] none = new Video[0];
+		Step(1);
+		Run(Videos(new[] { video }, none, none));
+		Assert.Contains("movie intro en", EngineHost.Events);
+		Assert.True(Played("intro en sound"));
+		EngineHost.Draw draw = Drawn("intro en").Single();
+		Assert.Equal(new Rect(0, 0, 1280, 720), draw.rect);
+		Assert.Equal(5, draw.depth);
+
+		Step(30);
+		Run(Videos(none, new[] { video }, none));
+		Assert.False(video.IsPlaying());
+		Assert.Empty(Drawn("intro en"));
+		Step(60);
+		Run(Videos(new[] { video }, none, none));
+		Step(50);
+		Assert.True(video.IsPlaying());
+		Assert.Single(Drawn("intro en"));
+		Run(Videos(none, none, new[] { video }));
+		Assert.False(video.IsPlaying());
+		Assert.Empty(Drawn("intro en"));
+	}
+
+	[Fact]
+	public void VideoFollowsTheLanguageAndVolumeStopsBeforeItsEndAndGoes()
+	{
+		PlayStage();
+		Settings.Get().language = Language.Spanish;
+		Settings.Get().generalAudio.volume = 0.5f;
+		Video video = Video();
+		video.stopBeforeEnd = true;
+		video.stopBeforeEndSeconds = 0.5f;
+		video.destroyAfterPlay = true;
+		AudioSource sound = video.movies[1].audio;
+		Step(1);
+		Run(Videos(new[] { video }, new Video[0], new Video[0]));
+		Assert.Contains("movie intro es", EngineHost.Events);
+		Assert.Single(Drawn("intro es"));
+		Assert.Equal(0.5f, sound.volume, 3);
+		Step(80);
+		Assert.True(video.IsPlaying());
+		Assert.True(StepUntil(() => video == null, 20));
+		Assert.False(sound.isPlaying);
+	}
 }
