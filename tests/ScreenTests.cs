@@ -106,12 +106,18 @@ public class ScreenTests : GameTest
 		ParticleSystem smoke = Scenes.Add<ParticleSystem>("Smoke", effect.transform);
 		EngineHost.SetParticles(smoke, 60, 0.5f, false, 0.2f);
 		effect.effectAtEnd.particleSystemsDrop.particleSystems = new[] { smoke };
+		ParticleSystem steam = Scenes.Add<ParticleSystem>("Steam", effect.transform);
+		EngineHost.SetParticles(steam, 60, 0.5f, true, 1);
+		steam.enableEmission = false;
+		effect.effectAtStart.particleSystemsStartShowing.particleSystems = new[] { steam };
 		Step(60);
+		Assert.Equal(0, steam.particleCount);
 		Action on = new Action();
 		on.turnOnEffects = new[] { effect };
 		Run(on);
 		Step(120);
 		Assert.Equal(Effect.State.Showing, effect.state);
+		Assert.True(steam.particleCount > 0);
 
 		Action off = new Action();
 		off.turnOffEffects = new[] { effect };
@@ -119,6 +125,7 @@ public class ScreenTests : GameTest
 		Assert.Equal(Effect.State.Disappearing, effect.state);
 		Step(10);
 		Assert.True(effect != null);
+		Assert.False(steam.enableEmission);
 		Assert.True(smoke.particleCount > 0);
 		Assert.True(StepUntil(() => effect == null, 60));
 	}
@@ -351,5 +358,136 @@ public class ScreenTests : GameTest
 		Assert.True(video.IsPlaying());
 		Assert.True(StepUntil(() => video == null, 20));
 		Assert.False(sound.isPlaying);
+	}
+
+	static Action Animate(Animator animator, AnimationClip clip, bool useFade, Shooter whenFinish)
+	{
+		Action action = new Action();
+		action.animate = new[] { new ActionAnimate { animators = new[] { animator }, animation = clip, useFade = useFade, fadeLength = 0.2f, whenFinish = whenFinish } };
+		return action;
+	}
+
+	[Fact]
+	public void AnimatorPlaysCrossFadesAndStopsClipsAndShootsWhenAClipEnds()
+	{
+		PlayStage();
+		Animator door = Scenes.Add<Animator>("Door", GameController.GetDynamicWorld().transform);
+		Animation animation = door.gameObject.AddComponent<Animation>();
+		door.animator = animation;
+		AnimationClip open = EngineHost.AnimationClip("open", 1);
+		AnimationClip close = EngineHost.AnimationClip("close", 0.5f);
+		EngineHost.AddClip(animation, open);
+		EngineHost.AddClip(animation, close);
+		Shooter opened = Shooter(DropSound("opened"));
+		Step(1);
+
+		Run(Animate(door, open, false, opened));
+		Step(1);
+		Assert.Contains("animate open", EngineHost.Events);
+		Assert.True(animation.IsPlaying("open"));
+		Step(55);
+		Assert.False(Played("opened"));
+		Step(10);
+		Assert.False(animation.isPlaying);
+		Assert.Single(EngineHost.Events.Where(e => e == "play opened"));
+
+		Run(Animate(door, close, true, null));
+		Step(1);
+		Assert.True(animation.IsPlaying("close"));
+		Run(Animate(door, null, false, null));
+		Assert.False(animation.isPlaying);
+		Step(60);
+		Assert.Single(EngineHost.Events.Where(e => e == "play opened"));
+	}
+
+	/// <summary>An effect of a plot's sequence: it runs outside play, hidden until its step shows it, fading in a title.</summary>
+	static Effect TitleEffect(Transform parent, string title)
+	{
+		Effect effect = Scenes.Add<Effect>(title, parent);
+		effect.inGameType = false;
+		effect.duration = 0.5f;
+		effect.ownActivated = false;
+		RenderersWithFade text = Scenes.Add<RenderersWithFade>("Text", effect.transform);
+		text.appearDuration = 0.25f;
+		text.disappearDuration = 0.25f;
+		EngineHost.SetMaterials(text.gameObject.AddComponent<Renderer>(), EngineHost.Material(title, Color.white));
+		effect.effectAtStart.renderersToShow = text;
+		EngineHost.SetActive(effect.gameObject, false);
+		return effect;
+	}
+
+	static Renderer Title(string title)
+	{
+		return EngineHost.FindAll<Renderer>().SingleOrDefault(r => r.transform.parent.name == title && r.enabled && r.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void PlotWithAnEffectShowsItsSequenceThenChangesTheStage()
+	{
+		PlayStage();
+		PlotEffect plot = EngineHost.CreatePrefab("Plot Effect").AddComponent<PlotEffect>();
+		EffectSequence sequence = Scenes.Add<EffectSequence>("Sequence", plot.transform);
+		sequence.updateOnlyWhenGameIsPlaying = false;
+		sequence.animator = sequence.gameObject.AddComponent<Animation>();
+		EngineHost.AddClip(sequence.animator, EngineHost.AnimationClip("titles", 1));
+		sequence.timeDurationBeforeEffects = 0.5f;
+		sequence.timeDurationAfterEffects = 0.5f;
+		sequence.steps = new[]
+		{
+			new EffectSequence.Step { effects = new[] { TitleEffect(sequence.transform, "title 1") } },
+			new EffectSequence.Step { effects = new[] { TitleEffect(sequence.transform, "title 2") } },
+		};
+		plot.effectSequence = sequence;
+		ActionMakeGlobalChange change = EngineHost.FindAll<TriggerCylinder>().First(t => t.name == "Trigger Exit").actions.actions[0].makeGlobalChange;
+		change.nextSceneIfChange = Scenes.ScenePrefab(1, Scenes.Stage);
+		change.plotEffects = new[] { plot };
+
+		EngineHost.Hold(KeyCode.W);
+		LevelManager level = LevelManager.Get();
+		Assert.True(StepUntil(() => level.InPlotEffectState(), 400));
+		EngineHost.ReleaseAll();
+		EffectSequence shown = EngineHost.FindAll<EffectSequence>().Single();
+		Assert.True(StepUntil(() => shown.state == EffectSequence.State.OnEffects, 40));
+		Assert.Contains("animate titles", EngineHost.Events);
+		Assert.Empty(Drawn("fade"));
+		// The sequence's animation keys startNewStep on for each step.
+		shown.startNewStep = true;
+		Step(10);
+		Assert.NotNull(Title("title 1"));
+		Assert.Null(Title("title 2"));
+		shown.startNewStep = false;
+		Step(1);
+		shown.startNewStep = true;
+		Step(10);
+		Assert.NotNull(Title("title 2"));
+
+		Assert.True(StepUntil(() => shown.state == EffectSequence.State.OffEnd, 120));
+		Assert.Null(Title("title 1"));
+		Assert.Equal(LevelManager.State.OnPlotEffect, level.state);
+		Assert.True(StepUntil(() => EngineHost.LoadedScene == Loader.sceneName, 60));
+	}
+
+	[Fact]
+	public void StagesOwnPlotEffectShowsBeforeTheGameStarts()
+	{
+		StageWith(level =>
+		{
+			PlotEffect plot = EngineHost.CreatePrefab("Intro").AddComponent<PlotEffect>();
+			plot.effect = TitleEffect(plot.transform, "intro");
+			plot.effect.ownActivated = true;
+			EngineHost.SetActive(plot.effect.gameObject, true);
+			level.plotEffectPrefab = plot;
+		});
+		StartMainMenu();
+		Press(KeyCode.Return);
+		Assert.True(StepUntil(() => LevelManager.Get() != null && LevelManager.Get().InPlotEffectState(), 200));
+		LevelManager level = LevelManager.Get();
+		Step(10);
+		Assert.NotNull(Title("intro"));
+		Assert.True(StepUntil(() => level.GetState() == LevelManager.State.FadeIn, 60));
+		Assert.Null(Title("intro"));
+		Assert.Null(level.plotEffectPrefab);
+		Assert.True(StepUntil(() => level.InIdleState(), 70));
+		Assert.Empty(EngineHost.FindAll<PlotEffect>());
 	}
 }
