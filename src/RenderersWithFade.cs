@@ -23,9 +23,12 @@ public class RenderersWithFade : MonoBehaviour
 		Disappearing
 	}
 
-	void Start()
+	/// <summary>
+	/// Awake, so a copy made by Instantiate has its opacity before an Appear or Disappear called
+	/// right after; an Appear or Disappear called before Awake keeps its fade.
+	/// </summary>
+	void Awake()
 	{
-		// An Appear or Disappear called before Start keeps its fade.
 		if (this.state == State.Visible)
 		{
 			this.opacity = 1f;

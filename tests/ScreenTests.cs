@@ -38,18 +38,27 @@ public class ScreenTests : GameTest
 		return EngineHost.Events.Contains("play " + clip);
 	}
 
+	/// <summary>Renderers that fade in or out in 0.25 s.</summary>
+	static RenderersWithFade Fading(string name, Transform parent, RenderersWithFade.State state)
+	{
+		RenderersWithFade fading = Scenes.Add<RenderersWithFade>(name, parent);
+		fading.state = state;
+		fading.appearDuration = 0.25f;
+		fading.disappearDuration = 0.25f;
+		EngineHost.SetMaterials(fading.gameObject.AddComponent<Renderer>(), EngineHost.Material(name, Color.white));
+		return fading;
+	}
+
 	/// <summary>
-	/// An effect prefab: at its start a shine fades in; at 0.5 s sparks are dropped and a sound plays;
+	/// An effect prefab: at its start a shine fades in and a veil fades out; at 0.5 s sparks are dropped and a sound plays;
 	/// when it has ended, another sound.
 	/// </summary>
 	static Effect EffectPrefab(float duration)
 	{
 		Effect effect = EngineHost.CreatePrefab("Effect").AddComponent<Effect>();
 		effect.duration = duration;
-		RenderersWithFade shine = Scenes.Add<RenderersWithFade>("Shine", effect.transform);
-		shine.appearDuration = 0.25f;
-		shine.disappearDuration = 0.25f;
-		EngineHost.SetMaterials(shine.gameObject.AddComponent<Renderer>(), EngineHost.Material("shine", Color.white));
+		RenderersWithFade shine = Fading("Shine", effect.transform, RenderersWithFade.State.Hidden);
+		effect.effectAtStart.renderersToHide = Fading("Veil", effect.transform, RenderersWithFade.State.Visible);
 		ParticleSystem sparks = Scenes.Add<ParticleSystem>("Sparks", effect.transform);
 		EngineHost.SetParticles(sparks, 60, 1, false, 0.2f);
 		effect.effectAtStart.renderersToShow = shine;
@@ -78,12 +87,18 @@ public class ScreenTests : GameTest
 
 		Effect effect = EngineHost.FindAll<Effect>().Single();
 		Renderer shine = effect.GetComponentsInChildren<Renderer>()[0];
+		Renderer veil = effect.GetComponentsInChildren<Renderer>()[1];
 		ParticleSystem sparks = effect.GetComponentsInChildren<ParticleSystem>()[0];
 		Assert.Equal(Effect.State.Showing, effect.state);
 		Assert.Same(EffectsBox.Get().transform, effect.transform.parent);
-		Step(20);
+		Step(7);
+		Assert.True(veil.enabled);
+		Assert.Equal(0.5f, veil.material.color.a, 1);
+		Assert.Equal(0.5f, shine.material.color.a, 1);
+		Step(13);
 		Assert.True(shine.enabled);
 		Assert.Equal(1f, shine.material.color.a, 2);
+		Assert.False(veil.enabled);
 		Assert.False(Played("sparkle"));
 		Step(15);
 		Assert.True(Played("sparkle"));
@@ -407,11 +422,7 @@ public class ScreenTests : GameTest
 		effect.inGameType = false;
 		effect.duration = 0.5f;
 		effect.ownActivated = false;
-		RenderersWithFade text = Scenes.Add<RenderersWithFade>("Text", effect.transform);
-		text.appearDuration = 0.25f;
-		text.disappearDuration = 0.25f;
-		EngineHost.SetMaterials(text.gameObject.AddComponent<Renderer>(), EngineHost.Material(title, Color.white));
-		effect.effectAtStart.renderersToShow = text;
+		effect.effectAtStart.renderersToShow = Fading("Text", effect.transform, RenderersWithFade.State.Hidden);
 		EngineHost.SetActive(effect.gameObject, false);
 		return effect;
 	}
