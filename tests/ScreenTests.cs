@@ -151,7 +151,7 @@ public class ScreenTests : GameTest
 	}
 
 	[Fact]
-	public void FlashDrawsOverTheScreenFromItsStartToItsEndColourThenFiresItsActions()
+	public void FlashDrawsOverTheScreenFromItsStartToItsEndColourThenFiresItsShooters()
 	{
 		PlayStage();
 		Scenes.Add<Flash>("Flash", null).defaultImage = EngineHost.Texture("flash");
@@ -382,17 +382,25 @@ public class ScreenTests : GameTest
 		return action;
 	}
 
+	/// <summary>A door whose animation holds an "open" clip of 1 s and a "close" clip of 0.5 s.</summary>
+	static Animator Door(out AnimationClip open, out AnimationClip close)
+	{
+		Animator door = Scenes.Add<Animator>("Door", GameController.GetDynamicWorld().transform);
+		door.animator = door.gameObject.AddComponent<Animation>();
+		open = EngineHost.AnimationClip("open", 1);
+		close = EngineHost.AnimationClip("close", 0.5f);
+		EngineHost.AddClip(door.animator, open);
+		EngineHost.AddClip(door.animator, close);
+		return door;
+	}
+
 	[Fact]
 	public void AnimatorPlaysCrossFadesAndStopsClipsAndShootsWhenAClipEnds()
 	{
 		PlayStage();
-		Animator door = Scenes.Add<Animator>("Door", GameController.GetDynamicWorld().transform);
-		Animation animation = door.gameObject.AddComponent<Animation>();
-		door.animator = animation;
-		AnimationClip open = EngineHost.AnimationClip("open", 1);
-		AnimationClip close = EngineHost.AnimationClip("close", 0.5f);
-		EngineHost.AddClip(animation, open);
-		EngineHost.AddClip(animation, close);
+		AnimationClip open, close;
+		Animator door = Door(out open, out close);
+		Animation animation = door.animator;
 		Shooter opened = Shooter(DropSound("opened"));
 		Step(1);
 
@@ -413,6 +421,19 @@ public class ScreenTests : GameTest
 		Assert.False(animation.isPlaying);
 		Step(60);
 		Assert.Single(EngineHost.Events.Where(e => e == "play opened"));
+	}
+
+	[Fact]
+	public void ClipQueuedByAFinishShooterPlaysNextAndTheFirstShooterFiresOnce()
+	{
+		PlayStage();
+		AnimationClip open, close;
+		Animator door = Door(out open, out close);
+		Shooter opened = Shooter(Animate(door, close, false, Shooter(DropSound("closed"))));
+		Step(1);
+		Run(Animate(door, open, false, opened));
+		Step(120);
+		Assert.Equal(new[] { "animate open", "animate close", "play closed" }, EngineHost.Events.Where(e => e.StartsWith("animate") || e == "play closed"));
 	}
 
 	/// <summary>An effect of a plot's sequence: it runs outside play, hidden until its step shows it, fading in a title.</summary>
