@@ -71,13 +71,14 @@ public class EnemyTests : GameTest
 		searcher.transform.eulerAngles = V3.SetXYZ(0, 180, 0);
 		searcher.controller = searcher.gameObject.AddComponent<CharacterController>();
 		searcher.controller.center = V3.SetYResetXZ(1);
-		searcher.animator = searcher.gameObject.AddComponent<Animation>();
-		foreach (string name in new[] { "Freeze", "Presentation", "Idle", "Walk", "Warning", "Run", "sAttack" })
+		string[] states = { "Freeze", "Presentation", "Idle", "Walk", "Warning", "Run", "Attack" };
+		AnimationClip[] clips = Clips(searcher.gameObject, states.Select(state => state.ToLower()).ToArray());
+		searcher.animator = searcher.GetComponent<Animation>();
+		for (int i = 0; i < 6; i++)
 		{
-			AnimationClip clip = EngineHost.AnimationClip(name.TrimStart('s').ToLower(), 1);
-			EngineHost.AddClip(searcher.animator, clip);
-			Set(searcher, "animation" + name, name == "sAttack" ? (object)new[] { clip } : clip);
+			Set(searcher, "animation" + states[i], clips[i]);
 		}
+		Set(searcher, "animationsAttack", new[] { clips[6] });
 		Set(searcher, "wakeUpRadiusCells", radius);
 		Set(searcher, "areaWalkArrive", Area("Walk", searcher.transform, 1));
 		Set(searcher, "areaRunArrive", Area("Run", searcher.transform, 1));
@@ -204,10 +205,14 @@ public class EnemyTests : GameTest
 	{
 		PlayStage();
 		PathManager path = Grid();
-		AbyssEnemySearcher searcher = Searcher<AbyssEnemySearcher>(0, 10, 3);
-		searcher.circuits = new[] { new AbyssEnemySearcher.Circuit() };
+		AbyssEnemySearcher searcher = Searcher<AbyssEnemySearcher>(-4, 10, 3);
+		searcher.circuits = new[] { new AbyssEnemySearcher.Circuit(), new AbyssEnemySearcher.Circuit() };
 		searcher.circuits[0].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
-		searcher.circuits[0].steps[0].location = path.GetCell(5, 3);
+		searcher.circuits[0].steps[0].location = path.GetCell(5, 0);
+		searcher.circuits[0].steps[0].whenFinishGotoNextCircuit = true;
+		searcher.circuits[0].steps[0].nextCircuitIndex = 1;
+		searcher.circuits[1].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
+		searcher.circuits[1].steps[0].location = path.GetCell(5, 3);
 		Step(1);
 		Assert.Equal(AbyssEnemySearcher.State.Freeze, searcher.state);
 
@@ -215,14 +220,15 @@ public class EnemyTests : GameTest
 		Assert.Equal(AbyssEnemySearcher.State.Presenting, searcher.state);
 		Step(70);
 		Assert.Equal(AbyssEnemySearcher.State.InCircuit, searcher.state);
-		Assert.True(searcher.transform.position.z < 10);
+		Assert.True(StepUntil(() => SSUtils.GetDistance2D(searcher.transform.position, V3.SetXYZ(0, 0, 10)) < 0.5f, 180));
 		Assert.True(StepUntil(() => searcher.state == AbyssEnemySearcher.State.Warning, 120));
-		Assert.Equal(7, searcher.transform.position.z, 0);
+		// Three cells from the player's row at most.
+		Assert.InRange(searcher.transform.position.z, 4, 7.5f);
 		Assert.True(StepUntil(() => searcher.state == AbyssEnemySearcher.State.Attack, 120));
 		Assert.Equal(LevelManager.State.Idle, LevelManager.Get().state);
 		Step(30);
 		Assert.Equal(LevelManager.State.WaitAfterInstantDead, LevelManager.Get().state);
-		Assert.Equal(new[] { "animate freeze", "animate presentation", "animate walk", "play growl", "animate warning", "animate run", "play bite", "animate attack" }, Seen());
+		Assert.Equal(new[] { "animate freeze", "animate presentation", "animate walk", "animate walk", "play growl", "animate warning", "animate run", "play bite", "animate attack" }, Seen());
 	}
 
 	[Fact]
@@ -420,11 +426,16 @@ public class EnemyTests : GameTest
 		UnderworldEnemyBoss.Circuit back = new UnderworldEnemyBoss.Circuit();
 		back.location = path.GetCell(5, 0);
 		boss.circuits = new[] { walk, scream, back };
+		boss.animationsUpgrades = new[] { new AnimationsWithShooters() };
+		boss.animationsUpgrades[0].animation = clips[2];
+		boss.animationsUpgrades[0].moments = new[] { new AnimationsWithShooters.Moment() };
+		boss.animationsUpgrades[0].moments[0].time = 0.25f;
+		boss.animationsUpgrades[0].moments[0].sound = Scenes.SoundPrefab("thud", 1);
 		Step(1);
 		Run(Wake(boss));
 		Assert.Equal(UnderworldEnemyBoss.State.InCircuit, boss.state);
 		Step(30);
-		Assert.Equal(new[] { "animate freeze", "animate walk", "play moan" }, Seen());
+		Assert.Equal(new[] { "animate freeze", "animate walk", "play thud", "play moan" }, Seen());
 		Assert.Equal(0.875f, body.material.color.a, 3);
 		Assert.True(StepUntil(() => boss.circuitCurrentIndex == 1, 240));
 		Assert.Equal(4.5f, boss.transform.position.z, 1);
@@ -434,6 +445,16 @@ public class EnemyTests : GameTest
 		Assert.Equal(10, boss.transform.position.z, 1);
 		Step(1);
 		Assert.Equal(0.875f, body.material.color.a, 3);
-		Assert.Equal(new[] { "animate freeze", "animate walk", "play moan", "animate scream", "animate walk" }, Seen());
+
+		// With the player close by, the plain leg back is walked, and the boss shows least.
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 2.2f, 60));
+		EngineHost.Release(KeyCode.W);
+		Assert.True(StepUntil(() => boss.circuitCurrentIndex == 1, 240));
+		Assert.Equal(0.125f, body.material.color.a, 3);
+		Assert.True(StepUntil(() => boss.circuitCurrentIndex == 2, 70));
+		Step(60);
+		Assert.InRange(boss.transform.position.z, 5, 8);
+		Assert.Equal(new[] { "animate freeze", "animate walk", "play thud", "play moan", "animate scream", "animate walk", "play thud", "play moan", "animate scream", "animate walk", "play thud" }, Seen());
 	}
 }
