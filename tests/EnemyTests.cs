@@ -32,7 +32,7 @@ public class EnemyTests : GameTest
 	/// <summary>Sounds and animations started since the stage, in order.</summary>
 	static string[] Seen()
 	{
-		return EngineHost.Events.Where(e => (e.StartsWith("play ") || e.StartsWith("animate ")) && e != "play option enter").ToArray();
+		return EngineHost.Events.Where(e => (e.StartsWith("play ") || e.StartsWith("animate ")) && e != "play option enter" && e != "play stage music").ToArray();
 	}
 
 	/// <summary>
