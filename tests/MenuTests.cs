@@ -214,8 +214,8 @@ public class MenuTests : GameTest
 		LanguageModifier sign = Scenes.Add<LanguageModifier>("Sign", null);
 		sign.updateOnlyWhenGameIsPlaying = false;
 		Renderer renderer = sign.gameObject.AddComponent<Renderer>();
-		Material english = EngineHost.Material("sign", Color.white);
-		Material spanish = EngineHost.Material("cartel", Color.white);
+		Material english = EngineHost.Material("sign", new Color(1, 1, 1, 1));
+		Material spanish = EngineHost.Material("cartel", new Color(1, 1, 1, 1));
 		sign.changeMaterials = new[] { Modify(Language.English, renderer, english), Modify(Language.Spanish, renderer, spanish) };
 		Step(40);
 		Assert.Same(english, renderer.material);

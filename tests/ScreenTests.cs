@@ -45,7 +45,7 @@ public class ScreenTests : GameTest
 		fading.state = state;
 		fading.appearDuration = 0.25f;
 		fading.disappearDuration = 0.25f;
-		EngineHost.SetMaterials(fading.gameObject.AddComponent<Renderer>(), EngineHost.Material(name, Color.white));
+		EngineHost.SetMaterials(fading.gameObject.AddComponent<Renderer>(), EngineHost.Material(name, new Color(1, 1, 1, 1)));
 		return fading;
 	}
 
@@ -206,7 +206,7 @@ public class ScreenTests : GameTest
 
 		ScreenCover cover = Scenes.Add<ScreenCover>("Cover", GameController.GetDynamicWorld().transform);
 		Renderer window = Scenes.Add<Renderer>("Window", cover.transform);
-		EngineHost.SetMaterials(window, EngineHost.Material("window", Color.white));
+		EngineHost.SetMaterials(window, EngineHost.Material("window", new Color(1, 1, 1, 1)));
 		cover.renderers = new[] { window };
 		cover.screens = new[] { EngineHost.Texture("cover") };
 		cover.color = new Color(0, 0, 1, 0.5f);

@@ -318,7 +318,7 @@ public class TriggerTests : GameTest
 	{
 		RenderersWithFade page = Child<RenderersWithFade>(name, panel);
 		page.state = state;
-		EngineHost.SetMaterials(Child<Renderer>("Text", page), EngineHost.Material(name, Color.white));
+		EngineHost.SetMaterials(Child<Renderer>("Text", page), EngineHost.Material(name, new Color(1, 1, 1, 1)));
 		return page;
 	}
 

@@ -552,7 +552,7 @@ public class WorldTests : GameTest
 		Assert.Equal(new Vector3(player.position.x, 2, player.position.z), lantern.transform.position);
 		Assert.Equal(player.eulerAngles.y, lantern.transform.eulerAngles.y, 1);
 		Vector3 toPlayer = player.position - statue.transform.position;
-		Assert.Equal(Mathf.Atan2(toPlayer.x, toPlayer.z) * Mathf.Rad2Deg, (statue.transform.eulerAngles.y + 540) % 360 - 180, 1);
+		Assert.Equal((float)(System.Math.Atan2(toPlayer.x, toPlayer.z) * 180 / System.Math.PI), (statue.transform.eulerAngles.y + 540) % 360 - 180, 1);
 		Assert.Equal(0f, statue.transform.eulerAngles.x, 3);
 		Assert.Same(keeper, kept.transform.parent);
 		kept.transform.parent = null;
@@ -569,7 +569,7 @@ public class WorldTests : GameTest
 		RenderersWithFade page = Scenes.Add<RenderersWithFade>(text, panel.transform);
 		page.state = state;
 		Scenes.Add<TextMesh>("Text", page.transform).text = text;
-		EngineHost.SetMaterials(page.transform.GetComponentsInChildren<TextMesh>()[0].gameObject.AddComponent<Renderer>(), EngineHost.Material(text, Color.white));
+		EngineHost.SetMaterials(page.transform.GetComponentsInChildren<TextMesh>()[0].gameObject.AddComponent<Renderer>(), EngineHost.Material(text, new Color(1, 1, 1, 1)));
 		return page;
 	}
 

@@ -90,8 +90,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int Frame { get { return World.frame; } }
-
 		public static float DeltaTime
 		{
 			get { return Time.deltaTime; }
@@ -126,12 +124,6 @@ namespace UnityEngine
 		public static void SetLayer(string name, int index)
 		{
 			layers[name] = index;
-		}
-
-		public static void SetScreen(int width, int height)
-		{
-			Screen.width = width;
-			Screen.height = height;
 		}
 
 		// Input
@@ -232,11 +224,6 @@ namespace UnityEngine
 			return new Material { objectName = name, colorValue = color };
 		}
 
-		public static Font Font(string name)
-		{
-			return new Font { objectName = name };
-		}
-
 		public static void SetMaterials(Renderer renderer, params Material[] materials)
 		{
 			renderer.sharedMaterials = materials;
@@ -249,11 +236,6 @@ namespace UnityEngine
 			system.startLifetime = lifetime;
 			system.loop = loop;
 			system.duration = duration;
-		}
-
-		public static void SetLayerMask(ref LayerMask mask, int value)
-		{
-			mask.value = value;
 		}
 
 		// What a player would see

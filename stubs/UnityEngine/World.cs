@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static string levelToLoad;
 		internal static string loadedLevel;
-		internal static int frame;
 
 		/// <summary>Every component of the scene, parents before children, in creation order.</summary>
 		internal static List<T> All<T>() where T : Component
@@ -90,7 +89,6 @@ namespace UnityEngine
 			{
 				LoadNow();
 			}
-			frame++;
 		}
 
 		/// <summary>Awake, once, for each behaviour of an active object, disabled ones included.</summary>
@@ -216,7 +214,6 @@ namespace UnityEngine
 			scenes.Clear();
 			levelToLoad = null;
 			loadedLevel = null;
-			frame = 0;
 		}
 	}
 
