@@ -40,12 +40,16 @@ public class PuzzleTests : GameTest
 		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
-	/// <summary>An action whose world part is filled by the given setter.</summary>
-	static Action Worlds(System.Action<ActionsOverWorlds> set)
+	/// <summary>An action with its four world parts on; the test fills in what it needs.</summary>
+	static Action Worlds()
 	{
 		Action action = new Action();
-		action.worlds = new ActionsOverWorlds();
-		set(action.worlds);
+		ActionsOverWorlds worlds = action.worlds = new ActionsOverWorlds();
+		worlds.cave = new ActionsOverWorldCave();
+		worlds.stakes = new ActionsOverWorldStakes();
+		worlds.auditorium = new ActionsOverWorldAuditorium();
+		worlds.underworld = new ActionsOverWorldUnderworld();
+		worlds.cave.on = worlds.stakes.on = worlds.auditorium.on = worlds.underworld.on = true;
 		return action;
 	}
 
@@ -61,16 +65,6 @@ public class PuzzleTests : GameTest
 		Step(60);
 	}
 
-	static Action AddPower(AuditoriumPowerCore core)
-	{
-		return Worlds(w =>
-		{
-			w.auditorium = new ActionsOverWorldAuditorium();
-			w.auditorium.on = true;
-			w.auditorium.addPowerToPowerCore = core;
-		});
-	}
-
 	[Fact]
 	public void EachBatteryAddsPowerToTheCoreAndTheGoalFiresOnce()
 	{
@@ -79,34 +73,33 @@ public class PuzzleTests : GameTest
 		core.powerGoal = 2;
 		core.shootersWhenAddPower = Shoots("power");
 		core.shootersWhenReachPowerGoal = Shoots("goal");
-		RunAt(2, AddPower(core));
-		RunAt(4, AddPower(core));
-		RunAt(6, AddPower(core));
+		Action battery = Worlds();
+		battery.worlds.auditorium.addPowerToPowerCore = core;
+		RunAt(2, battery);
+		RunAt(4, battery);
+		RunAt(6, battery);
 		Walk();
 		Assert.Equal(3, core.powerCurrent);
 		Assert.Equal(3, Played("power"));
 		Assert.Equal(1, Played("goal"));
-	}
 
-	static Action Frame(System.Action<ActionsOverWorldUnderworld> set)
-	{
-		return Worlds(w =>
-		{
-			w.underworld = new ActionsOverWorldUnderworld();
-			w.underworld.on = true;
-			set(w.underworld);
-		});
+		// A power switch feeds the same core, as its animation calls it; one without a core does nothing.
+		AuditoriumPowerSwitch lever = Part<AuditoriumPowerSwitch>("Lever");
+		lever.powerCore = core;
+		lever.AddToCore();
+		Part<AuditoriumPowerSwitch>("Loose").AddToCore();
+		Assert.Equal(4, core.powerCurrent);
+		Assert.Equal(new[] { 4, 1 }, new[] { "power", "goal" }.Select(Played).ToArray());
 	}
 
 	static Action PutInSlot(UnderworldExperimentFrameSlot slot, Item.Type type)
 	{
-		return Frame(u =>
-		{
-			ActionsOverWorldUnderworld.SetExperimentFrameSlotItem put = new ActionsOverWorldUnderworld.SetExperimentFrameSlotItem();
-			put.slot = slot;
-			put.itemType = type;
-			u.setExperimentFrameSlotsItem = new[] { put };
-		});
+		Action action = Worlds();
+		ActionsOverWorldUnderworld.SetExperimentFrameSlotItem put = new ActionsOverWorldUnderworld.SetExperimentFrameSlotItem();
+		put.slot = slot;
+		put.itemType = type;
+		action.worlds.underworld.setExperimentFrameSlotsItem = new[] { put };
+		return action;
 	}
 
 	static UnderworldExperimentFrameCore.Slot Slot(string name, Item.Type goal)
@@ -124,7 +117,9 @@ public class PuzzleTests : GameTest
 		UnderworldExperimentFrameCore core = Part<UnderworldExperimentFrameCore>("Frame");
 		core.slots = new[] { Slot("Left", Item.Type.AuditoriumRune01), Slot("Right", Item.Type.CaveCenterDoorKey) };
 		core.whenReachGoal = Shoots("frame done");
-		RunAt(1, Frame(u => u.turnOnExperimentFramesCoreCheck = new[] { core }));
+		Action check = Worlds();
+		check.worlds.underworld.turnOnExperimentFramesCoreCheck = new[] { core };
+		RunAt(1, check);
 		RunAt(2, PutInSlot(core.slots[0].reference, Item.Type.AuditoriumRune01));
 		RunAt(3, PutInSlot(core.slots[1].reference, Item.Type.AuditoriumRune01));
 		RunAt(5, PutInSlot(core.slots[1].reference, Item.Type.CaveCenterDoorKey));
@@ -171,7 +166,9 @@ public class PuzzleTests : GameTest
 		second.gameObject.SetActive(false);
 		ParticleSystem drops = first.particleSystemsDrop[0];
 		ParticleSystem impacts = first.particleSystemsImpact[0];
-		RunAt(0, Frame(u => u.turnOnWaterGroupOfPipes = new[] { group }));
+		Action on = Worlds();
+		on.worlds.underworld.turnOnWaterGroupOfPipes = new[] { group };
+		RunAt(0, on);
 		Step(3);
 		Assert.Equal(new[] { true, false, true }, Emitting(drops, impacts, second.particleSystemsDrop[0]));
 		Step(10);
@@ -181,7 +178,9 @@ public class PuzzleTests : GameTest
 		// Drops end at the floor marker long before their lifetime.
 		Step(120);
 		Assert.InRange(drops.particleCount, 1, 8);
-		RunAt(2, Frame(u => u.turnOffWaterPipes = new[] { first }));
+		Action off = Worlds();
+		off.worlds.underworld.turnOffWaterPipes = new[] { first };
+		RunAt(2, off);
 		Walk();
 		Assert.Equal(new[] { false, false, true }, Emitting(drops, impacts, second.particleSystemsDrop[0]));
 	}
@@ -212,12 +211,9 @@ public class PuzzleTests : GameTest
 		group.useSequence = true;
 		group.whenTurnTorchesOn = Shoots("torch");
 		StakesTorch[] torches = { Torch("First", group.transform), Torch("Second", group.transform), Torch("Third", group.transform) };
-		RunAt(0, Worlds(w =>
-		{
-			w.cave = new ActionsOverWorldCave();
-			w.cave.on = true;
-			w.cave.groupOfTorchesToTurnOn = new[] { group };
-		}));
+		Action light = Worlds();
+		light.worlds.cave.groupOfTorchesToTurnOn = new[] { group };
+		RunAt(0, light);
 		Step(3);
 		Assert.Equal(new[] { true, false, false }, Lit(torches));
 		Step(30);
@@ -228,30 +224,19 @@ public class PuzzleTests : GameTest
 		Assert.Equal(1f, torches[0].lights[0].lights[0].intensity, 3);
 
 		group.useSequence = false;
-		RunAt(2, Worlds(w =>
-		{
-			w.stakes = new ActionsOverWorldStakes();
-			w.stakes.on = true;
-			w.stakes.groupOfTorchesToTurnOff = new[] { group };
-		}));
+		Action putOut = Worlds();
+		putOut.worlds.stakes.groupOfTorchesToTurnOff = new[] { group };
+		RunAt(2, putOut);
 		Walk();
 		Assert.Equal(new[] { false, false, false }, Lit(torches));
 		Assert.Equal(0f, torches[2].lights[0].lights[0].intensity, 3);
 	}
 
-	static Action Stakes(System.Action<ActionsOverWorldStakes> set)
-	{
-		return Worlds(w =>
-		{
-			w.stakes = new ActionsOverWorldStakes();
-			w.stakes.on = true;
-			set(w.stakes);
-		});
-	}
-
 	static Action Kill(ActionsOverWorldStakes.KillPlayerType type)
 	{
-		return Stakes(s => s.killPlayer = type);
+		Action action = Worlds();
+		action.worlds.stakes.killPlayer = type;
+		return action;
 	}
 
 	/// <summary>Shooters that kill the player at once, as the lost souls do.</summary>
@@ -278,11 +263,6 @@ public class PuzzleTests : GameTest
 		return area;
 	}
 
-	static void UntilPlayingAgain()
-	{
-		Assert.True(StepUntil(() => LevelManager.Get().InIdleState(), 400));
-	}
-
 	[Fact]
 	public void InTheDarknessWithoutTheAntidoteTheDangerGrowsAndTheLostSoulsKill()
 	{
@@ -295,7 +275,7 @@ public class PuzzleTests : GameTest
 		Assert.True(StepUntil(() => !LevelManager.Get().InIdleState(), 60));
 		Assert.Equal(1, Played("caught"));
 		Assert.Equal(LevelManager.State.WaitAfterInstantDead, LevelManager.Get().state);
-		UntilPlayingAgain();
+		Assert.True(StepUntil(() => LevelManager.Get().InIdleState(), 400));
 		Assert.Equal(0f, PlayerController.Get().transform.position.z, 1);
 	}
 
@@ -326,5 +306,220 @@ public class PuzzleTests : GameTest
 		Assert.Equal(danger - 0.2f, area.timeCurrent, 3);
 		Assert.True(StepUntil(() => area.timeCurrent == 0, 30));
 		Assert.Equal(0, Played("caught"));
+	}
+
+	static Renderer Symbol(string name, Transform parent)
+	{
+		Renderer symbol = Scenes.Add<Renderer>(name, parent);
+		EngineHost.SetMaterials(symbol, EngineHost.Material(name, Color.white));
+		return symbol;
+	}
+
+	static float Opacity(Renderer renderer)
+	{
+		return renderer.materials[0].color.a;
+	}
+
+	/// <summary>A tile of the maze, 2 m square, with its clips and its areas over the player's head.</summary>
+	static StakesLabyrinthTrap Tile(StakesLabyrinthTrapGroup group, StakesLabyrinthTrap.Kind kind, float z)
+	{
+		StakesLabyrinthTrap trap = Scenes.Make("Tile " + z, group.transform, 0, 0, z).AddComponent<StakesLabyrinthTrap>();
+		trap.animator = trap.gameObject.AddComponent<Animation>();
+		trap.animationDeactivated = EngineHost.AnimationClip("down", 0.1f);
+		trap.animationActivating = EngineHost.AnimationClip("rising", 0.5f);
+		trap.animationActivated = EngineHost.AnimationClip("up", 0.1f);
+		trap.animationDeactivating = EngineHost.AnimationClip("lowering", 0.5f);
+		foreach (AnimationClip clip in new[] { trap.animationDeactivated, trap.animationActivating, trap.animationActivated, trap.animationDeactivating })
+		{
+			EngineHost.AddClip(trap.animator, clip);
+		}
+		trap.kind = kind;
+		trap.areaOver = trap.areaActivation = Scenes.Make("Area", trap.transform, 0, 3, z).transform;
+		trap.areaOver.localScale = V3.SetXYZ(2, 1, 2);
+		trap.whenActivate.actions = new[] { Sound("spikes") };
+		trap.whenActivateIndividually.actions = new[] { Sound("sprung") };
+		return trap;
+	}
+
+	/// <summary>The maze's manager and one group of tiles up the stage, whose sequence shows the given symbols.</summary>
+	static StakesLabyrinthTrapGroup Labyrinth(params StakesLabyrinthTrap.Kind[] shown)
+	{
+		StakesLabyrinthTrapManager manager = Part<StakesLabyrinthTrapManager>("Labyrinth");
+		manager.whenPlayerIsOverOk = Shoots("ok");
+		manager.whenCatchPlayer = Shoots("caught");
+		StakesLabyrinthTrapGroup group = Part<StakesLabyrinthTrapGroup>("Traps");
+		StakesLabyrinthTrapSequence sequence = Part<StakesLabyrinthTrapSequence>("Sequence");
+		sequence.list = shown;
+		sequence.symbol01 = Symbol("Symbol 1", sequence.transform);
+		sequence.symbol02 = Symbol("Symbol 2", sequence.transform);
+		sequence.symbol03 = Symbol("Symbol 3", sequence.transform);
+		group.sequences = new[] { sequence };
+		return group;
+	}
+
+	static Action SetTrapGroup(StakesLabyrinthTrapGroup group)
+	{
+		Action action = Worlds();
+		ActionsOverWorldStakes.SetLabyrinthCurrentTrapGroup set = action.worlds.stakes.setLabyrinthCurrentTrapGroup = new ActionsOverWorldStakes.SetLabyrinthCurrentTrapGroup();
+		set.on = true;
+		set.trapGroup = group;
+		return action;
+	}
+
+	[Fact]
+	public void SteppingOnTheShownSymbolsInOrderIsSafeAndAnyOtherTileSpringsItsTrap()
+	{
+		PlayStage();
+		StakesLabyrinthTrapGroup group = Labyrinth(StakesLabyrinthTrap.Kind.Sequence01, StakesLabyrinthTrap.Kind.Sequence02);
+		StakesLabyrinthTrap[] tiles =
+		{
+			Tile(group, StakesLabyrinthTrap.Kind.Sequence01, 2),
+			Tile(group, StakesLabyrinthTrap.Kind.Sequence02, 4),
+			Tile(group, StakesLabyrinthTrap.Kind.Sequence03, 6),
+		};
+		RunAt(0, SetTrapGroup(group));
+		StakesLabyrinthTrapSequence sequence = group.sequences[0];
+		Step(60);
+		Assert.Equal(0.5f, Opacity(sequence.symbol01), 2);
+		Step(20);
+		Assert.InRange(Opacity(sequence.symbol01), 0.8f, 1);
+		Assert.Equal(0.5f, Opacity(sequence.symbol02), 2);
+
+		Walk();
+		Assert.Equal(2, Played("ok"));
+		Assert.Equal(1, Played("caught"));
+		Assert.Equal(1, Played("sprung"));
+		Assert.True(tiles[0].IsDeactivated() && tiles[1].IsDeactivated());
+		Assert.True(tiles[2].IsActivated());
+	}
+
+	[Fact]
+	public void EachActivationOfAHouseTortureFiresItsNextStepUntilNoneIsLeft()
+	{
+		PlayStage();
+		StakesHouseTorture torture = Part<StakesHouseTorture>("Rack");
+		torture.whenTurnOn = Shoots("creak");
+		torture.activationSteps = new[] { Shoots("first").shooters[0], Shoots("second").shooters[0] };
+		StakesHouseTortureReference device = Part<StakesHouseTortureReference>("Device");
+		device.state = Part<Switch>("State");
+		device.torture = torture;
+		device.renderersOn = new[] { Scenes.Add<Renderer>("Lit", device.transform) };
+		device.renderersOff = new[] { Scenes.Add<Renderer>("Dark", device.transform) };
+		Action activate = Worlds();
+		activate.worlds.stakes.activateHouseTortures = new[] { torture };
+		RunAt(2, activate);
+		RunAt(4, activate);
+		RunAt(6, activate);
+		Step(2);
+		device.TurnOn();
+		Step(2);
+		Assert.Equal(1, Played("creak"));
+		Assert.True(torture.on && device.renderersOn[0].enabled && !device.renderersOff[0].enabled);
+
+		Hold(KeyCode.W, 22);
+		Assert.Equal(new[] { 1, 0 }, new[] { "first", "second" }.Select(Played).ToArray());
+		Assert.True(torture.on);
+		Walk();
+		Assert.Equal(new[] { 1, 1 }, new[] { "first", "second" }.Select(Played).ToArray());
+		Assert.False(torture.on);
+		Assert.True(!device.state.on && !device.renderersOn[0].enabled && device.renderersOff[0].enabled);
+	}
+
+	[Fact]
+	public void BridgeContactsShowAndHideAndTheBridgeKillSkipsThePuzzleChanges()
+	{
+		PlayStage();
+		StakesBridgeContactManager manager = Part<StakesBridgeContactManager>("Bridge");
+		manager.whenKill = Dies();
+		StakesBridgeContact near = Part<StakesBridgeContact>("Near");
+		StakesBridgeContact far = Part<StakesBridgeContact>("Far");
+		near.OwnDeactivate();
+		Action change = Worlds();
+		change.worlds.stakes.showBridgeContacts = new[] { near };
+		change.worlds.stakes.hideBridgeContacts = new[] { far };
+		RunAt(2, change);
+		Action kill = Kill(ActionsOverWorldStakes.KillPlayerType.LostSoulBridgeContact);
+		kill.worlds.stakes.showBridgeContacts = new[] { far };
+		RunAt(5, kill);
+		Hold(KeyCode.W, 22);
+		Assert.True(near.gameObject.activeSelf);
+		Assert.False(far.gameObject.activeSelf);
+		Assert.Equal(0, Played("caught"));
+
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => !LevelManager.Get().InIdleState(), 60));
+		Assert.Equal(1, Played("caught"));
+		Assert.False(far.gameObject.activeSelf);
+		Assert.Equal(LevelManager.State.WaitAfterInstantDead, LevelManager.Get().state);
+	}
+
+	static Action ChangeTraps(StakesLabyrinthTrapGroup group, int sequence, ActionsOverWorldStakes.ChangeLabyrinthTrapGroupsState.Change change)
+	{
+		Action action = Worlds();
+		ActionsOverWorldStakes.ChangeLabyrinthTrapCurrentSequence index = new ActionsOverWorldStakes.ChangeLabyrinthTrapCurrentSequence();
+		index.groupsOfTraps = new[] { group };
+		index.sequenceIndex = sequence;
+		action.worlds.stakes.changeLabyrinthGroupsOfTrapsCurrentSequence = new[] { index };
+		ActionsOverWorldStakes.ChangeLabyrinthTrapGroupsState state = new ActionsOverWorldStakes.ChangeLabyrinthTrapGroupsState();
+		state.groupsOfTraps = new[] { group };
+		state.change = change;
+		action.worlds.stakes.changeLabyrinthGroupsOfTrapsState = new[] { state };
+		return action;
+	}
+
+	[Fact]
+	public void TrapGroupsRiseAndFallTogetherAndTheChosenSequenceDecidesTheSafeTiles()
+	{
+		PlayStage();
+		StakesLabyrinthTrapGroup group = Labyrinth(StakesLabyrinthTrap.Kind.Sequence01);
+		StakesLabyrinthTrapSequence second = Part<StakesLabyrinthTrapSequence>("Second");
+		second.list = new[] { StakesLabyrinthTrap.Kind.Sequence02 };
+		group.sequences = new[] { group.sequences[0], second };
+		group.whenActivate = Shoots("rise");
+		group.whenDeactivate = Shoots("fall");
+		StakesLabyrinthTrap[] tiles = { Tile(group, StakesLabyrinthTrap.Kind.Sequence01, 2), Tile(group, StakesLabyrinthTrap.Kind.Sequence02, 4) };
+		RunAt(0, ChangeTraps(group, 1, ActionsOverWorldStakes.ChangeLabyrinthTrapGroupsState.Change.ActivateAndDeactivate));
+		Step(40);
+		Assert.True(tiles.All(t => t.IsActivated()));
+		Assert.Equal(new[] { 1, 2, 0, 0 }, new[] { "rise", "spikes", "sprung", "fall" }.Select(Played).ToArray());
+		Step(90);
+		Assert.True(tiles.All(t => t.IsDeactivated()));
+		Assert.Equal(1, Played("fall"));
+
+		// With the second sequence chosen, the first tile is the wrong one.
+		RunAt(1, SetTrapGroup(group));
+		Walk();
+		Assert.Equal(StakesLabyrinthTrapSequence.State.Off, group.sequences[0].state);
+		Assert.NotEqual(StakesLabyrinthTrapSequence.State.Off, second.state);
+		Assert.True(tiles[0].IsActivated() && tiles[1].IsDeactivated());
+		Assert.Equal(new[] { 1, 0 }, new[] { "caught", "ok" }.Select(Played).ToArray());
+	}
+
+	[Fact]
+	public void TorchesLitAtStartOrByAGroupSkipTheirOwnEffectAndAGroupKeepsToItsListedTorches()
+	{
+		PlayStage();
+		StakesTorch early = Torch("Early", World());
+		early.turnOnAtStart = true;
+		early.whenTurnOn = Shoots("whoosh");
+		early.whenTurnOnIndividualEffect = Shoots("spark");
+		StakesTorchGroup group = Part<StakesTorchGroup>("Torches");
+		StakesTorch listed = Torch("Listed", group.transform);
+		listed.whenTurnOnIndividualEffect = Shoots("listed spark");
+		StakesTorch child = Torch("Child", group.transform);
+		group.specificTorches = new[] { listed };
+		Step(2);
+		Assert.Equal(new[] { 1, 0 }, new[] { "whoosh", "spark" }.Select(Played).ToArray());
+		Assert.True(early.particleSystems[0].enableEmission);
+
+		Action light = Worlds();
+		light.worlds.stakes.groupOfTorchesToTurnOn = new[] { group };
+		RunAt(2, light);
+		Action relight = Worlds();
+		relight.worlds.stakes.torchesToTurnOn = new[] { early };
+		RunAt(4, relight);
+		Walk();
+		Assert.Equal(new[] { true, false }, Lit(new[] { listed, child }));
+		Assert.Equal(new[] { 2, 1, 0 }, new[] { "whoosh", "spark", "listed spark" }.Select(Played).ToArray());
 	}
 }
