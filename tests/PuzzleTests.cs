@@ -311,7 +311,7 @@ public class PuzzleTests : GameTest
 	static Renderer Symbol(string name, Transform parent)
 	{
 		Renderer symbol = Scenes.Add<Renderer>(name, parent);
-		EngineHost.SetMaterials(symbol, EngineHost.Material(name, Color.white));
+		EngineHost.SetMaterials(symbol, EngineHost.Material(name, new Color(1, 1, 1, 1)));
 		return symbol;
 	}
 
