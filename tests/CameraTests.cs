@@ -5,19 +5,6 @@ using Xunit;
 /// <summary>C1 and C2: cut-scenes and camera rigs.</summary>
 public class CameraTests : GameTest
 {
-	static Transform World()
-	{
-		return GameController.GetDynamicWorld().transform;
-	}
-
-	static Action Drop(string clip)
-	{
-		Action drop = new Action();
-		drop.dropSounds = new[] { new ActionDropSound() };
-		drop.dropSounds[0].sound = Scenes.SoundPrefab(clip, 1);
-		return drop;
-	}
-
 	/// <summary>A shooter that fires only when asked.</summary>
 	static Shooter Shooter(Action action)
 	{
@@ -71,7 +58,7 @@ public class CameraTests : GameTest
 		Transform spot = Scenes.Make("Spot", World(), 4, 3, 6).transform;
 		spot.eulerAngles = new Vector3(0, 90, 0);
 		Action cut = new Action();
-		cut.cameraGoTo = GoTo(spot, 1, true, Shooter(Drop("arrived")));
+		cut.cameraGoTo = GoTo(spot, 1, true, Shooter(DropSound("arrived")));
 		Run(cut);
 
 		Step(29);
@@ -94,7 +81,7 @@ public class CameraTests : GameTest
 		TriggerCondition condition = Scenes.Add<TriggerCondition>("When " + clip, World());
 		condition.conditions = new[] { new TriggerConditionIndividual() };
 		condition.conditions[0].checkCameraState = state;
-		condition.actions.actions = new[] { Drop(clip) };
+		condition.actions.actions = new[] { DropSound(clip) };
 	}
 
 	[Fact]
@@ -127,7 +114,7 @@ public class CameraTests : GameTest
 		back.cameraGoBackToPlayer.on = true;
 		back.cameraGoBackToPlayer.duration = 0.25f;
 		back.cameraGoBackToPlayer.useGameSpeed = true;
-		back.cameraGoBackToPlayer.whenFinish = Shooter(Drop("back"));
+		back.cameraGoBackToPlayer.whenFinish = Shooter(DropSound("back"));
 		back.setGameSpeed = new ActionSetGameSpeed();
 		back.setGameSpeed.set = true;
 		back.setGameSpeed.speed = 0.5f;
@@ -170,14 +157,14 @@ public class CameraTests : GameTest
 		AnimationClip sweep = EngineHost.AnimationClip("sweep", 10);
 		EngineHost.AddClip(cameras.animator, pan);
 		EngineHost.AddClip(cameras.animator, sweep);
-		Run(Animate(pan, Shooter(Drop("panned"))));
+		Run(Animate(pan, Shooter(DropSound("panned"))));
 		Assert.Contains("animate pan", EngineHost.Events);
 		Assert.True(cameras.IsMoving());
 		Step(30);
 		Assert.True(cameras.IsIdle());
 		Assert.Equal(new[] { "play panned" }, Played());
 
-		Shooter swept = Shooter(Drop("swept"));
+		Shooter swept = Shooter(DropSound("swept"));
 		Run(Animate(sweep, swept));
 		Step(10);
 		Action follow = new Action();

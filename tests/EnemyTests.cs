@@ -5,25 +5,12 @@ using Xunit;
 /// <summary>N1 to N5: searchers, the auditorium searcher, boss and columns, sentries, the roaming boss.</summary>
 public class EnemyTests : GameTest
 {
-	static Transform World()
-	{
-		return GameController.GetDynamicWorld().transform;
-	}
-
-	static Action Drop(string clip)
-	{
-		Action drop = new Action();
-		drop.dropSounds = new[] { new ActionDropSound() };
-		drop.dropSounds[0].sound = Scenes.SoundPrefab(clip, 1);
-		return drop;
-	}
-
 	/// <summary>A shooter group that plays the sound, or kills the player for "death".</summary>
 	static Shooter.Group Shoots(string clip)
 	{
 		Shooter shooter = Scenes.Add<Shooter>("Shooter " + clip, World());
 		shooter.useTimeToShoot = false;
-		shooter.actions.actions = new[] { clip == "death" ? Scenes.Plot(Action.Plot.DieInstant) : Drop(clip) };
+		shooter.actions.actions = new[] { clip == "death" ? Scenes.Plot(Action.Plot.DieInstant) : DropSound(clip) };
 		Shooter.Group group = new Shooter.Group();
 		group.shooters = new[] { shooter };
 		return group;
@@ -83,8 +70,8 @@ public class EnemyTests : GameTest
 		Set(searcher, "areaWalkArrive", Area("Walk", searcher.transform, 1));
 		Set(searcher, "areaRunArrive", Area("Run", searcher.transform, 1));
 		Set(searcher, "areaAttack", Area("Attack", searcher.transform, 3));
-		Set(searcher, "warningEffectAtStart", Drop("growl"));
-		Set(searcher, "attackEffectStart", Drop("bite"));
+		Set(searcher, "warningEffectAtStart", DropSound("growl"));
+		Set(searcher, "attackEffectStart", DropSound("bite"));
 		Set(searcher, "attackResult", Scenes.Plot(Action.Plot.DieInstant));
 		return searcher;
 	}
@@ -195,7 +182,7 @@ public class EnemyTests : GameTest
 		sentry.animationAttack = clips[1];
 		sentry.warningArea = Area("Warning", sentry.transform, 6);
 		sentry.areaAttack = Area("Attack", sentry.transform, 2);
-		sentry.attackEffectStart = Drop("strike");
+		sentry.attackEffectStart = DropSound("strike");
 		Step(1);
 		return sentry;
 	}
@@ -414,7 +401,7 @@ public class EnemyTests : GameTest
 		walk.actionsOverTime = new[] { new UnderworldEnemyBoss.Circuit.ActionsOverTime() };
 		walk.actionsOverTime[0].workAt = 0.5f;
 		walk.actionsOverTime[0].actions = new ActionsGroup();
-		walk.actionsOverTime[0].actions.actions = new[] { Drop("moan") };
+		walk.actionsOverTime[0].actions.actions = new[] { DropSound("moan") };
 		UnderworldEnemyBoss.Circuit scream = new UnderworldEnemyBoss.Circuit();
 		scream.useDuration = true;
 		scream.duration = new RangeFloat();

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -48,6 +49,25 @@ public abstract class GameTest : IDisposable
 		Step(frames);
 		EngineHost.Release(key);
 		Step(1);
+	}
+
+	/// <summary>The live dynamic world, where a test puts what a restart should rebuild.</summary>
+	protected static Transform World()
+	{
+		return GameController.GetDynamicWorld().transform;
+	}
+
+	/// <summary>An action that drops a sound, heard as "play clip".</summary>
+	protected static Action DropSound(string clip)
+	{
+		Action action = new Action();
+		action.dropSounds = new[] { new ActionDropSound { sound = Scenes.SoundPrefab(clip, 1) } };
+		return action;
+	}
+
+	protected static int Played(string clip)
+	{
+		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
 	/// <summary>Runs frames until the condition holds, at most the given number; says whether it held.</summary>

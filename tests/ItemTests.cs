@@ -34,11 +34,6 @@ public class ItemTests : GameTest
 		return EngineHost.Draws.Where(d => d.texture.name == "inventory mask").Select(d => d.color.a).DefaultIfEmpty(0).Single();
 	}
 
-	static int Heard(string clip)
-	{
-		return EngineHost.Events.Count(e => e == "play " + clip);
-	}
-
 	int Stat(string id)
 	{
 		XElement stat = XDocument.Load(Path.Combine(data, "persistence")).Descendants("Stat").Single(s => s.Element("id").Value == id);
@@ -55,7 +50,7 @@ public class ItemTests : GameTest
 	{
 		PickUpTheNote();
 		Item note = Inventory.itemCurrent;
-		Assert.Equal(1, Heard("note 0 pickup"));
+		Assert.Equal(1, Played("note 0 pickup"));
 		Assert.Equal(new[] { note }, Group(ItemGroup.Type.Notes).items);
 		Assert.Equal(1, Stat("NotesAmount0"));
 		Assert.Equal(0, Stat("CollectiblesAmount0"));
@@ -63,7 +58,7 @@ public class ItemTests : GameTest
 		Step(30);
 		Press(KeyCode.Backspace);
 		Step(60);
-		Assert.Equal(1, Heard("note 0 away"));
+		Assert.Equal(1, Played("note 0 away"));
 		Assert.Null(Inventory.itemCurrent);
 		Assert.False(note.gameObject.activeSelf);
 		Assert.Empty(ItemsInTheWorld());
@@ -97,14 +92,14 @@ public class ItemTests : GameTest
 
 		Press(KeyCode.Mouse0);
 		Step(30);
-		Assert.Equal(1, Heard("map pickup"));
+		Assert.Equal(1, Played("map pickup"));
 		Assert.Equal(new[] { ItemGroup.Type.Menu, ItemGroup.Type.Notes, ItemGroup.Type.Tools, ItemGroup.Type.Collectibles }, Inventory.itemGroups.Select(g => g.groupType));
 		Assert.Same(Inventory.itemGroups[0], Inventory.itemGroupCurrent);
-		Assert.Equal(0, Heard("stored"));
+		Assert.Equal(0, Played("stored"));
 
 		Press(KeyCode.Backspace);
 		Step(60);
-		Assert.Equal(1, Heard("stored"));
+		Assert.Equal(1, Played("stored"));
 		Assert.False(Inventory.IsOn());
 		Assert.DoesNotContain(ItemsInTheWorld(), i => i.name == "Map");
 	}
@@ -118,16 +113,16 @@ public class ItemTests : GameTest
 		Assert.InRange(alpha, 0.01f, 0.99f);
 		Step(60);
 		Assert.Equal(new[] { "The door is behind you." }, Shown());
-		Assert.Equal(1, Heard("narration 0.0"));
+		Assert.Equal(1, Played("narration 0.0"));
 
 		Press(KeyCode.DownArrow);
-		Assert.Equal(1, Heard("page next"));
+		Assert.Equal(1, Played("page next"));
 		Step(70);
 		Assert.Equal(new[] { "Do not look back." }, Shown());
-		Assert.Equal(1, Heard("narration 0.1"));
+		Assert.Equal(1, Played("narration 0.1"));
 
 		Press(KeyCode.UpArrow);
-		Assert.Equal(1, Heard("page previous"));
+		Assert.Equal(1, Played("page previous"));
 		Step(30);
 		Assert.Equal(new[] { "The door is behind you." }, Shown());
 
@@ -136,8 +131,8 @@ public class ItemTests : GameTest
 		Step(30);
 		Press(KeyCode.DownArrow);
 		Step(60);
-		Assert.Equal(2, Heard("page next"));
-		Assert.Equal(1, Heard("note 0 away"));
+		Assert.Equal(2, Played("page next"));
+		Assert.Equal(1, Played("note 0 away"));
 		Assert.Empty(EngineHost.Texts());
 		Assert.False(Inventory.IsOn());
 	}
@@ -152,19 +147,19 @@ public class ItemTests : GameTest
 		Assert.Equal(0, Mask());
 
 		Press(KeyCode.Tab);
-		Assert.Equal(1, Heard("inventory open"));
+		Assert.Equal(1, Played("inventory open"));
 		Step(60);
 		Assert.Equal(0.8f, Mask(), 3);
 		Assert.Same(Group(ItemGroup.Type.Notes), Inventory.itemGroupCurrent);
 		Press(KeyCode.RightArrow);
 		Step(30);
-		Assert.Equal(1, Heard("item next"));
+		Assert.Equal(1, Played("item next"));
 		Assert.Same(Group(ItemGroup.Type.Tools), Inventory.itemGroupCurrent);
 		Press(KeyCode.Return);
-		Assert.Equal(1, Heard("cannot"));
+		Assert.Equal(1, Played("cannot"));
 		Press(KeyCode.LeftArrow);
 		Step(30);
-		Assert.Equal(1, Heard("item previous"));
+		Assert.Equal(1, Played("item previous"));
 
 		// In the open group, Up on a first page stays, and Right moves to the next note.
 		Press(KeyCode.Return);
@@ -173,10 +168,10 @@ public class ItemTests : GameTest
 		Assert.Contains("Second note.", Shown());
 		Assert.Equal(0.375f, AudioManager.GetGlobalVolumeFactor(), 3);
 		Press(KeyCode.UpArrow);
-		Assert.Equal(2, Heard("cannot"));
+		Assert.Equal(2, Played("cannot"));
 		Press(KeyCode.RightArrow);
 		Step(30);
-		Assert.Equal(2, Heard("item next"));
+		Assert.Equal(2, Played("item next"));
 		Assert.Same(notes[1], Inventory.itemCurrent);
 
 		Press(KeyCode.Backspace);
@@ -236,20 +231,20 @@ public class ItemTests : GameTest
 
 		Press(KeyCode.Mouse0);
 		Step(60);
-		Assert.Equal(1, Heard("key away"));
+		Assert.Equal(1, Played("key away"));
 		Item held = Group(ItemGroup.Type.Tools).items.Single();
 		Press(KeyCode.Mouse0);
-		Assert.Equal(1, Heard("cannot take"));
-		Assert.Equal(0, Heard("door opens"));
+		Assert.Equal(1, Played("cannot take"));
+		Assert.Equal(0, Played("door opens"));
 
 		Press(KeyCode.Alpha1);
 		Step(10);
 		Assert.True(Inventory.IsUsingItem());
 		Press(KeyCode.Mouse0);
-		Assert.Equal(1, Heard("door opens"));
+		Assert.Equal(1, Played("door opens"));
 		Assert.Same(held, Inventory.GetUsingItem());
 		Press(KeyCode.Mouse0);
-		Assert.Equal(2, Heard("door opens"));
+		Assert.Equal(2, Played("door opens"));
 		Assert.Empty(Group(ItemGroup.Type.Tools).items);
 		Assert.False(held);
 		Assert.False(Inventory.IsOn());

@@ -5,8 +5,6 @@ using Xunit;
 /// <summary>P1 to P6: the player's movement, look, interactives, pushing, abilities and health.</summary>
 public class PlayerTests : GameTest
 {
-	static Transform World { get { return GameController.GetDynamicWorld().transform; } }
-
 	/// <summary>The stage's player, with the interactor just ahead of its eyes.</summary>
 	static PlayerController StagePlayer()
 	{
@@ -33,12 +31,12 @@ public class PlayerTests : GameTest
 	static TriggerCylinder Underfoot(params Action[] actions)
 	{
 		Vector3 at = PlayerController.Get().transform.position;
-		return Scenes.Trigger("Trigger", World, at.x, at.z, 2, actions);
+		return Scenes.Trigger("Trigger", World(), at.x, at.z, 2, actions);
 	}
 
 	static T Interactive<T>(string name, float x, float y, float z, float size) where T : Interactive
 	{
-		T interactive = Scenes.Make(name, World, x, y, z).AddComponent<T>();
+		T interactive = Scenes.Make(name, World(), x, y, z).AddComponent<T>();
 		interactive.transform.localScale = new Vector3(size, size, size);
 		interactive.checker = interactive.transform;
 		return interactive;
@@ -225,7 +223,7 @@ public class PlayerTests : GameTest
 		PlayerController player = PlayerController.Get();
 		Transform t = player.transform;
 		// The example's eyes are 1.6 above the feet; after the turn the mouse has the view again.
-		Transform target = Scenes.Make("Target", World, 10, 1.6f, 10).transform;
+		Transform target = Scenes.Make("Target", World(), 10, 1.6f, 10).transform;
 		Underfoot(PlayerAction(a => a.turnTo = new ActionPlayerTurnTo { target = target, duration = 0.5f }));
 		Step(40);
 		Assert.Equal(45f, t.eulerAngles.y, 1);
@@ -233,7 +231,7 @@ public class PlayerTests : GameTest
 		Mouse(1, 0, 10);
 		Assert.Equal(60f, t.eulerAngles.y, 1);
 
-		Transform place = Scenes.Make("Place", World, 3, 0, -4).transform;
+		Transform place = Scenes.Make("Place", World(), 3, 0, -4).transform;
 		place.eulerAngles = new Vector3(0, 90, 0);
 		ActionPlayerSetLocation.LocationSingle xz = new ActionPlayerSetLocation.LocationSingle { x = true, z = true };
 		Underfoot(PlayerAction(a => a.setLocation = new ActionPlayerSetLocation { transform = place, setPosition = xz, setRotation = new ActionPlayerSetLocation.LocationSingle { y = true } }));
@@ -265,7 +263,7 @@ public class PlayerTests : GameTest
 	public void TheNearestInteractiveInReachIsHighlightedAndTheInteractKeyPressesIt()
 	{
 		StagePlayer();
-		GameObject door = Scenes.Make("Door", World, 0, 0, 5);
+		GameObject door = Scenes.Make("Door", World(), 0, 0, 5);
 		BasicObject doorObject = door.AddComponent<BasicObject>();
 		InteractiveButton near = Interactive<InteractiveButton>("Near", 0, 1.6f, 1.2f, 1);
 		near.whenTake = new Action { ownDeactivateBasicObjects = new[] { doorObject } };
@@ -394,13 +392,13 @@ public class PlayerTests : GameTest
 	public void HealthChangesRespectBlinkImmunityAndAtZeroFireTheIfDieShooter()
 	{
 		PlayerController player = StagePlayer();
-		ValueReferenceInt damage = Scenes.Add<ValueReferenceInt>("Damage", World);
+		ValueReferenceInt damage = Scenes.Add<ValueReferenceInt>("Damage", World());
 		damage.value = -30;
-		ValueReferenceFloat blink = Scenes.Add<ValueReferenceFloat>("Blink", World);
+		ValueReferenceFloat blink = Scenes.Add<ValueReferenceFloat>("Blink", World());
 		blink.value = 0.5f;
-		ValueReferenceBool respect = Scenes.Add<ValueReferenceBool>("Respect", World);
+		ValueReferenceBool respect = Scenes.Add<ValueReferenceBool>("Respect", World());
 		respect.value = true;
-		Shooter ifDie = Scenes.Add<Shooter>("If die", World);
+		Shooter ifDie = Scenes.Add<Shooter>("If die", World());
 		ifDie.useTimeToShoot = false;
 		ifDie.actions.actions = new[] { Scenes.Plot(global::Action.Plot.DieInstant) };
 		ActionPlayerMakeHealthChange change = new ActionPlayerMakeHealthChange { on = true, ifDie = ifDie };

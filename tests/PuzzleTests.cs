@@ -5,23 +5,9 @@ using Xunit;
 /// <summary>Z1 to Z8: the stage puzzles of the auditorium, the underworld and the stakes.</summary>
 public class PuzzleTests : GameTest
 {
-	static Transform World()
-	{
-		return GameController.GetDynamicWorld().transform;
-	}
-
 	static T Part<T>(string name) where T : Component
 	{
 		return Scenes.Add<T>(name, World());
-	}
-
-	static Action Sound(string clip)
-	{
-		Action action = new Action();
-		ActionDropSound drop = new ActionDropSound();
-		drop.sound = Scenes.SoundPrefab(clip, 0.1f);
-		action.dropSounds = new[] { drop };
-		return action;
 	}
 
 	/// <summary>A group of one shooter that drops a sound of the given clip.</summary>
@@ -29,15 +15,10 @@ public class PuzzleTests : GameTest
 	{
 		Shooter shooter = Part<Shooter>("Shooter " + clip);
 		shooter.useTimeToShoot = false;
-		shooter.actions.actions = new[] { Sound(clip) };
+		shooter.actions.actions = new[] { DropSound(clip) };
 		Shooter.Group group = new Shooter.Group();
 		group.shooters = new[] { shooter };
 		return group;
-	}
-
-	static int Played(string clip)
-	{
-		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
 	/// <summary>An action with its four world parts on; the test fills in what it needs.</summary>
@@ -336,8 +317,8 @@ public class PuzzleTests : GameTest
 		trap.kind = kind;
 		trap.areaOver = trap.areaActivation = Scenes.Make("Area", trap.transform, 0, 3, z).transform;
 		trap.areaOver.localScale = V3.SetXYZ(2, 1, 2);
-		trap.whenActivate.actions = new[] { Sound("spikes") };
-		trap.whenActivateIndividually.actions = new[] { Sound("sprung") };
+		trap.whenActivate.actions = new[] { DropSound("spikes") };
+		trap.whenActivateIndividually.actions = new[] { DropSound("sprung") };
 		return trap;
 	}
 

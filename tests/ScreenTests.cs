@@ -12,13 +12,6 @@ public class ScreenTests : GameTest
 		Step(1);
 	}
 
-	static Action DropSound(string clip)
-	{
-		Action action = new Action();
-		action.dropSounds = new[] { new ActionDropSound { sound = Scenes.SoundPrefab(clip, 1) } };
-		return action;
-	}
-
 	static ActionsGroup Actions(params Action[] actions)
 	{
 		return new ActionsGroup { actions = actions };

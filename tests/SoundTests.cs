@@ -36,11 +36,6 @@ public class SoundTests : GameTest
 		return EngineHost.FindAll<Sound>().Last(s => s.audioSource.clip.name == clip && s.name.EndsWith("(Clone)"));
 	}
 
-	static int Played(string clip)
-	{
-		return EngineHost.Events.Count(e => e == "play " + clip);
-	}
-
 	static Sound.ListeningLayerFilter Layer(AudioManager.ListeningLayer layer, bool kill, float volume)
 	{
 		return new Sound.ListeningLayerFilter { layers = new[] { layer }, kill = kill, volumeFactor = volume };

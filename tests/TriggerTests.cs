@@ -5,26 +5,11 @@ using Xunit;
 /// <summary>E1 to E6: trigger volumes, conditions, counters, actions over the world and the player, player zones.</summary>
 public class TriggerTests : GameTest
 {
-	static Transform World()
-	{
-		return GameController.GetDynamicWorld().transform;
-	}
-
 	static T Place<T>(string name, float x, float y, float z, float size) where T : Component
 	{
 		T part = Scenes.Make(name, World(), x, y, z).AddComponent<T>();
 		part.transform.localScale = V3.SetXYZ(size, size, size);
 		return part;
-	}
-
-	/// <summary>An action that drops a sound of the given clip.</summary>
-	static Action Sound(string clip)
-	{
-		Action action = new Action();
-		ActionDropSound drop = new ActionDropSound();
-		drop.sound = Scenes.SoundPrefab(clip, 0.1f);
-		action.dropSounds = new[] { drop };
-		return action;
 	}
 
 	static Shooter Shooter(string name, params Action[] actions)
@@ -33,11 +18,6 @@ public class TriggerTests : GameTest
 		shooter.useTimeToShoot = false;
 		shooter.actions.actions = actions;
 		return shooter;
-	}
-
-	static int Played(string clip)
-	{
-		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
 	/// <summary>From a standstill, walks about 7 m up the stage (short of the hall's checkpoint) and waits a second.</summary>
@@ -51,14 +31,14 @@ public class TriggerTests : GameTest
 	public void TriggerVolumesFireTheirActionsAndShootersWhenThePlayerWalksIntoThem()
 	{
 		PlayStage();
-		TriggerCylinder cylinder = Scenes.Trigger("Cylinder", World(), 0, 2, 1, Sound("cylinder"));
-		cylinder.shooters.shooters = new[] { Shooter("Shooter", Sound("shot")) };
+		TriggerCylinder cylinder = Scenes.Trigger("Cylinder", World(), 0, 2, 1, DropSound("cylinder"));
+		cylinder.shooters.shooters = new[] { Shooter("Shooter", DropSound("shot")) };
 		TriggerPlane plane = Place<TriggerPlane>("Plane", 0, 2.5f, 4, 1);
 		plane.checkingSide = TriggerPlaneCheck.Bottom;
-		plane.actions.actions = new[] { Sound("plane") };
+		plane.actions.actions = new[] { DropSound("plane") };
 		TriggerSphere sphere = Place<TriggerSphere>("Sphere", 0, 1, 6, 1);
 		sphere.continueCheckingWhenApply = true;
-		sphere.actions.actions = new[] { Sound("sphere") };
+		sphere.actions.actions = new[] { DropSound("sphere") };
 		Step(1);
 		Assert.Equal(0, Played("cylinder") + Played("plane") + Played("sphere"));
 
@@ -75,13 +55,13 @@ public class TriggerTests : GameTest
 	public void SpheresMeetThePlayersCapsuleAndPlanesOnlyTheirSide()
 	{
 		PlayStage();
-		Place<TriggerSphere>("Over the head", 0, 2.7f, 2, 1).actions.actions = new[] { Sound("over") };
-		Place<TriggerSphere>("At the head", 0, 2.3f, 3, 1).actions.actions = new[] { Sound("head") };
-		Place<TriggerSphere>("Beside", 1, 1, 4, 1).actions.actions = new[] { Sound("beside") };
-		Place<TriggerSphere>("Touching", 0.85f, 1, 5, 1).actions.actions = new[] { Sound("touching") };
+		Place<TriggerSphere>("Over the head", 0, 2.7f, 2, 1).actions.actions = new[] { DropSound("over") };
+		Place<TriggerSphere>("At the head", 0, 2.3f, 3, 1).actions.actions = new[] { DropSound("head") };
+		Place<TriggerSphere>("Beside", 1, 1, 4, 1).actions.actions = new[] { DropSound("beside") };
+		Place<TriggerSphere>("Touching", 0.85f, 1, 5, 1).actions.actions = new[] { DropSound("touching") };
 		TriggerPlane top = Place<TriggerPlane>("Top", 0, 2.5f, 6, 1);
 		top.checkingSide = TriggerPlaneCheck.Top;
-		top.actions.actions = new[] { Sound("top") };
+		top.actions.actions = new[] { DropSound("top") };
 		Walk();
 		Assert.Equal(new[] { 0, 1, 0, 1, 0 }, new[] { "over", "head", "beside", "touching", "top" }.Select(Played).ToArray());
 	}
@@ -94,7 +74,7 @@ public class TriggerTests : GameTest
 		TriggerCylinder zone = Scenes.Trigger("Zone", World(), 0, 3, 1);
 		zone.checking = false;
 		TriggerCondition condition = Scenes.Add<TriggerCondition>("Condition", World());
-		condition.actions.actions = new[] { Sound("condition") };
+		condition.actions.actions = new[] { DropSound("condition") };
 		TriggerConditionIndividual open = new TriggerConditionIndividual();
 		open.switchesOn = new[] { door };
 		open.playerHasItemGroupTypes = new[] { ItemGroup.Type.Notes };
@@ -130,11 +110,11 @@ public class TriggerTests : GameTest
 		moving.conditions = new[] { cut };
 		TriggerCondition empty = Scenes.Add<TriggerCondition>("Empty", World());
 		empty.checking = false;
-		Shooter open = Shooter("Open", Sound("open"));
+		Shooter open = Shooter("Open", DropSound("open"));
 		open.triggersCondition = new[] { following };
-		Shooter shut = Shooter("Shut", Sound("shut"));
+		Shooter shut = Shooter("Shut", DropSound("shut"));
 		shut.triggersCondition = new[] { following, moving };
-		Shooter none = Shooter("None", Sound("none"));
+		Shooter none = Shooter("None", DropSound("none"));
 		none.triggersCondition = new[] { empty };
 		Scenes.Trigger("Shoot", World(), 0, 2, 1).shooters.shooters = new[] { open, shut, none };
 		Walk();
@@ -168,9 +148,9 @@ public class TriggerTests : GameTest
 		TriggerCounter counter = Scenes.Add<TriggerCounter>("Counter", World());
 		counter.pointsToReach = 3;
 		counter.resetWhenReachPoints = true;
-		counter.actions.actions = new[] { Sound("reached") };
-		counter.ifAddPointsAndNotReachActions.actions = new[] { Sound("not yet") };
-		counter.whenReachPoints = new[] { At(Sound("two"), 2) };
+		counter.actions.actions = new[] { DropSound("reached") };
+		counter.ifAddPointsAndNotReachActions.actions = new[] { DropSound("not yet") };
+		counter.whenReachPoints = new[] { At(DropSound("two"), 2) };
 		for (int z = 2; z <= 6; z += 2)
 		{
 			Scenes.Trigger("Point " + z, World(), 0, z, 1, AddPoints(counter, 1, true));
@@ -187,11 +167,11 @@ public class TriggerTests : GameTest
 		PlayStage();
 		TriggerCounter counter = Scenes.Add<TriggerCounter>("Counter", World());
 		counter.pointsToReach = 5;
-		counter.actions.actions = new[] { Sound("reached") };
-		counter.ifAddPointsAndNotReachActions.actions = new[] { Sound("not yet") };
-		TriggerCounter.WhenReachPoints four = At(Sound("four"), 4);
+		counter.actions.actions = new[] { DropSound("reached") };
+		counter.ifAddPointsAndNotReachActions.actions = new[] { DropSound("not yet") };
+		TriggerCounter.WhenReachPoints four = At(DropSound("four"), 4);
 		four.reset = true;
-		counter.whenReachPoints = new[] { At(Sound("three"), 3), four };
+		counter.whenReachPoints = new[] { At(DropSound("three"), 3), four };
 		Scenes.Trigger("Two", World(), 0, 2, 1, AddPoints(counter, 2, true));
 		Scenes.Trigger("Four", World(), 0, 4, 1, AddPoints(counter, 2, true));
 		Scenes.Trigger("Five", World(), 0, 6, 1, AddPoints(counter, 5, false));
@@ -210,7 +190,7 @@ public class TriggerTests : GameTest
 		Timer timer = Part<Timer>(name);
 		timer.on = on;
 		timer.timeEnd = end;
-		timer.actions.actions = new[] { Sound(clip) };
+		timer.actions.actions = new[] { DropSound(clip) };
 		return timer;
 	}
 
@@ -237,10 +217,10 @@ public class TriggerTests : GameTest
 		TriggerCondition always = Part<TriggerCondition>("Always");
 		always.checking = false;
 		always.conditions = new[] { new TriggerConditionIndividual() };
-		always.actions.actions = new[] { Sound("checked") };
-		TriggerCylinder later = Scenes.Trigger("Later", World(), 0, 5, 1, Sound("later"));
+		always.actions.actions = new[] { DropSound("checked") };
+		TriggerCylinder later = Scenes.Trigger("Later", World(), 0, 5, 1, DropSound("later"));
 		later.checking = false;
-		TriggerCylinder never = Scenes.Trigger("Never", World(), 0, 6, 1, Sound("never"));
+		TriggerCylinder never = Scenes.Trigger("Never", World(), 0, 6, 1, DropSound("never"));
 		AreaPlayer area = Part<AreaPlayer>("Area");
 		InteractiveButton button = Part<InteractiveButton>("Button");
 		Timer alarm = Timer("Alarm", false, 0.5f, "alarm");
@@ -474,7 +454,7 @@ public class TriggerTests : GameTest
 		over.giveItems = new ActionPlayerGiveItems();
 		over.giveItems.on = true;
 		Item key = ItemPrefab("Key", Item.Type.CaveCenterDoorKey);
-		key.modifierActions.actions = new[] { Sound("glow") };
+		key.modifierActions.actions = new[] { DropSound("glow") };
 		over.giveItems.items = new[] { ItemPrefab("Rune", Item.Type.AuditoriumRune01), key };
 		RunAt(1, give);
 		Hold(KeyCode.W, 15);

@@ -5,11 +5,9 @@ using Xunit;
 /// <summary>W1 to W7: shooters and shots, circuits, the path grid, sectors, areas, characters, transform helpers.</summary>
 public class WorldTests : GameTest
 {
-	static Transform World { get { return GameController.GetDynamicWorld().transform; } }
-
 	static T Put<T>(string name, float x, float y, float z) where T : Component
 	{
-		return Scenes.Make(name, World, x, y, z).AddComponent<T>();
+		return Scenes.Make(name, World(), x, y, z).AddComponent<T>();
 	}
 
 	static ActionsGroup Group(params Action[] actions)
@@ -17,19 +15,6 @@ public class WorldTests : GameTest
 		ActionsGroup group = new ActionsGroup();
 		group.actions = actions;
 		return group;
-	}
-
-	/// <summary>An action that drops a sound, heard as "play clip".</summary>
-	static Action Sound(string clip)
-	{
-		Action action = new Action();
-		action.dropSounds = new[] { new ActionDropSound { sound = Scenes.SoundPrefab(clip, 0.1f) } };
-		return action;
-	}
-
-	static int Heard(string clip)
-	{
-		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
 	static Shooter Shooter(string name, float z, params Action[] actions)
@@ -44,15 +29,15 @@ public class WorldTests : GameTest
 	public void ShooterFiresOnItsTimerWithItsChainAndItsShotFliesThenIsGone()
 	{
 		PlayStage();
-		Scenes.Add<ShotsBox>("Shots", World);
+		Scenes.Add<ShotsBox>("Shots", World());
 		Shot shot = EngineHost.CreatePrefab("Shot").AddComponent<Shot>();
 		shot.speed = 6;
 		shot.aliveDuration = 0.5f;
-		shot.actions = new[] { Group(Sound("whoosh")) };
+		shot.actions = new[] { Group(DropSound("whoosh")) };
 		ParticleEmitter trail = shot.gameObject.AddComponent<ParticleEmitter>();
 		trail.minEnergy = trail.maxEnergy = 0.25f;
 		shot.particleSystems = new[] { trail };
-		Shooter chained = Shooter("Chained", 0, Sound("bang"));
+		Shooter chained = Shooter("Chained", 0, DropSound("bang"));
 		Action drop = new Action();
 		Shooter shooter = Shooter("Shooter", 5, drop);
 		drop.dropShots = new[] { new ActionDropShot { shot = shot, position = shooter.transform, rotation = shooter.transform } };
@@ -62,12 +47,12 @@ public class WorldTests : GameTest
 
 		Step(50);
 		Assert.Empty(EngineHost.FindAll<Shot>());
-		Assert.Equal(0, Heard("bang"));
+		Assert.Equal(0, Played("bang"));
 		Step(15);
 		Shot flying = EngineHost.FindAll<Shot>().Single();
 		Assert.Same(ShotsBox.Get().transform, flying.transform.parent);
-		Assert.Equal(1, Heard("whoosh"));
-		Assert.Equal(1, Heard("bang"));
+		Assert.Equal(1, Played("whoosh"));
+		Assert.Equal(1, Played("bang"));
 		Step(15);
 		Assert.InRange(flying.transform.position.y, 2, 3);
 		Assert.Equal(5f, flying.transform.position.z, 3);
@@ -77,7 +62,7 @@ public class WorldTests : GameTest
 		Assert.Equal(3.9f, flying.transform.position.y, 1);
 		Step(10);
 		Assert.False(flying);
-		Assert.Equal(1, Heard("bang"));
+		Assert.Equal(1, Played("bang"));
 	}
 
 	[Fact]
@@ -87,34 +72,34 @@ public class WorldTests : GameTest
 		Switch gate = Put<Switch>("Gate", 0, 0, 0);
 		TriggerCondition condition = Put<TriggerCondition>("Condition", 0, 0, 0);
 		condition.conditions = new[] { new TriggerConditionIndividual { switchesOn = new[] { gate } } };
-		Shooter target = Shooter("Target", 0, Sound("bang"));
+		Shooter target = Shooter("Target", 0, DropSound("bang"));
 		target.triggersCondition = new[] { condition };
 		target.shootOnNextFrame = true;
-		Shooter proxy = Shooter("Proxy", 0, Sound("never"));
+		Shooter proxy = Shooter("Proxy", 0, DropSound("never"));
 		proxy.selfReference = target;
 		Put<ShooterManager>("Shooters", 0, 0, 0).indexedShooters = new[] { proxy };
 		Action byIndex = new Action();
 		byIndex.shootMapIndexed = new[] { 0, 3 };
 		Shooter caller = Shooter("Caller", 0, byIndex);
-		Shooter dropping = Shooter("Dropping", 0, Sound("drip"));
+		Shooter dropping = Shooter("Dropping", 0, DropSound("drip"));
 		dropping.useTimeToShoot = true;
 		dropping.startType = global::Shooter.StartType.Dropping;
 		dropping.timeToShoot.min = dropping.timeToShoot.max = 10;
 		Step(2);
-		Assert.Equal(1, Heard("drip"));
+		Assert.Equal(1, Played("drip"));
 
 		caller.Shoot();
 		Step(2);
-		Assert.Equal(0, Heard("bang"));
+		Assert.Equal(0, Played("bang"));
 		gate.on = true;
 		caller.Shoot();
-		Assert.Equal(0, Heard("bang"));
+		Assert.Equal(0, Played("bang"));
 		Step(1);
-		Assert.Equal(1, Heard("bang"));
+		Assert.Equal(1, Played("bang"));
 		Step(60);
-		Assert.Equal(1, Heard("bang"));
-		Assert.Equal(0, Heard("never"));
-		Assert.Equal(1, Heard("drip"));
+		Assert.Equal(1, Played("bang"));
+		Assert.Equal(0, Played("never"));
+		Assert.Equal(1, Played("drip"));
 	}
 
 	static Action StartTimer(Timer timer)
@@ -139,36 +124,36 @@ public class WorldTests : GameTest
 	{
 		PlayStage();
 		DynamicObject door = Put<DynamicObject>("Door", 0, 0, 8);
-		Transform a = Scenes.Make("A", World, 0, 0, 8).transform;
-		Transform b = Scenes.Make("B", World, 4, 0, 8).transform;
-		DynamicObjectCircuit open = Circuit(a, b, 1, Sound("creak"));
+		Transform a = Scenes.Make("A", World(), 0, 0, 8).transform;
+		Transform b = Scenes.Make("B", World(), 4, 0, 8).transform;
+		DynamicObjectCircuit open = Circuit(a, b, 1, DropSound("creak"));
 		open.nextStateWhenFinish = DynamicObjectState.InCircuit;
 		open.nextCircuitIndex = 1;
-		open.actionsWhenFinish = Group(Sound("open"));
+		open.actionsWhenFinish = Group(DropSound("open"));
 		DynamicObjectCircuit close = Circuit(b, a, 0.5f);
 		close.goToNextCircuitWhenFinish = false;
-		close.actionsWhenFinish = Group(Sound("thud"));
+		close.actionsWhenFinish = Group(DropSound("thud"));
 		door.circuits = new[] { open, close };
 		Action turnOn = new Action();
 		turnOn.turnOnDynamicObjectsCircuit = new[] { door };
-		Scenes.Trigger("Trigger Door", World, 0, 3, 2, turnOn);
+		Scenes.Trigger("Trigger Door", World(), 0, 3, 2, turnOn);
 
 		Step(30);
 		Assert.True(door.IsIdle());
 		EngineHost.Hold(KeyCode.W);
-		Assert.True(StepUntil(() => Heard("creak") == 1, 120));
+		Assert.True(StepUntil(() => Played("creak") == 1, 120));
 		EngineHost.ReleaseAll();
 		Step(30);
 		Assert.InRange(door.transform.position.x, 1.5f, 2.5f);
 		Step(32);
-		Assert.Equal(1, Heard("open"));
+		Assert.Equal(1, Played("open"));
 		Assert.Equal(1, door.currentCircuitIndex);
 		Assert.False(door.IsIdle());
 		Step(40);
-		Assert.Equal(1, Heard("thud"));
+		Assert.Equal(1, Played("thud"));
 		Assert.True(door.IsIdle());
 		Assert.Equal(0f, door.transform.position.x, 3);
-		Assert.Equal(1, Heard("creak"));
+		Assert.Equal(1, Played("creak"));
 	}
 
 	[Fact]
@@ -180,15 +165,15 @@ public class WorldTests : GameTest
 		manager.autoStartLocation = Scenes.Make("Starts", manager.transform).transform;
 		manager.autoEndLocation = Scenes.Make("Ends", manager.transform).transform;
 		DynamicObject lift = Put<DynamicObject>("Lift", 2, 0, 4);
-		DynamicObjectCircuit stay = new DynamicObjectCircuit { actionsWhenFinish = Group(Sound("stay")) };
-		DynamicObjectCircuit rise = new DynamicObjectCircuit { endLocation = Scenes.Make("Top", World, 2, 5, 4).transform, goToNextCircuitWhenFinish = false };
+		DynamicObjectCircuit stay = new DynamicObjectCircuit { actionsWhenFinish = Group(DropSound("stay")) };
+		DynamicObjectCircuit rise = new DynamicObjectCircuit { endLocation = Scenes.Make("Top", World(), 2, 5, 4).transform, goToNextCircuitWhenFinish = false };
 		lift.circuits = new[] { stay, rise };
 		Action turnOn = new Action();
 		turnOn.turnOnDynamicObjectsCircuit = new[] { lift };
 
 		Run(turnOn);
 		Step(2);
-		Assert.Equal(1, Heard("stay"));
+		Assert.Equal(1, Played("stay"));
 		Assert.True(lift.IsIdle());
 		Assert.Equal(new Vector3(2, 0, 4), lift.transform.position);
 		Assert.Equal("LiftStartLocation", manager.autoStartLocation.GetComponentsInChildren<CircuitLocation>().Single().name);
@@ -197,7 +182,7 @@ public class WorldTests : GameTest
 		chain.setDynamicObjectsNextCircuit = new[] { new ActionSetDynamicObjectsNextCircuit { dynamicObjects = new[] { lift }, newCircuitIndex = 1 } };
 		Run(chain, turnOn);
 		Step(2);
-		Assert.Equal(2, Heard("stay"));
+		Assert.Equal(2, Played("stay"));
 		Assert.True(lift.IsIdle());
 		Assert.Equal(1, lift.currentCircuitIndex);
 		Assert.Equal(new Vector3(2, 5, 4), lift.transform.position);
@@ -237,7 +222,7 @@ public class WorldTests : GameTest
 		Action make = new Action();
 		make.createPaths = new[] { path };
 		make.map = new ActionsOverMap { on = true, setNewPath = true, newPath = path };
-		Scenes.Trigger("Trigger Grid", World, 0, 0, 2, make);
+		Scenes.Trigger("Trigger Grid", World(), 0, 0, 2, make);
 		return path;
 	}
 
@@ -295,7 +280,7 @@ public class WorldTests : GameTest
 		Scenes.Add<TextMesh>("Sign", half.transform).text = typeof(T).Name;
 		half.ownActivated = false;
 		half.gameObject.SetActive(false);
-		half.whenActivatesActions = Group(Sound(typeof(T).Name + " on"));
+		half.whenActivatesActions = Group(DropSound(typeof(T).Name + " on"));
 		return half;
 	}
 
@@ -314,16 +299,16 @@ public class WorldTests : GameTest
 		SectorStatic staticHalf = Half<SectorStatic>(GameController.GetStaticWorld().sectors);
 		dynamicHalf.staticReference = staticHalf;
 		staticHalf.dynamicReference = dynamicHalf;
-		Scenes.Trigger("Trigger On", World, 0, 3, 1, Sectors(ActionsSectors.Type.Activate, Sector.InfluenceType.DynamicAndStatic, staticHalf));
-		Scenes.Trigger("Trigger Off", World, 0, 6, 1, Sectors(ActionsSectors.Type.Deactivate, Sector.InfluenceType.DynamicAndStatic, dynamicHalf));
+		Scenes.Trigger("Trigger On", World(), 0, 3, 1, Sectors(ActionsSectors.Type.Activate, Sector.InfluenceType.DynamicAndStatic, staticHalf));
+		Scenes.Trigger("Trigger Off", World(), 0, 6, 1, Sectors(ActionsSectors.Type.Deactivate, Sector.InfluenceType.DynamicAndStatic, dynamicHalf));
 		Step(2);
 		Assert.DoesNotContain(EngineHost.Texts(), t => t.text.StartsWith("Sector"));
 
 		EngineHost.Hold(KeyCode.W);
 		Assert.True(StepUntil(() => EngineHost.Texts().Count(t => t.text.StartsWith("Sector")) == 2, 200));
 		Step(2);
-		Assert.Equal(1, Heard("SectorDynamic on"));
-		Assert.Equal(1, Heard("SectorStatic on"));
+		Assert.Equal(1, Played("SectorDynamic on"));
+		Assert.Equal(1, Played("SectorStatic on"));
 		Assert.True(StepUntil(() => !dynamicHalf.gameObject.activeSelf, 200));
 		Assert.False(staticHalf.gameObject.activeSelf);
 		Assert.DoesNotContain(EngineHost.Texts(), t => t.text.StartsWith("Sector"));
@@ -345,8 +330,8 @@ public class WorldTests : GameTest
 		Run(Sectors(ActionsSectors.Type.Deactivate, Sector.InfluenceType.Static, dynamicHalf), Sectors(ActionsSectors.Type.Activate, Sector.InfluenceType.Static, dynamicHalf));
 		Step(2);
 		Assert.True(dynamicHalf.gameObject.activeSelf && staticHalf.gameObject.activeSelf);
-		Assert.Equal(1, Heard("SectorDynamic on"));
-		Assert.Equal(1, Heard("SectorStatic on"));
+		Assert.Equal(1, Played("SectorDynamic on"));
+		Assert.Equal(1, Played("SectorStatic on"));
 
 		Run(Sectors(ActionsSectors.Type.Destroy, Sector.InfluenceType.DynamicAndStatic, staticHalf));
 		Step(1);
@@ -383,12 +368,12 @@ public class WorldTests : GameTest
 		theme.clip = EngineHost.AudioClip("theme", 100);
 		Action music = new Action();
 		music.playMusic = theme;
-		Scenes.Trigger("Trigger Music", World, 0, 0, 1, music);
+		Scenes.Trigger("Trigger Music", World(), 0, 0, 1, music);
 		Sound drips = (Sound)Object.Instantiate(Scenes.SoundPrefab("drips", 100));
 		drips.audioSource.loop = drips.playOnAwake = true;
 		drips.layerFilters = new[] { new Sound.ListeningLayerFilter { layers = new[] { AudioManager.ListeningLayer.Cave01 }, volumeFactor = 0.25f } };
 
-		AreaPlayer area = Scenes.Make("Area", World, 0, 0, 8).AddComponent<AreaPlayer>();
+		AreaPlayer area = Scenes.Make("Area", World(), 0, 0, 8).AddComponent<AreaPlayer>();
 		area.transform.localScale = new Vector3(4, 4, 4);
 		area.checking = true;
 		area.modifiers.on = area.modifiers.factors.on = area.modifiers.factors.setMoveSpeed = true;
@@ -409,8 +394,8 @@ public class WorldTests : GameTest
 		Assert.Same(Cameras.Get().cameraCurrent.cameraSettings, cameras.GetCurrentCameraSettings());
 		float loud = theme.volume, dripping = drips.audioSource.volume;
 		Assert.True(theme.isPlaying && loud > 0.5f && dripping > 0.5f);
-		Assert.True(Heard("stone step") > 0);
-		Assert.Equal(0, Heard("gravel step"));
+		Assert.True(Played("stone step") > 0);
+		Assert.Equal(0, Played("gravel step"));
 
 		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 6.5f, 100));
 		Assert.Equal(0.5f, Stride(), 2);
@@ -418,9 +403,9 @@ public class WorldTests : GameTest
 		Assert.False(Cameras.Get().cameraCurrent.cameraSettings.enabled);
 		Assert.Equal(dripping / 4, drips.audioSource.volume, 3);
 		Assert.Equal(loud / 2, theme.volume, 3);
-		int stone = Heard("stone step");
-		Assert.True(StepUntil(() => Heard("gravel step") > 1, 60));
-		Assert.Equal(stone, Heard("stone step"));
+		int stone = Played("stone step");
+		Assert.True(StepUntil(() => Played("gravel step") > 1, 60));
+		Assert.Equal(stone, Played("stone step"));
 
 		Assert.True(StepUntil(() => PlayerController.Get().transform.position.z > 11, 100));
 		Step(30);
@@ -428,7 +413,7 @@ public class WorldTests : GameTest
 		Assert.Same(Cameras.Get().cameraCurrent.cameraSettings, cameras.GetCurrentCameraSettings());
 		Assert.Equal(dripping, drips.audioSource.volume, 3);
 		Assert.Equal(loud, theme.volume, 3);
-		Assert.True(Heard("stone step") > stone);
+		Assert.True(Played("stone step") > stone);
 	}
 
 	/// <summary>Runs the actions through a shooter, as a trigger or a timer would.</summary>
@@ -441,7 +426,7 @@ public class WorldTests : GameTest
 
 	static AreaPlayerPlane Plane(AreaPlayerPlane.Side side, AudioManager.ListeningLayer layer)
 	{
-		AreaPlayerPlane plane = Scenes.Make("Plane " + side, World, 0, 3, 0).AddComponent<AreaPlayerPlane>();
+		AreaPlayerPlane plane = Scenes.Make("Plane " + side, World(), 0, 3, 0).AddComponent<AreaPlayerPlane>();
 		plane.transform.localScale = new Vector3(10, 1, 10);
 		plane.side = side;
 		plane.checking = true;
@@ -496,7 +481,7 @@ public class WorldTests : GameTest
 	public void CharactersWakeSleepAndDieAloneOrByGroupAndFallToTheFloor()
 	{
 		PlayStage();
-		AuditoriumEnemyRigid falling = Sentry("Falling", World, 3, 3);
+		AuditoriumEnemyRigid falling = Sentry("Falling", World(), 3, 3);
 		CharactersGroup group = Put<CharactersGroup>("Group", 0, 0, 0);
 		AuditoriumEnemyRigid member = Sentry("Member", group.transform, -3, 0);
 		AuditoriumEnemyRigid hidden = Sentry("Hidden", group.transform, -5, 0);
@@ -531,10 +516,10 @@ public class WorldTests : GameTest
 		lantern.takeRotationY = true;
 		LookAt statue = Put<LookAt>("Statue", 5, 0, 5);
 		statue.y.type = LookAt.Movement.Type.Instant;
-		Transform keeper = Scenes.Make("Keeper", World).transform;
+		Transform keeper = Scenes.Make("Keeper", World()).transform;
 		ParentSet kept = Scenes.Add<ParentSet>("Kept", null);
 		kept.parent = keeper;
-		Transform bundle = Scenes.Make("Bundle", World).transform;
+		Transform bundle = Scenes.Make("Bundle", World()).transform;
 		Scenes.Make("Left", bundle, -1, 0, 0);
 		Scenes.Make("Right", bundle, 1, 0, 0);
 		bundle.gameObject.AddComponent<Dissociator>();
@@ -559,7 +544,7 @@ public class WorldTests : GameTest
 		Step(1);
 		Assert.Same(keeper, kept.transform.parent);
 		Assert.False(bundle);
-		Assert.Equal(2, World.GetComponentsInChildren<Transform>().Count(t => t.parent == World && (t.name == "Left" || t.name == "Right")));
+		Assert.Equal(2, World().GetComponentsInChildren<Transform>().Count(t => t.parent == World() && (t.name == "Left" || t.name == "Right")));
 		Assert.Equal(new[] { 1f, 2f, 3f }, wall.Get().Select(c => c.transform.position.y).OrderBy(y => y).ToArray());
 		Assert.All(wall.Get(), c => Assert.Equal(2f, c.transform.lossyScale.x));
 	}
