@@ -112,17 +112,6 @@ public static class Scenes
 		settings.items = go.AddComponent<ItemsSettings>();
 		settings.debugs = go.AddComponent<DebugsSettings>();
 		settings.items.referencesNotes = new Item[] { StageNote() };
-
-		Settings.Controls controls = settings.controls;
-		controls.inventoryOpen = Keys(KeyCode.Tab);
-		controls.inventoryOpenMenu = Keys(KeyCode.Escape);
-		controls.inventoryClose = Keys(KeyCode.Tab, KeyCode.Escape);
-		controls.inventoryEnter = Keys(KeyCode.Return);
-		controls.inventoryBack = Keys(KeyCode.Backspace);
-		controls.inventoryLeft = Keys(KeyCode.LeftArrow);
-		controls.inventoryRight = Keys(KeyCode.RightArrow);
-		controls.inventoryItemPageNext = Keys(KeyCode.RightArrow);
-		controls.inventoryItemPagePrevious = Keys(KeyCode.LeftArrow);
 		return settings;
 	}
 
