@@ -323,7 +323,6 @@ public static class Scenes
 		effect.fadeAfterSave.colorStart = new Color(1, 1, 1, 0.5f);
 		effect.fadeAfterSave.colorEnd = clear;
 		effect.fadeAfterSave.duration = 0.25f;
-		Add<InteractiveManager>("Interactives", null);
 		return level;
 	}
 
@@ -392,6 +391,9 @@ public static class Scenes
 		CheckPoint start = CheckPoint("CheckPoint Start", game, 0, 0);
 		CheckPoint hall = CheckPoint("CheckPoint Hall", game, 0, 10);
 		LevelManager level = BuildLevel(ScenePrefab(1, Stage), start, hall);
+		// The interactives' manager lives in the dynamic world too: a restart brings back its list
+		// of the world's interactives and of what was picked up, as they were at the checkpoint.
+		Add<InteractiveManager>("Interactives", game.dynamicWorld.transform);
 		level.initializations.actions = new Action[] { GiveItemGroups(ItemGroup.Type.Notes, ItemGroup.Type.Tools, ItemGroup.Type.Collectibles) };
 		BuildCameras();
 		// The player lives in the dynamic world, so a restart clones it back at the checkpoint.
