@@ -263,7 +263,7 @@ namespace UnityEngine
 				Serializer.Fill(pair.Value);
 				World.pendingFill.Add(pair.Value);
 			}
-			World.Awaken(clone);
+			World.Awaken(clone.GetComponentsInChildren<MonoBehaviour>(false));
 			object result;
 			map.TryGetValue(original, out result);
 			return (Object)result;

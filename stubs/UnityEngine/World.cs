@@ -34,8 +34,8 @@ namespace UnityEngine
 			Input.NextFrame();
 			GUI.draws.Clear();
 			FillPending();
-			Awaken(roots.ToArray());
 			List<MonoBehaviour> behaviours = All<MonoBehaviour>();
+			Awaken(behaviours);
 			foreach (MonoBehaviour behaviour in behaviours)
 			{
 				if (!behaviour.started && IsLive(behaviour))
@@ -92,17 +92,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>Awake, once, for each behaviour of an active object, disabled ones included.</summary>
-		internal static void Awaken(params GameObject[] objects)
+		internal static void Awaken(IEnumerable<MonoBehaviour> behaviours)
 		{
-			foreach (GameObject go in objects)
+			foreach (MonoBehaviour behaviour in behaviours)
 			{
-				foreach (MonoBehaviour behaviour in go.GetComponentsInChildren<MonoBehaviour>(false))
+				if (!behaviour.awoken && !behaviour.destroyed && behaviour.gameObject.activeInHierarchy)
 				{
-					if (!behaviour.awoken && !behaviour.destroyed)
-					{
-						behaviour.awoken = true;
-						Send(behaviour, "Awake");
-					}
+					behaviour.awoken = true;
+					Send(behaviour, "Awake");
 				}
 			}
 		}
@@ -199,7 +196,7 @@ namespace UnityEngine
 			EngineHost.events.Add("load " + name);
 			build();
 			FillPending();
-			Awaken(roots.ToArray());
+			Awaken(All<MonoBehaviour>());
 		}
 
 		internal static void Clear()
