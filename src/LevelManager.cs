@@ -316,8 +316,7 @@ public class LevelManager : MonoBehaviour {
 		switch(fadeOutType) {
 			case FadeOutType.Fall:
 				fadeCurrent = fallFadeOut;
-				// The fall death fades out first, and only then waits, using
-				// waitAfterFallDuration.
+				// The fall death fades out first, and only then waits for waitAfterFallDead.
 				waitAfterDeadCurrentDuration = waitAfterFallDuration;
 				nextChange = Change.WaitAfterFallDead;
 				EnvironmentManager.MakeEffect(
@@ -443,6 +442,7 @@ public class LevelManager : MonoBehaviour {
 		SetState(State.Idle);
 	}
 	private void WaitAfterFallDead() {
+		fadeCurrent = waitAfterFallDead;
 		SetState(State.WaitAfterFallDead);
 	}
 	private void WaitAfterInstantDead() {

@@ -195,10 +195,18 @@ public class LevelFlowTests : GameTest
 		Assert.False(Door().gameObject.activeSelf);
 		GameWorldDynamic lived = GameController.GetDynamicWorld();
 
+		LevelManager.Get().waitAfterFallDead.duration = 1f;
 		PlayerController.Get().transform.position = new Vector3(0, 400, Z());
 		Assert.True(StepUntil(() => LevelManager.Get().state == LevelManager.State.FadeOut, 600));
 		Assert.True(lived.gameObject.activeSelf);
 		Assert.True(StepUntil(() => Drawn("fade", 0.99f), 60));
+		Assert.True(StepUntil(() => LevelManager.Get().state == LevelManager.State.WaitAfterFallDead, 60));
+		float waited = 0;
+		for (; LevelManager.Get().state == LevelManager.State.WaitAfterFallDead; Step(1))
+		{
+			waited += EngineHost.DeltaTime;
+		}
+		Assert.Equal(1f, waited, 1);
 		UntilPlayingAgain();
 
 		Assert.True(lived == null);
