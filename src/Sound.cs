@@ -40,6 +40,7 @@ public class Sound : BasicObject
 	
 	float timeToPlayCurrent;
 	float fadeVolumeOriginal;
+	bool factorsApplied;
 	
 	float fadeTimeCurrent;
 	float fadeDurationCurrent;
@@ -329,6 +330,7 @@ public class Sound : BasicObject
 		
 		volumeBeforeFilter = audioSource.volume;
 		pitchBeforeFilter = audioSource.pitch;
+		factorsApplied = true;
 		
 		if (useGlobalVolumeFactor)
 		{
@@ -372,7 +374,7 @@ public class Sound : BasicObject
 			return;
 		}
 		
-		fadeVolumeOriginal = audioSource.volume;
+		fadeVolumeOriginal = volumeBeforeFilter;
 	}
 	
 	
@@ -389,6 +391,13 @@ public class Sound : BasicObject
 			waitTimeToPlay = specificDelayToPlay;
 		}
 		
+		
+		// A sound played before holds its factors: they are undone first, as Update does.
+		if (factorsApplied)
+		{
+			audioSource.volume = volumeBeforeFilter;
+			audioSource.pitch = pitchBeforeFilter;
+		}
 		
 		// The random factor multiplies the current volume, so repeated Play calls on one object
 		// compound it.

@@ -45,27 +45,34 @@ public class SoundTests : GameTest
 	public void SoundsDropAtAPlaceUnderTheSoundsBoxAndStopWithAFade()
 	{
 		OpenStage(() => { });
+		Settings.Get().generalAudio.volume = 0.5f;
 		Sound bell = Scenes.SoundPrefab("bell", 5);
 		bell.volumeMin = 0.4f;
 		bell.volumeMax = 0.6f;
 		bell.pitchMin = 0.8f;
 		bell.pitchMax = 1.2f;
+		bell.audioSource.loop = true;
 		Fire(Drop(bell, Scenes.Make("Place", null, 3, 1, 4).transform));
 		Assert.Equal(1, Played("bell"));
 		Sound played = Playing("bell");
 		Assert.Same(SoundsBox.Get().transform, played.transform.parent);
 		Assert.Equal(V3.SetXYZ(3, 1, 4), played.transform.position);
 		float volume = played.audioSource.volume;
-		Assert.InRange(volume, 0.4f, 0.6f);
+		Assert.InRange(volume, 0.2f, 0.3f);
 		Assert.InRange(played.audioSource.pitch, 0.8f, 1.2f);
 
 		Action stop = new Action();
-		stop.stopSounds = new[] { new ActionStopSound { sound = played, useSpecificFadeDuration = true, specificFadeDuration = 1 } };
+		stop.stopSounds = new[] { new ActionStopSound { sound = played, useSpecificFadeDuration = true, specificFadeDuration = 1, destroy = false } };
 		Fire(stop);
 		Step(28);
 		Assert.InRange(played.audioSource.volume, volume * 0.4f, volume * 0.6f);
 		Step(40);
-		Assert.True(played == null);
+		Assert.False(played.audioSource.isPlaying);
+		played.volumeMin = played.volumeMax = 1;
+		Action again = new Action();
+		again.playSounds = new[] { new ActionPlaySound { sound = played } };
+		Fire(again);
+		Assert.Equal(volume, played.audioSource.volume, 3);
 	}
 
 	[Fact]
