@@ -22,6 +22,7 @@ public class PlayerController: BasicObject
 	
 	private PlayerState state;
 	private Attributes attributesPrevious;
+	private Attributes attributesModified;
 	private float healthBlinkTimeCurrent;
 	private float moveSpeedForwardCurrent;
 	private float moveSpeedSideStepsCurrent;
@@ -260,15 +261,20 @@ public class PlayerController: BasicObject
 		for(int areaIndex=0; areaIndex<areaPlayerList.Length; areaIndex++) {
 			areaPlayerList[areaIndex].modifiers.CheckAndSetToPlayer(this);
 		}
+
+		if(attributesModified == null) {
+			attributesModified = new Attributes();
+		}
+		attributesModified.SetOwn(attributes);
 	}
 	
 	/// <summary>
-	/// Restores the values captured in UpdateAttributesStart, which drops this frame's area
-	/// modifiers.
+	/// Drops this frame's area modifiers with the values captured in UpdateAttributesStart, and
+	/// keeps what actions changed in this update.
 	/// </summary>
 	private void UpdateAttributesEnd() {
 		if(attributesPrevious != null) {
-			attributes.SetOwn(attributesPrevious);
+			attributes.DropModifiers(attributesPrevious, attributesModified);
 		}
 	}
 
@@ -2182,6 +2188,31 @@ public class PlayerController: BasicObject
 			lockInteractions = newAttributes.lockInteractions;
 			lockInventory = newAttributes.lockInventory;
 			lockBread = newAttributes.lockBread;
+		}
+
+		/// <summary>
+		/// Each lock and factor that still holds what the areas' modifiers set goes back to its
+		/// value before them; one that an action changed since keeps the change.
+		/// </summary>
+		public void DropModifiers(Attributes before, Attributes modified) {
+			strengthFactor = strengthFactor == modified.strengthFactor ? before.strengthFactor : strengthFactor;
+			lookSpeedFactor = lookSpeedFactor == modified.lookSpeedFactor ? before.lookSpeedFactor : lookSpeedFactor;
+			moveSpeedFactor = moveSpeedFactor == modified.moveSpeedFactor ? before.moveSpeedFactor : moveSpeedFactor;
+			jumpPowerFactor = jumpPowerFactor == modified.jumpPowerFactor ? before.jumpPowerFactor : jumpPowerFactor;
+			gravityFactor = gravityFactor == modified.gravityFactor ? before.gravityFactor : gravityFactor;
+			lockLookInX = lockLookInX == modified.lockLookInX ? before.lockLookInX : lockLookInX;
+			lockLookInY = lockLookInY == modified.lockLookInY ? before.lockLookInY : lockLookInY;
+			lockDisplacement = lockDisplacement == modified.lockDisplacement ? before.lockDisplacement : lockDisplacement;
+			lockDisplacementBasic = lockDisplacementBasic == modified.lockDisplacementBasic ? before.lockDisplacementBasic : lockDisplacementBasic;
+			lockGravity = lockGravity == modified.lockGravity ? before.lockGravity : lockGravity;
+			lockOriginalSpeed = lockOriginalSpeed == modified.lockOriginalSpeed ? before.lockOriginalSpeed : lockOriginalSpeed;
+			lockSpeedChanger = lockSpeedChanger == modified.lockSpeedChanger ? before.lockSpeedChanger : lockSpeedChanger;
+			lockJump = lockJump == modified.lockJump ? before.lockJump : lockJump;
+			lockCrouch = lockCrouch == modified.lockCrouch ? before.lockCrouch : lockCrouch;
+			lockParentReset = lockParentReset == modified.lockParentReset ? before.lockParentReset : lockParentReset;
+			lockInteractions = lockInteractions == modified.lockInteractions ? before.lockInteractions : lockInteractions;
+			lockInventory = lockInventory == modified.lockInventory ? before.lockInventory : lockInventory;
+			lockBread = lockBread == modified.lockBread ? before.lockBread : lockBread;
 		}
 	}
 

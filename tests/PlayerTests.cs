@@ -335,9 +335,15 @@ public class PlayerTests : GameTest
 	// P5
 
 	[Fact]
-	public void AnAbilityGainedFromAnInteractiveFiresOncePerPress()
+	public void AnAbilityGainedFromAnInteractiveFiresOncePerPressAlsoInsideAPlayerArea()
 	{
 		PlayerController player = StagePlayer();
+		Scenes.Add<AreaManager>("Areas", null);
+		AreaPlayer area = Scenes.Make("Area", World(), 0, 0, player.transform.position.z).AddComponent<AreaPlayer>();
+		area.transform.localScale = new Vector3(4, 4, 4);
+		area.checking = true;
+		area.modifiers.on = area.modifiers.factors.on = area.modifiers.factors.setMoveSpeed = true;
+		area.modifiers.factors.moveSpeed = 0.5f;
 		Ability ability = AbilityPrefab(Ability.Id.Cave01, -10);
 		ability.keyCodesDown = Scenes.Keys(KeyCode.F);
 		ability.checking = true;
