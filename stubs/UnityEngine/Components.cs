@@ -242,11 +242,74 @@ namespace UnityEngine
 		}
 	}
 
+	public struct Keyframe
+	{
+		public Keyframe(float time, float value) : this()
+		{
+			this.time = time;
+			this.value = value;
+		}
+
+		public float time { get; set; }
+		public float value { get; set; }
+	}
+
+	/// <summary>Keys made by Keyframe(time, value) have flat tangents: the curve eases from key to key and holds beyond its ends.</summary>
+	public class AnimationCurve
+	{
+		public AnimationCurve(params Keyframe[] keys)
+		{
+			this.keys = keys;
+		}
+
+		public Keyframe[] keys { get; set; }
+
+		public float Evaluate(float time)
+		{
+			Keyframe[] k = this.keys;
+			for (int i = 1; i < k.Length; i++)
+			{
+				if (time < k[i].time)
+				{
+					float t = Mathf.Clamp((time - k[i - 1].time) / (k[i].time - k[i - 1].time), 0, 1);
+					return k[i - 1].value + (k[i].value - k[i - 1].value) * t * t * (3 - 2 * t);
+				}
+			}
+			return k.Length > 0 ? k[k.Length - 1].value : 0;
+		}
+	}
+
+	public class AnimationEvent
+	{
+		public float time { get; set; }
+		public string functionName { get; set; }
+	}
+
 	public class AnimationClip : Object
 	{
 		internal float lengthValue;
+		internal List<Curve> curves = new List<Curve>();
+		internal List<AnimationEvent> events = new List<AnimationEvent>();
+
+		internal class Curve
+		{
+			internal string path;
+			internal Type type;
+			internal string property;
+			internal AnimationCurve curve;
+		}
 
 		public float length { get { return this.lengthValue; } }
+
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+		{
+			this.curves.Add(new Curve { path = relativePath, type = type, property = propertyName, curve = curve });
+		}
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			this.events.Add(evt);
+		}
 	}
 
 	public class AnimationState
@@ -257,7 +320,11 @@ namespace UnityEngine
 		public float time { get; set; }
 	}
 
-	/// <summary>Plays one clip at a time by name; its state's time runs and stops at the clip's length.</summary>
+	/// <summary>
+	/// Plays one clip at a time by name; its state's time runs and stops at the clip's length. Each
+	/// frame the playing clip's curves are written at its time, and the events its time went past
+	/// send their message to this object.
+	/// </summary>
 	public class Animation : Behaviour, IClocked
 	{
 		internal AnimationClip clipValue;
@@ -382,17 +449,81 @@ namespace UnityEngine
 			{
 				return;
 			}
-			foreach (AnimationState state in States().Values)
+			foreach (AnimationState state in new List<AnimationState>(States().Values))
 			{
 				if (state.playing)
 				{
+					float before = state.time;
 					state.time += dt;
 					if (state.time >= state.clip.length)
 					{
 						state.time = state.clip.length;
 						state.playing = false;
 					}
+					Sample(state.clip, state.time);
+					float after = state.time;
+					bool ended = !state.playing;
+					foreach (AnimationEvent e in state.clip.events)
+					{
+						if (e.time >= before && (e.time < after || ended))
+						{
+							foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
+							{
+								World.Send(behaviour, e.functionName);
+							}
+						}
+					}
 				}
+			}
+		}
+
+		/// <summary>A transform's localPosition.x/y/z or localRotation.x/y/z/w, or a behaviour's float, int or bool field (on above 0.5).</summary>
+		void Sample(AnimationClip clip, float time)
+		{
+			List<Transform> posed = new List<Transform>();
+			foreach (AnimationClip.Curve c in clip.curves)
+			{
+				Transform target = this.transform;
+				foreach (string part in c.path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					target = target == null ? null : target.children.Find(child => child.name == part);
+				}
+				if (target == null)
+				{
+					continue;
+				}
+				float value = c.curve.Evaluate(time);
+				if (c.type == typeof(Transform))
+				{
+					Vector3 p = target.localPositionValue;
+					Quaternion q = target.localRotationValue;
+					switch (c.property)
+					{
+						case "localPosition.x": p.x = value; break;
+						case "localPosition.y": p.y = value; break;
+						case "localPosition.z": p.z = value; break;
+						case "localRotation.x": q.x = value; break;
+						case "localRotation.y": q.y = value; break;
+						case "localRotation.z": q.z = value; break;
+						case "localRotation.w": q.w = value; break;
+					}
+					target.localPositionValue = p;
+					target.localRotationValue = q;
+					posed.Add(target);
+					continue;
+				}
+				Component component = target.owner.components.Find(k => c.type.IsInstanceOfType(k) && !k.destroyed);
+				System.Reflection.FieldInfo field = component == null ? null : component.GetType().GetField(c.property, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				if (field != null)
+				{
+					field.SetValue(component, field.FieldType == typeof(bool) ? value > 0.5f : field.FieldType == typeof(int) ? (object)Mathf.RoundToInt(value) : value);
+				}
+			}
+			foreach (Transform t in posed)
+			{
+				Quaternion q = t.localRotationValue;
+				double n = Math.Sqrt((double)q.x * q.x + (double)q.y * q.y + (double)q.z * q.z + (double)q.w * q.w);
+				t.localRotationValue = new Quaternion(q.x / n, q.y / n, q.z / n, q.w / n);
 			}
 		}
 	}

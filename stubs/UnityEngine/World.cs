@@ -104,7 +104,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void Send(MonoBehaviour behaviour, string message)
+		internal static void Send(MonoBehaviour behaviour, string message)
 		{
 			try
 			{
