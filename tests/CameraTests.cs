@@ -155,14 +155,23 @@ public class CameraTests : GameTest
 		cameras.animator = cameras.gameObject.AddComponent<Animation>();
 		AnimationClip pan = EngineHost.AnimationClip("pan", 0.5f);
 		AnimationClip sweep = EngineHost.AnimationClip("sweep", 10);
+		// The pan moves the view 2 m forward and turns it a quarter round to the right.
+		pan.SetCurve("", typeof(Transform), "localPosition.z", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 2)));
+		pan.SetCurve("", typeof(Transform), "localRotation.y", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 0.7071f)));
+		pan.SetCurve("", typeof(Transform), "localRotation.w", new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 0.7071f)));
 		EngineHost.AddClip(cameras.animator, pan);
 		EngineHost.AddClip(cameras.animator, sweep);
 		Run(Animate(pan, Shooter(DropSound("panned"))));
 		Assert.Contains("animate pan", EngineHost.Events);
 		Assert.True(cameras.IsMoving());
-		Step(30);
+		Step(14);
+		Assert.Equal(1f, cameras.transform.position.z, 2);
+		Assert.Equal(45f, cameras.transform.eulerAngles.y, 1);
+		Step(16);
 		Assert.True(cameras.IsIdle());
 		Assert.Equal(new[] { "play panned" }, Played());
+		AssertNear(new Vector3(eyes.position.x, eyes.position.y, 2), cameras.transform.position);
+		Assert.Equal(90f, cameras.transform.eulerAngles.y, 1);
 
 		Shooter swept = Shooter(DropSound("swept"));
 		Run(Animate(sweep, swept));

@@ -46,6 +46,16 @@ public class PuzzleTests : GameTest
 		Step(60);
 	}
 
+	/// <summary>Gives the part an Animator that plays at its start a 0.5 s clip whose event calls the function at 0.25 s.</summary>
+	static void ClipCalls(Component part, string function)
+	{
+		Animator animator = part.gameObject.AddComponent<Animator>();
+		animator.animator = part.gameObject.AddComponent<Animation>();
+		animator.animationAtStart = EngineHost.AnimationClip(function, 0.5f);
+		animator.animationAtStart.AddEvent(new AnimationEvent { time = 0.25f, functionName = function });
+		EngineHost.AddClip(animator.animator, animator.animationAtStart);
+	}
+
 	[Fact]
 	public void EachBatteryAddsPowerToTheCoreAndTheGoalFiresOnce()
 	{
@@ -64,11 +74,14 @@ public class PuzzleTests : GameTest
 		Assert.Equal(3, Played("power"));
 		Assert.Equal(1, Played("goal"));
 
-		// A power switch feeds the same core, as its animation calls it; one without a core does nothing.
+		// A power switch feeds the same core when its lever's clip calls it; one without a core does nothing.
 		AuditoriumPowerSwitch lever = Part<AuditoriumPowerSwitch>("Lever");
 		lever.powerCore = core;
-		lever.AddToCore();
-		Part<AuditoriumPowerSwitch>("Loose").AddToCore();
+		ClipCalls(lever, "AddToCore");
+		ClipCalls(Part<AuditoriumPowerSwitch>("Loose"), "AddToCore");
+		Step(10);
+		Assert.Equal(3, core.powerCurrent);
+		Step(30);
 		Assert.Equal(4, core.powerCurrent);
 		Assert.Equal(new[] { 4, 1 }, new[] { "power", "goal" }.Select(Played).ToArray());
 	}
@@ -391,9 +404,8 @@ public class PuzzleTests : GameTest
 		RunAt(2, activate);
 		RunAt(4, activate);
 		RunAt(6, activate);
-		Step(2);
-		device.TurnOn();
-		Step(2);
+		ClipCalls(device, "TurnOn");
+		Step(20);
 		Assert.Equal(1, Played("creak"));
 		Assert.True(torture.on && device.renderersOn[0].enabled && !device.renderersOff[0].enabled);
 

@@ -454,7 +454,10 @@ public class ScreenTests : GameTest
 		EffectSequence sequence = Scenes.Add<EffectSequence>("Sequence", plot.transform);
 		sequence.updateOnlyWhenGameIsPlaying = false;
 		sequence.animator = sequence.gameObject.AddComponent<Animation>();
-		EngineHost.AddClip(sequence.animator, EngineHost.AnimationClip("titles", 1));
+		AnimationClip titles = EngineHost.AnimationClip("titles", 1);
+		// The clip's keys turn startNewStep on at 0.1 s and at 0.5 s, one step each.
+		titles.SetCurve("", typeof(EffectSequence), "startNewStep", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.2f, 1), new Keyframe(0.4f, 0), new Keyframe(0.6f, 1)));
+		EngineHost.AddClip(sequence.animator, titles);
 		sequence.timeDurationBeforeEffects = 0.5f;
 		sequence.timeDurationAfterEffects = 0.5f;
 		sequence.steps = new[]
@@ -475,15 +478,10 @@ public class ScreenTests : GameTest
 		Assert.True(StepUntil(() => shown.state == EffectSequence.State.OnEffects, 40));
 		Assert.Contains("animate titles", EngineHost.Events);
 		Assert.Empty(Drawn("fade"));
-		// The sequence's animation keys startNewStep on for each step.
-		shown.startNewStep = true;
 		Step(10);
 		Assert.NotNull(Title("title 1"));
 		Assert.Null(Title("title 2"));
-		shown.startNewStep = false;
-		Step(1);
-		shown.startNewStep = true;
-		Step(10);
+		Step(25);
 		Assert.NotNull(Title("title 2"));
 
 		Assert.True(StepUntil(() => shown.state == EffectSequence.State.OffEnd, 120));
