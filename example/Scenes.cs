@@ -336,7 +336,7 @@ public static class Scenes
 		return cameras;
 	}
 
-	/// <summary>The player at a place: its body parts, controller and inventory groups.</summary>
+	/// <summary>The player at a place: its body parts, controller and inventory groups; its crouch and spawn checks test the collision layers.</summary>
 	public static PlayerController BuildPlayer(float x, float z)
 	{
 		PlayerController player = Make("Player", null, x, 0, z).AddComponent<PlayerController>();
@@ -358,6 +358,8 @@ public static class Scenes
 		player.debugs.controller = Make("Debug", t).transform;
 		player.references.bodyMax = Make("BodyMax", t, x, 2, z).transform;
 		player.references.bodyMin = Make("BodyMin", t, x, 1, z).transform;
+		player.references.crouchCollisionsCheck = EngineHost.LayerMask("BasicCollisions", "MovingCollisions");
+		player.references.spawnCollisionsCheck = player.references.crouchCollisionsCheck;
 		return player;
 	}
 

@@ -447,6 +447,7 @@ namespace UnityEngine
 	public enum CollisionFlags
 	{
 		None = 0,
+		Sides = 1,
 		Above = 2,
 		Below = 4,
 	}
@@ -464,7 +465,31 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 	}
 
-	/// <summary>Moves its transform and stops its bottom on the floor at y = 0.</summary>
+	/// <summary>A solid box, axis-aligned: the unit cube around its object's position, sized by its scale.</summary>
+	public class BoxCollider : Collider
+	{
+		internal Vector3 min { get { return this.transform.position - Half(); } }
+		internal Vector3 max { get { return this.transform.position + Half(); } }
+
+		Vector3 Half()
+		{
+			Vector3 scale = this.transform.lossyScale;
+			return new Vector3(Math.Abs(scale.x), Math.Abs(scale.y), Math.Abs(scale.z)) * 0.5f;
+		}
+
+		/// <summary>Overlapping the given box by more than the margin on each axis (a negative margin counts touching).</summary>
+		internal bool Overlaps(Vector3 min, Vector3 max, float margin)
+		{
+			Vector3 a = this.min;
+			Vector3 b = this.max;
+			return min.x < b.x - margin && a.x < max.x - margin && min.y < b.y - margin && a.y < max.y - margin && min.z < b.z - margin && a.z < max.z - margin;
+		}
+	}
+
+	/// <summary>
+	/// Moves its transform axis by axis, as the box around its capsule: it stops at the boxes in its way
+	/// (not those it starts in) and its bottom on the floor at y = 0, then tells its object of each box met.
+	/// </summary>
 	public class CharacterController : Collider
 	{
 		internal Vector3 centerValue;
@@ -503,17 +528,61 @@ namespace UnityEngine
 
 		public CollisionFlags Move(Vector3 motion)
 		{
-			Vector3 position = this.transform.position + motion;
 			float scale = this.transform.lossyScale.y;
-			float bottom = position.y + (this.centerValue.y - this.heightValue * 0.5f) * scale;
+			Vector3 half = new Vector3(this.radiusValue, this.heightValue * 0.5f, this.radiusValue) * scale;
+			Vector3 offset = this.centerValue * scale;
+			Vector3 centre = this.transform.position + offset;
+			List<BoxCollider> boxes = Physics.Boxes(~0);
+			List<BoxCollider> met = new List<BoxCollider>();
 			this.flags = CollisionFlags.None;
+			foreach (Vector3 axis in new Vector3[] { Vector3.rightAxis, Vector3.up, Vector3.forwardAxis })
+			{
+				float step = Physics.Along(motion, axis);
+				if (step == 0)
+				{
+					continue;
+				}
+				Vector3 from = centre;
+				centre = centre + axis * step;
+				foreach (BoxCollider box in boxes)
+				{
+					if (InTheWay(box, from, centre, half))
+					{
+						float face = step > 0 ? Physics.Along(box.min - half, axis) : Physics.Along(box.max + half, axis);
+						centre = centre + axis * (face - Physics.Along(centre, axis));
+					}
+				}
+				// What the move ends against, the nearest of the boxes in its way.
+				Vector3 reach = centre + axis * (step > 0 ? 0.001f : -0.001f);
+				foreach (BoxCollider box in boxes)
+				{
+					if (InTheWay(box, from, reach, half))
+					{
+						this.flags |= axis.y == 0 ? CollisionFlags.Sides : (step > 0 ? CollisionFlags.Above : CollisionFlags.Below);
+						met.Add(box);
+					}
+				}
+			}
+			Vector3 position = centre - offset;
+			float bottom = centre.y - half.y;
 			if (bottom < 0.0001f && motion.y <= 0)
 			{
 				position.y -= bottom;
-				this.flags = CollisionFlags.Below;
+				this.flags |= CollisionFlags.Below;
 			}
 			this.transform.position = position;
+			foreach (BoxCollider box in met)
+			{
+				Physics.Send(this.gameObject, "OnControllerColliderHit", new ControllerColliderHit { collider = box });
+			}
 			return this.flags;
+		}
+
+		static bool InTheWay(BoxCollider box, Vector3 from, Vector3 to, Vector3 half)
+		{
+			Vector3 min, max;
+			Physics.Bounds(from, to, half, out min, out max);
+			return !box.Overlaps(from - half, from + half, Physics.skin) && box.Overlaps(min, max, Physics.skin);
 		}
 	}
 
@@ -529,7 +598,10 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 	}
 
-	/// <summary>A non-kinematic body moves by its velocity and gravity and stops on the floor.</summary>
+	/// <summary>
+	/// A non-kinematic body moves by its velocity and gravity and stops on the floor; when its box comes
+	/// to touch another, both objects are told.
+	/// </summary>
 	public class Rigidbody : Component, IClocked
 	{
 		internal Vector3 velocityValue;
@@ -540,6 +612,7 @@ namespace UnityEngine
 		internal float angularDragValue = 0.05f;
 		internal float massValue = 1;
 		[NonSerialized] Vector3 force;
+		[NonSerialized] List<BoxCollider> touching = new List<BoxCollider>();
 
 		public Vector3 velocity { get { return this.velocityValue; } set { this.velocityValue = value; } }
 		public Vector3 angularVelocity { get { return this.angularVelocityValue; } set { this.angularVelocityValue = value; } }
@@ -572,6 +645,7 @@ namespace UnityEngine
 			if (this.isKinematicValue)
 			{
 				this.force = Vector3.zero;
+				this.touching.Clear();
 				return;
 			}
 			Vector3 v = this.velocityValue + this.force * (dt / this.massValue);
@@ -592,6 +666,30 @@ namespace UnityEngine
 			}
 			this.velocityValue = v;
 			this.transform.position = position;
+			Touch();
+		}
+
+		void Touch()
+		{
+			BoxCollider own = GetComponent<BoxCollider>();
+			if (own == null || !own.enabled)
+			{
+				return;
+			}
+			List<BoxCollider> touching = new List<BoxCollider>();
+			foreach (BoxCollider box in Physics.Boxes(~0))
+			{
+				if (box != own && box.Overlaps(own.min, own.max, -Physics.skin))
+				{
+					touching.Add(box);
+					if (!this.touching.Contains(box))
+					{
+						Physics.Send(this.gameObject, "OnCollisionEnter", new Collision { gameObject = box.gameObject });
+						Physics.Send(box.gameObject, "OnCollisionEnter", new Collision { gameObject = this.gameObject });
+					}
+				}
+			}
+			this.touching = touching;
 		}
 	}
 

@@ -126,6 +126,17 @@ namespace UnityEngine
 			layers[name] = index;
 		}
 
+		/// <summary>A layer mask of the named layers, as a scene sets one.</summary>
+		public static LayerMask LayerMask(params string[] layerNames)
+		{
+			int value = 0;
+			foreach (string name in layerNames)
+			{
+				value |= 1 << layers[name];
+			}
+			return new LayerMask { value = value };
+		}
+
 		// Input
 
 		public static void Hold(params KeyCode[] keys)

@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine: application, time, screen, input, GUI record, physics settings.
+// Stand-in for the Unity engine: application, time, screen, input, GUI record, physics queries.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -44,20 +46,94 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Boxes on layers, tested as axis-aligned boxes; a capsule is taken as the box around it.</summary>
 	public static class Physics
 	{
+		internal const float skin = 0.0001f;
+
 		public static Vector3 gravity { get; set; }
 
-		/// <summary>The only collider is the floor, which a capsule cast never reaches here.</summary>
+		/// <summary>Cast down, as the game casts: the highest box under the capsule within the distance, not one it starts in.</summary>
 		public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			Vector3 min, max;
+			Bounds(point1, point2, new Vector3(radius, radius, radius), out min, out max);
+			Vector3 reach = new Vector3(min.x, min.y - distance, min.z);
+			bool hit = false;
+			foreach (BoxCollider box in Boxes(layerMask))
+			{
+				if (!box.Overlaps(min, max, skin) && box.Overlaps(reach, max, skin) && (!hit || box.max.y > hitInfo.point.y))
+				{
+					hitInfo.point = new Vector3((min.x + max.x) * 0.5f, box.max.y, (min.z + max.z) * 0.5f);
+					hit = true;
+				}
+			}
+			return hit;
 		}
 
 		public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layermask)
 		{
+			Vector3 min, max;
+			Bounds(start, end, new Vector3(radius, radius, radius), out min, out max);
+			foreach (BoxCollider box in Boxes(layermask))
+			{
+				if (box.Overlaps(min, max, skin))
+				{
+					return true;
+				}
+			}
 			return false;
+		}
+
+		/// <summary>The enabled boxes of active objects whose layer is in the mask.</summary>
+		internal static List<BoxCollider> Boxes(int layerMask)
+		{
+			List<BoxCollider> boxes = new List<BoxCollider>();
+			foreach (BoxCollider box in World.All<BoxCollider>())
+			{
+				if (box.enabled && box.gameObject.activeInHierarchy && (layerMask & (1 << box.gameObject.layer)) != 0)
+				{
+					boxes.Add(box);
+				}
+			}
+			return boxes;
+		}
+
+		/// <summary>The box around two points, grown on each side by the given size.</summary>
+		internal static void Bounds(Vector3 a, Vector3 b, Vector3 grow, out Vector3 min, out Vector3 max)
+		{
+			min = new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)) - grow;
+			max = new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)) + grow;
+		}
+
+		internal static float Along(Vector3 v, Vector3 axis)
+		{
+			return v.x * axis.x + v.y * axis.y + v.z * axis.z;
+		}
+
+		/// <summary>A collision message to each behaviour of the object; an error is kept as for other messages.</summary>
+		internal static void Send(GameObject go, string message, object argument)
+		{
+			foreach (MonoBehaviour behaviour in go.transform.GetComponents<MonoBehaviour>())
+			{
+				MethodInfo method = Messages.Find(behaviour.GetType(), message, 1);
+				try
+				{
+					if (method != null)
+					{
+						method.Invoke(behaviour, new object[] { argument });
+					}
+				}
+				catch (TargetInvocationException e)
+				{
+					if (EngineHost.throwErrors)
+					{
+						ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+					}
+					EngineHost.errors.Add(behaviour.GetType().Name + "." + message + ": " + e.InnerException);
+				}
+			}
 		}
 	}
 
