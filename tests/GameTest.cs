@@ -70,6 +70,15 @@ public abstract class GameTest : IDisposable
 		return EngineHost.Events.Count(e => e == "play " + clip);
 	}
 
+	/// <summary>A solid box of the given size around a place, on one of the example's layers.</summary>
+	protected static BoxCollider Box(string name, Transform parent, string layer, Vector3 centre, Vector3 size)
+	{
+		GameObject box = Scenes.Make(name, parent, centre.x, centre.y, centre.z);
+		box.transform.localScale = size;
+		box.layer = LayerMask.NameToLayer(layer);
+		return box.AddComponent<BoxCollider>();
+	}
+
 	/// <summary>Runs frames until the condition holds, at most the given number; says whether it held.</summary>
 	protected static bool StepUntil(Func<bool> condition, int frames)
 	{

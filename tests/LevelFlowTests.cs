@@ -228,6 +228,22 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
+	public void ARestartPutsThePlayerOnTheGroundUnderTheCheckpoint()
+	{
+		PlayStage();
+		WalkToTheHall();
+		// Ground raised under the hall after the save, outside the world that a restart rebuilds.
+		Box("Ground", null, "BasicCollisions", new Vector3(0, 0, 10), new Vector3(4, 0.6f, 4));
+		PlayerController.Get().transform.position = new Vector3(0, 100, 14);
+		Assert.True(StepUntil(() => LevelManager.Get().state == LevelManager.State.FadeIn, 400));
+		// The player back in the world is put on the ground plus the spawn offset, then drops onto it.
+		Step(1);
+		Assert.Equal(0.38f, PlayerController.Get().transform.position.y, 2);
+		Step(30);
+		Assert.Equal(0.3f, PlayerController.Get().transform.position.y, 3);
+	}
+
+	[Fact]
 	public void TheInGameMenuResumesAndExitsToTheMainMenu()
 	{
 		PlayStage();

@@ -180,6 +180,28 @@ public class PlayerTests : GameTest
 		Assert.InRange(step / before, 0.5f, 0.56f);
 	}
 
+	[Fact]
+	public void AWallStopsTheWalkAndUnderALowCeilingTheCrouchedPlayerStaysDown()
+	{
+		PlayStage();
+		PlayerController player = PlayerController.Get();
+		Box("Ceiling", World(), "BasicCollisions", new Vector3(0, 2, 3), new Vector3(4, 1, 2));
+		Box("Wall", World(), "Default", new Vector3(0, 1, 5), new Vector3(4, 2, 2));
+		// Crouched under the ceiling, up to the wall: 0.4 of radius from its face.
+		EngineHost.Hold(KeyCode.LeftControl);
+		Hold(KeyCode.W, 120);
+		Assert.Equal(3.6f, player.transform.position.z, 3);
+
+		EngineHost.Release(KeyCode.LeftControl);
+		Step(30);
+		Assert.True(player.IsCrouch());
+		// Out from under it, the player stands up.
+		Hold(KeyCode.S, 120);
+		Step(30);
+		Assert.True(player.transform.position.z < 1.6f);
+		Assert.False(player.IsCrouch());
+	}
+
 	// P2
 
 	[Fact]
@@ -330,6 +352,22 @@ public class PlayerTests : GameTest
 		float walking = player.transform.position.z - start;
 		// 0.375 when holding, times (75 - 60) / 75 of strength left, after a first frame at full speed.
 		Assert.InRange(holding / walking, 0.08f, 0.11f);
+	}
+
+	[Fact]
+	public void AHeldMovableThatTouchesASettledOneWakesIt()
+	{
+		StagePlayer();
+		InteractiveMovable held = Crate(2);
+		held.gameObject.AddComponent<BoxCollider>();
+		// In the world's sectors, which update before the player: the hold of the frame still counts when the bodies meet.
+		held.transform.parent = GameController.GetDynamicWorld().sectors;
+		InteractiveMovable settled = Interactive<InteractiveMovable>("Settled", 0, 0, 3.7f, 1);
+		settled.gameObject.AddComponent<Rigidbody>();
+		settled.gameObject.AddComponent<BoxCollider>();
+		Step(5);
+		EngineHost.Hold(KeyCode.Mouse0);
+		Assert.True(StepUntil(() => settled.gravityOn, 30));
 	}
 
 	// P5

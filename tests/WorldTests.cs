@@ -195,6 +195,32 @@ public class WorldTests : GameTest
 		Assert.Equal(new Vector3(2, 0, 4), lift.transform.position);
 	}
 
+	[Fact]
+	public void ThePlayerRidesAMovingCollisionAlongItsCircuitAndLetsGoOnAnotherGround()
+	{
+		PlayStage();
+		Transform player = PlayerController.Get().transform;
+		DynamicObject lift = Put<DynamicObject>("Lift", 0, -0.25f, 0);
+		lift.transform.localScale = new Vector3(3, 0.5f, 3);
+		lift.gameObject.layer = LayerMask.NameToLayer("MovingCollisions");
+		lift.gameObject.AddComponent<BoxCollider>();
+		lift.circuits = new[] { Circuit(Scenes.Make("Low", World(), 0, -0.25f, 0).transform, Scenes.Make("High", World(), 0, 1.75f, 0).transform, 1) };
+		lift.circuits[0].goToNextCircuitWhenFinish = false;
+		Box("Ledge", World(), "BasicCollisions", new Vector3(0, 1, 3.5f), new Vector3(3, 2, 4));
+		Step(2);
+		Assert.Same(lift.transform, player.parent);
+
+		Action turnOn = new Action();
+		turnOn.turnOnDynamicObjectsCircuit = new[] { lift };
+		Run(turnOn);
+		Step(70);
+		Assert.Equal(2f, player.position.y, 3);
+		Hold(KeyCode.W, 30);
+		Step(30);
+		Assert.Same(World(), player.parent);
+		Assert.Equal(2f, player.position.y, 3);
+	}
+
 	static PathCell CellPrefab(PathCell.PathCellType type, PathCell.PathCellStyle style)
 	{
 		PathCell cell = EngineHost.CreatePrefab("Cell " + style).AddComponent<PathCell>();
@@ -505,6 +531,23 @@ public class WorldTests : GameTest
 		Run(Characters(ActionsOverCharacters.ActionsOverCharactersChangeState.Kill, null, falling));
 		Step(1);
 		Assert.False(falling);
+	}
+
+	[Fact]
+	public void ACharacterPushesTheRigidBodyItLandsOnButNotAKinematicOne()
+	{
+		PlayStage();
+		AuditoriumEnemyRigid pusher = Sentry("Pusher", World(), 0, 1);
+		AuditoriumEnemyRigid stander = Sentry("Stander", World(), -4, 1);
+		Rigidbody crate = Box("Crate", World(), "Default", new Vector3(0.6f, 0, 6), new Vector3(1, 1, 1)).gameObject.AddComponent<Rigidbody>();
+		crate.drag = 5;
+		Rigidbody still = Box("Still", World(), "Default", new Vector3(-3.4f, 0, 6), new Vector3(1, 1, 1)).gameObject.AddComponent<Rigidbody>();
+		still.isKinematic = true;
+		Step(60);
+		Assert.True(crate.transform.position.x > 1);
+		Assert.Equal(0f, pusher.transform.position.y, 3);
+		Assert.Equal(-3.4f, still.transform.position.x, 3);
+		Assert.Equal(0.5f, stander.transform.position.y, 3);
 	}
 
 	[Fact]
