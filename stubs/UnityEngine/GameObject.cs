@@ -221,14 +221,14 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static void Send(MonoBehaviour behaviour, string name)
+		internal static void Send(MonoBehaviour behaviour, string name, params object[] arguments)
 		{
-			MethodInfo method = Find(behaviour.GetType(), name, 0);
+			MethodInfo method = Find(behaviour.GetType(), name, arguments.Length);
 			if (method != null)
 			{
 				try
 				{
-					method.Invoke(behaviour, null);
+					method.Invoke(behaviour, arguments);
 				}
 				catch (TargetInvocationException e)
 				{

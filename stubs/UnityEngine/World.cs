@@ -104,11 +104,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Send(MonoBehaviour behaviour, string message)
+		internal static void Send(MonoBehaviour behaviour, string message, params object[] arguments)
 		{
 			try
 			{
-				Messages.Send(behaviour, message);
+				Messages.Send(behaviour, message, arguments);
 			}
 			catch (Exception e)
 			{
