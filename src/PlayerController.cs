@@ -249,10 +249,9 @@ public class PlayerController: BasicObject
 		
 		AreaPlayerBase[] areaPlayerList = AreaManager.CheckAndGetAreaPlayer(this);
 
-		// With no area there is nothing to drop, and a restore would undo what actions run in
-		// this update change (health, locks from an ability or a button).
+		// With no area there is no modifier to drop.
 		if(areaPlayerList == null) {
-			attributesPrevious = null;
+			attributesModified = null;
 			return;
 		}
 
@@ -273,7 +272,7 @@ public class PlayerController: BasicObject
 	/// keeps what actions changed in this update.
 	/// </summary>
 	private void UpdateAttributesEnd() {
-		if(attributesPrevious != null) {
+		if(attributesModified != null) {
 			attributes.DropModifiers(attributesPrevious, attributesModified);
 		}
 	}
