@@ -772,6 +772,12 @@ public class GameController : MonoBehaviour
 					{
 						for (int i = 0; i < leveInteractivesItemsPickuped.Length; i ++)
 						{
+							// A slot saved null, or with no ids, has nothing to remove.
+							if ((leveInteractivesItemsPickuped[i] == null) || (leveInteractivesItemsPickuped[i].ids == null))
+							{
+								continue;
+							}
+							
 							// Each saved pickup flag maps to manager slot (i, j), and true removes
 							// that item.
 							for (int j = 0; j < leveInteractivesItemsPickuped[i].ids.Length; j ++)

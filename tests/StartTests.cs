@@ -87,6 +87,32 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void PlayContinuesFromASaveWhoseRecordOfPickupsHadAnEmptyRow()
+	{
+		PlayStage();
+		Hold(KeyCode.W, 30);
+		Step(20);
+		Press(KeyCode.Mouse0);
+		Step(30);
+		Press(KeyCode.Backspace);
+		Step(60);
+		InteractiveManager interactives = InteractiveManager.Get();
+		interactives.interactiveItemsPickuped = new[] { interactives.interactiveItemsPickuped[0], null };
+		Hold(KeyCode.W, 80);
+		Step(30);
+		Assert.Null(RecordSaves.Load().level.interactives.items.pickuped[1]);
+
+		EngineHost.Reset();
+		EngineHost.ThrowErrors = true;
+		EngineHost.SetDataPath(data);
+		Scenes.Register();
+		PlayStage();
+		Assert.Equal(10f, PlayerController.Get().transform.position.z, 1);
+		Assert.Equal(0, PlayerController.Get().inventory.GetItemGroup(ItemGroup.Type.Notes).items.Single().itemId);
+		Assert.Empty(GameController.GetDynamicWorld().GetComponentsInChildren<InteractiveItem>(true));
+	}
+
+	[Fact]
 	public void StageEndFadesOutBackToTheMainMenuAndQuitEndsTheProgram()
 	{
 		PlayStage();
