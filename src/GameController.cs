@@ -863,6 +863,12 @@ public class GameController : MonoBehaviour
 	
 	private Item[] GetDataPlayerInventoryItemsForLoad(int[] itemsId, Item[] itemsReferences)
 	{
+		// A list saved while there was no player is null, and gives nothing back.
+		if (itemsId == null)
+		{
+			return null;
+		}
+		
 		// Each id is an index into the references array and must lie within it.
 		Item[] items = new Item[itemsId.Length];
 		
