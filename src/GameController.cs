@@ -885,6 +885,17 @@ public class GameController : MonoBehaviour
 		// Adds the items collected this session to the recorded notes and collectibles. Tools are
 		// left as they were.
 		RecordSaves.Data recordSave = RecordSaves.Load();
+		
+		// With no record yet the items are merged into empty lists for progression, and no
+		// record is written, since one without a location could not be continued.
+		bool recorded = (recordSave != null);
+		
+		if (!recorded)
+		{
+			recordSave = new RecordSaves.Data();
+			recordSave.player = new RecordSaves.Data.Player();
+			recordSave.player.inventory = new RecordSaves.Data.Player.Inventory();
+		}
 	
 		recordSave.player.inventory.itemNotesId = GetDataReplayPlayerInventoryItemsForSave(ItemGroup.Type.Notes, recordSave.player.inventory.itemNotesId);
 		recordSave.player.inventory.itemCollectiblesId = GetDataReplayPlayerInventoryItemsForSave(ItemGroup.Type.Collectibles, recordSave.player.inventory.itemCollectiblesId);
@@ -892,7 +903,7 @@ public class GameController : MonoBehaviour
 		Settings.Get().progression.SaveItems(ItemGroup.Type.Notes, recordSave.player.inventory.itemNotesId);
 		Settings.Get().progression.SaveItems(ItemGroup.Type.Collectibles, recordSave.player.inventory.itemCollectiblesId);
 		
-		if (CanWorkWithRecordData())
+		if (recorded && CanWorkWithRecordData())
 		{
 			RecordSaves.Save(recordSave);
 			
@@ -919,6 +930,12 @@ public class GameController : MonoBehaviour
 		if (player == null)
 		{
 			return null;
+		}
+		
+		// A list saved while there was no player is null, and is merged as an empty one.
+		if (originalItems == null)
+		{
+			originalItems = new int[0];
 		}
 		
 		PlayerController.Inventory inventory = player.inventory;

@@ -340,6 +340,30 @@ public class LevelFlowTests : GameTest
 	}
 
 	[Fact]
+	public void ReplayingAStageWithNoSavesYetCountsItsPickupsAndEndsInTheMainMenu()
+	{
+		StartMainMenu();
+		for (int i = 0; i < 4; i++)
+		{
+			Press(KeyCode.DownArrow);
+		}
+		Press(KeyCode.Return);
+		Step(150);
+		Assert.True(Settings.Get().game.IsReplaying());
+		Action give = new Action();
+		give.player = new ActionsOverPlayer();
+		give.player.giveItems = new ActionPlayerGiveItems();
+		give.player.giveItems.on = true;
+		give.player.giveItems.items = new[] { Settings.Get().items.referencesNotes[3] };
+		Trigger("Trigger Note", 5, give);
+
+		EngineHost.Hold(KeyCode.W);
+		Assert.True(StepUntil(() => EngineHost.LoadedScene == Scenes.MainMenu, 600));
+		Assert.Null(RecordSaves.Load());
+		Assert.Contains("<id>NotesAmount0</id><value>1</value>", File.ReadAllText(Path.Combine(data, "persistence")));
+	}
+
+	[Fact]
 	public void GameSpeedActionsScaleTheGameTimeAndPlayLocksTheCursor()
 	{
 		StartMainMenu();
