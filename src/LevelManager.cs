@@ -417,7 +417,8 @@ public class LevelManager : MonoBehaviour {
 			Debug.Log("There is not a start checkpoint assigned."+
 				" Set one on defaultStartCheckpoint (Level Manager)");
 		// Loading true marks a fresh start. RestartGame loads with false.
-		checkPointStart.Load(true);
+		if (checkPointStart != null)
+			checkPointStart.Load(true);
 		
 		GoalManager.Work();
 		AudioManager.PlayCurrentMusic();
@@ -431,7 +432,8 @@ public class LevelManager : MonoBehaviour {
 		// If the respawn does not exist, default one is used.
 		if (checkPointStart == null)
 			checkPointStart = defaultStartCheckpoint;
-		checkPointStart.Load(false);
+		if (checkPointStart != null)
+			checkPointStart.Load(false);
 
 		Cameras camerasCurrent = Cameras.Get();
 		if (camerasCurrent != null)
