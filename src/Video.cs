@@ -150,7 +150,7 @@ public class Video : BasicObject {
 		
 		
 		// The object is destroyed on the first frame after Play in which the movie no longer
-		// reports playing.
+		// reports playing, unless it was paused.
 		if (destroyAfterPlayCurrent) {
 			if (! IsPlaying()) {
 				Destroy(gameObject);
@@ -210,6 +210,9 @@ public class Video : BasicObject {
 		
 		
 		movie.Pause();
+		
+		// A paused movie does not report playing; the next Play resumes it and the wait to destroy.
+		destroyAfterPlayCurrent = false;
 	}
 	
 	public void Stop () {

@@ -362,6 +362,10 @@ public class ScreenTests : GameTest
 		Assert.Contains("movie intro es", EngineHost.Events);
 		Assert.Single(Drawn("intro es"));
 		Assert.Equal(0.5f, sound.volume, 3);
+		Run(Videos(new Video[0], new[] { video }, new Video[0]));
+		Step(30);
+		Assert.True(video != null);
+		Run(Videos(new[] { video }, new Video[0], new Video[0]));
 		Step(80);
 		Assert.True(video.IsPlaying());
 		Assert.True(StepUntil(() => video == null, 20));
