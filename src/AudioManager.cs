@@ -562,7 +562,7 @@ public class AudioManager : MonoBehaviour {
 		// Zero or negative duration: the volume is set at once with no tween; the fade stays on to
 		// hold the new percent, unless it is to return to the original at once.
 		if (this.musicFadeTimeDuration <= 0) {
-			musicFadeNewVolumePercentOriginal = this.musicFadeNewVolumePercent;
+			musicFadeNewVolumePercentOriginal = volumePercent;
 			this.musicFadeOn = !this.musicFadeReturnToOriginalVolumeWhenEnd;
 		} else {
 			musicFadeNewVolumePercentOriginal = 100;
@@ -577,7 +577,7 @@ public class AudioManager : MonoBehaviour {
 		
 		float val = SSUtils.GetPercentValue(
 			musicFadeNewVolumePercentOriginal,
-			this.musicFadeNewVolumePercent,
+			0,
 			this.musicVolumeOriginal
 		);
 		

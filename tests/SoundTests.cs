@@ -178,6 +178,8 @@ public class SoundTests : GameTest
 			factor.useFadeOff = true;
 			factor.fadeOffSpeed = 1;
 		});
+		AudioManager.ChangeMusicVolume(50, 0, false);
+		Assert.Equal(0.4f, music.volume, 3);
 		Fire(MusicVolume(50, 0));
 		Step(10);
 		Assert.Equal(0.4f, music.volume, 3);
