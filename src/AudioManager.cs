@@ -386,10 +386,17 @@ public class AudioManager : MonoBehaviour {
 		
 		// ---
 		
+		// The track leaving gets back its own volume and pitch, so they are read afresh when it plays again.
+		if (this.musicCurrent != null) {
+			this.musicCurrent.volume = this.musicVolumeOriginal;
+			this.musicCurrent.pitch = this.musicPitchOriginal;
+		}
+		
 		this.musicCurrent = newMusic;
 		
 		// ---
 		
+		this.musicVolumeOriginal = this.musicCurrent.volume;
 		this.musicPitchOriginal = this.musicCurrent.pitch;
 		
 		// ---
