@@ -28,7 +28,7 @@ using UnityEngine;
 				return;
 			}
 		}
-		soundCurrent.Play(true, settings.items.pageSoundStartDelay);
+		soundCurrent.Play(settings != null, settings != null ? settings.items.pageSoundStartDelay : 0.0F);
 	}
 	
 	public void StopSound()
@@ -39,7 +39,7 @@ using UnityEngine;
 		// A playing sound fades out; one that is not playing is stopped at once.
 		if (soundCurrent.IsPlaying()) {
 			Settings settings = Settings.Get();
-			soundCurrent.Stop(settings.items.pageSoundStopFadeDuration, false);
+			soundCurrent.Stop(settings != null ? settings.items.pageSoundStopFadeDuration : soundCurrent.fadeDurationWhenStop, false);
 		} else {
 			soundCurrent.StopNow();
 		}
