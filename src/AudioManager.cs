@@ -386,10 +386,17 @@ public class AudioManager : MonoBehaviour {
 		
 		// ---
 		
+		// The track leaving gets back its own volume and pitch, so they are read afresh when it plays again.
+		if (this.musicCurrent != null) {
+			this.musicCurrent.volume = this.musicVolumeOriginal;
+			this.musicCurrent.pitch = this.musicPitchOriginal;
+		}
+		
 		this.musicCurrent = newMusic;
 		
 		// ---
 		
+		this.musicVolumeOriginal = this.musicCurrent.volume;
 		this.musicPitchOriginal = this.musicCurrent.pitch;
 		
 		// ---
@@ -562,7 +569,7 @@ public class AudioManager : MonoBehaviour {
 		// Zero or negative duration: the volume is set at once with no tween; the fade stays on to
 		// hold the new percent, unless it is to return to the original at once.
 		if (this.musicFadeTimeDuration <= 0) {
-			musicFadeNewVolumePercentOriginal = this.musicFadeNewVolumePercent;
+			musicFadeNewVolumePercentOriginal = volumePercent;
 			this.musicFadeOn = !this.musicFadeReturnToOriginalVolumeWhenEnd;
 		} else {
 			musicFadeNewVolumePercentOriginal = 100;
@@ -577,7 +584,7 @@ public class AudioManager : MonoBehaviour {
 		
 		float val = SSUtils.GetPercentValue(
 			musicFadeNewVolumePercentOriginal,
-			this.musicFadeNewVolumePercent,
+			0,
 			this.musicVolumeOriginal
 		);
 		
