@@ -134,7 +134,7 @@ public class AreaManager : MonoBehaviour
 	public void RemoveMember(Area areaToRemove)
 	{
 		Area[] areas = null;
-		if(areaToRemove.GetType() == typeof(AreaPlayerBase))
+		if(areaToRemove is AreaPlayerBase)
 		{
 			areas = areasPlayer;
 		}
@@ -156,11 +156,11 @@ public class AreaManager : MonoBehaviour
 			new_i++;
 		}
 		
-		// Sizes the array.
-		areas = new Area[new_i];
-		for(i = 0; i < areas.Length; i++)
+		// Sizes the array that the area was taken from.
+		areasPlayer = new AreaPlayerBase[new_i];
+		for(i = 0; i < areasPlayer.Length; i++)
 		{
-			areas[i] = auxAreas[i];
+			areasPlayer[i] = auxAreas[i] as AreaPlayerBase;
 		}
 	}
 	

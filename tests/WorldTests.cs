@@ -481,6 +481,13 @@ public class WorldTests : GameTest
 		Hold(KeyCode.W, 30);
 		Assert.True(PlayerController.Get().transform.position.z > 2);
 		Assert.Equal(AudioManager.ListeningLayer.Default, AudioManager.Get().listeningLayer);
+
+		Assert.True(AreaManager.Remove(below));
+		below.checking = true;
+		float z = PlayerController.Get().transform.position.z;
+		Hold(KeyCode.W, 30);
+		Assert.True(PlayerController.Get().transform.position.z > z + 2);
+		Assert.Equal(AudioManager.ListeningLayer.Default, AudioManager.Get().listeningLayer);
 	}
 
 	static AuditoriumEnemyRigid Sentry(string name, Transform parent, float x, float y)
