@@ -70,7 +70,9 @@ public class MapManager : BasicObject
 
 	public bool PlayerIsInAvailableCell()
 	{
-		// Unlike PlayerIsOnRange, this does not test pathCurrent for null.
+		if (pathCurrent == null)
+			return false;
+
 		return pathCurrent.CellIsAvailable(playerColumn, playerRow);
 	}
 
