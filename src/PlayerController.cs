@@ -159,9 +159,10 @@ public class PlayerController: BasicObject
 		UpdateInventory();
 		UpdateLook();
 		
-		// The vertical step can start a death plot. Returning here skips movement, interactions
-		// and the restore in UpdateAttributesEnd for that frame.
+		// The vertical step can start a death plot. Returning here skips movement and
+		// interactions for that frame, but still drops the area modifiers in UpdateAttributesEnd.
 		if(!UpdateVerticalMovements()) {
+			UpdateAttributesEnd();
 			return;
 		}
 		
@@ -1502,10 +1503,10 @@ public class PlayerController: BasicObject
 
 			breadLastPositionOffset = V3.SetXYResetZ(positionOffsetX, positionOffsetY);
 			
-			// Only the vertical part moves the head. The item holder follows at
-			// breadVerticalOpeningSizeItemsFactor (0.95) of it, so held items lag slightly.
+			// Only the vertical part moves the head. The item holder follows both parts at
+			// breadVerticalOpeningSizeItemsFactor (0.95) of them, so held items sway and lag slightly.
 			structure.head.localPosition = V3.SetYResetXZ(breadLastPositionOffset.y);
-			structure.inventoryItems.localPosition = V3.SetYResetXZ(breadLastPositionOffset.y * attributes.breadVerticalOpeningSizeItemsFactor);
+			structure.inventoryItems.localPosition = V3.SetXYResetZ(breadLastPositionOffset.x * attributes.breadVerticalOpeningSizeItemsFactor, breadLastPositionOffset.y * attributes.breadVerticalOpeningSizeItemsFactor);
 		}
 		else {
 			if(breadTimeCurrent != 0F) {
