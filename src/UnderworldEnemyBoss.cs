@@ -86,6 +86,8 @@ public class UnderworldEnemyBoss : Character
     ///---
     public Sound          exploringSoundCurrent;
 
+    private int           circuitsSkipped;
+
     private void Start()
     {
         StartCharacter();
@@ -284,10 +286,12 @@ public class UnderworldEnemyBoss : Character
         circuitCurrentIndex     = newCircuitIndex;
         var newCircuit          = circuits[circuitCurrentIndex];
 
-        // A plain walk leg has no duration, no animation check and no timed actions. When the
-        // player is outside areaPlayerClose, that leg is done at once by snapping to its target,
-        // and the next circuit starts right away. This only happens when a player exists.
-        if(newCircuit.gotoLocation && !newCircuit.useDuration && !newCircuit.checkIfAnimationEnds && newCircuit.actionsOverTime.Length <= 0)
+        // A plain walk leg has a location, no duration, no animation check and no timed actions.
+        // When the player is outside areaPlayerClose, that leg is done at once by snapping to its
+        // target, and the next circuit starts right away. This only happens when a player exists.
+        // No more legs than there are circuits are skipped in one call, so a loop of plain legs
+        // only comes round once and then walks its next leg.
+        if(newCircuit.location != null && newCircuit.gotoLocation && !newCircuit.useDuration && !newCircuit.checkIfAnimationEnds && newCircuit.actionsOverTime.Length <= 0 && circuitsSkipped < circuits.Length)
         {
             var playerController = PlayerController.Get();
             if(playerController != null && !CheckAreaCollision(playerController.transform.position, areaPlayerClose))
@@ -296,7 +300,9 @@ public class UnderworldEnemyBoss : Character
                 transform.position = V3.SetXZ(transform.position, toPosition.x, toPosition.z);
 
                 // Recurses so consecutive plain legs are all skipped in one call.
+                circuitsSkipped++;
                 StartCircuit(newCircuit.nextCircuitIndex);
+                circuitsSkipped--;
                 return;
             }
         }

@@ -97,11 +97,11 @@ public class EnemyTests : GameTest
 		Step(1);
 	}
 
-	static Action Wake(Character character)
+	static Action Wake(params Character[] characters)
 	{
 		Action wake = new Action();
 		wake.characters = new[] { new ActionsOverCharacters() };
-		wake.characters[0].characters = new[] { character };
+		wake.characters[0].characters = characters;
 		wake.characters[0].changeState = ActionsOverCharacters.ActionsOverCharactersChangeState.WakeUp;
 		return wake;
 	}
@@ -443,5 +443,55 @@ public class EnemyTests : GameTest
 		Step(60);
 		Assert.InRange(boss.transform.position.z, 5, 8);
 		Assert.Equal(new[] { "animate freeze", "animate walk", "play thud", "play moan", "animate scream", "animate walk", "play thud", "play moan", "animate scream", "animate walk", "play thud" }, Seen());
+	}
+
+	/// <summary>
+	/// A roaming boss at x on the grid's first row, with its clips and areas: it arrives within
+	/// half a metre and counts the player close within 3 m.
+	/// </summary>
+	static UnderworldEnemyBoss Roamer(float x, params UnderworldEnemyBoss.Circuit[] circuits)
+	{
+		UnderworldEnemyBoss boss = Scenes.Make("Roamer", World(), x, 0, 10).AddComponent<UnderworldEnemyBoss>();
+		AnimationClip[] clips = Clips(boss.gameObject, "freeze", "idle", "walk");
+		boss.animator = boss.GetComponent<Animation>();
+		boss.animationFreeze = clips[0];
+		boss.animationIdle = clips[1];
+		boss.animationWalk = clips[2];
+		boss.areaWalkArrive = Area("Walk", boss.transform, 1);
+		boss.areaPlayerCollisionMin = Area("Min", boss.transform, 4);
+		boss.areaPlayerCollisionMax = Area("Max", boss.transform, 12);
+		boss.areaPlayerClose = Area("Close", boss.transform, 6);
+		boss.circuits = circuits;
+		return boss;
+	}
+
+	/// <summary>A plain leg: a walk to a place, then the next circuit.</summary>
+	static UnderworldEnemyBoss.Circuit Leg(PathCell location, int next)
+	{
+		UnderworldEnemyBoss.Circuit leg = new UnderworldEnemyBoss.Circuit();
+		leg.location = location;
+		leg.nextCircuitIndex = next;
+		return leg;
+	}
+
+	[Fact]
+	public void TheRoamingBossFarFromThePlayerWalksALoopOfPlainLegsAndStandsOnALegWithoutAPlace()
+	{
+		PlayStage();
+		PathManager path = Grid();
+		UnderworldEnemyBoss looping = Roamer(-4, Leg(path.GetCell(3, 3), 1), Leg(path.GetCell(3, 0), 0));
+		UnderworldEnemyBoss placeless = Roamer(4, Leg(null, 0));
+		Step(1);
+		Run(Wake(looping, placeless));
+		Assert.Equal(UnderworldEnemyBoss.State.InCircuit, looping.state);
+		Assert.Equal(0, looping.circuitCurrentIndex);
+		Step(60);
+		Assert.InRange(looping.transform.position.z, 5, 9);
+		Assert.True(StepUntil(() => looping.circuitCurrentIndex == 1, 240));
+		Step(60);
+		Assert.InRange(looping.transform.position.z, 5, 9);
+
+		Assert.Equal(UnderworldEnemyBoss.State.InCircuit, placeless.state);
+		Assert.Equal(V3.SetXYZ(4, 0, 10), placeless.transform.position);
 	}
 }
