@@ -549,7 +549,7 @@ public class AbyssEnemySearcher : Character
 				if(stepCurrent.availableWhenLost == false)
 					continue;
 
-				if(stepCurrent.gotoLocation == false)
+				if(stepCurrent.location == null || stepCurrent.gotoLocation == false)
 					continue;
 
 				float distance = SSUtils.GetDistance2D(transform.position, stepCurrent.location.transform.position);
@@ -616,10 +616,10 @@ public class AbyssEnemySearcher : Character
 		circuitCurrentIndex = newCircuitIndex;
 		circuitCurrentStep = newStep;
 
-		if(circuitCurrentStep.useDuration == true)
+		if(circuitCurrentStep != null && circuitCurrentStep.useDuration == true)
 			StartStateTimer(circuitCurrentStep.duration);
 
-		if(circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation == true)
+		if(circuitCurrentStep != null && circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation == true)
 			PlayAnimation(animationWalk);
 		else
 			PlayAnimation(animationIdle);

@@ -536,14 +536,13 @@ public class AuditoriumEnemySearcher : Character {
 	void StartCircuit (int newCircuitIndex)
 	{
 		circuitCurrentIndex = newCircuitIndex;
-		// GetNewStep returns null for a circuit with no steps, and the line after it then reads a
-		// null step.
+		// GetNewStep returns null for a circuit with no steps, and the enemy then stands idle.
 		circuitCurrentStep = circuits [circuitCurrentIndex].GetNewStep ();
-		if (circuitCurrentStep.useDuration) {
+		if (circuitCurrentStep != null && circuitCurrentStep.useDuration) {
 			StartStateTimer (circuitCurrentStep.duration);
 		}
 
-		if (circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation) {
+		if (circuitCurrentStep != null && circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation) {
 			PlayAnimation (animationWalk);
 		} else {
 			PlayAnimation (animationIdle);

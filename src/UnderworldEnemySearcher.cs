@@ -476,10 +476,9 @@ public class UnderworldEnemySearcher : Character
 
                 if (!step.availableWhenLost)
                     continue;
-                if (!step.gotoLocation)
+                if (step.location == null || !step.gotoLocation)
                     continue;
 
-                // Requires step.location to be set on every eligible step.
                 float distance = SSUtils.GetDistance2D(transform.position, step.location.transform.position);
                 if (circuitCurrentIndex == -1 || distance < distanceCurrent)
                 {
@@ -527,10 +526,10 @@ public class UnderworldEnemySearcher : Character
     {
         circuitCurrentIndex = newCircuitIndex;
         circuitCurrentStep = newStep;
-        if (circuitCurrentStep.useDuration)
+        if (circuitCurrentStep != null && circuitCurrentStep.useDuration)
             StartStateTimer(circuitCurrentStep.duration);
 
-        if (circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation)
+        if (circuitCurrentStep != null && circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation)
         {
             PlayAnimation(animationWalk);
         }
@@ -549,8 +548,8 @@ public class UnderworldEnemySearcher : Character
     {
         if (circuitCurrentStep.whenFinishGotoNextCircuit)
         {
-            // nextCircuitIndex is used unchecked, and a next circuit with no steps gives a null
-            // step that StartCircuit would dereference.
+            // nextCircuitIndex is used unchecked; a next circuit with no steps gives a null step,
+            // which stands still.
             StartCircuit(circuitCurrentStep.nextCircuitIndex, circuits[circuitCurrentStep.nextCircuitIndex].GetNewStep());
         }
         else

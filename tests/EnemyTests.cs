@@ -250,6 +250,42 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void LostSearchersPassOverAStepWithoutAPlaceAndStandStillOnAnEmptyCircuit()
+	{
+		PlayStage();
+		PathManager path = Grid();
+		// Each has a step without a place, and a step two cells ahead that leads to an empty circuit.
+		AbyssEnemySearcher abyss = Searcher<AbyssEnemySearcher>(-4, 10, 1);
+		abyss.animationPresentation = null;
+		abyss.circuits = new[] { new AbyssEnemySearcher.Circuit(), new AbyssEnemySearcher.Circuit(), new AbyssEnemySearcher.Circuit() };
+		abyss.circuits[0].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
+		abyss.circuits[1].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
+		abyss.circuits[1].steps[0].location = path.GetCell(3, 2);
+		abyss.circuits[1].steps[0].whenFinishGotoNextCircuit = true;
+		abyss.circuits[1].steps[0].nextCircuitIndex = 2;
+		UnderworldEnemySearcher underworld = Searcher<UnderworldEnemySearcher>(4, 10, 1);
+		underworld.animationPresentation = null;
+		underworld.circuits = new[] { new UnderworldEnemySearcher.Circuit(), new UnderworldEnemySearcher.Circuit(), new UnderworldEnemySearcher.Circuit() };
+		underworld.circuits[0].steps = new[] { new UnderworldEnemySearcher.CircuitStep() };
+		underworld.circuits[1].steps = new[] { new UnderworldEnemySearcher.CircuitStep() };
+		underworld.circuits[1].steps[0].location = path.GetCell(7, 2);
+		underworld.circuits[1].steps[0].whenFinishGotoNextCircuit = true;
+		underworld.circuits[1].steps[0].nextCircuitIndex = 2;
+		Step(1);
+		Run(Wake(abyss, underworld));
+		Assert.Equal(1, abyss.circuitCurrentIndex);
+		Assert.Equal(1, underworld.circuitCurrentIndex);
+		Assert.True(StepUntil(() => abyss.circuitCurrentIndex == 2 && underworld.circuitCurrentIndex == 2, 120));
+		Step(60);
+		Assert.Null(abyss.circuitCurrentStep);
+		Assert.Null(underworld.circuitCurrentStep);
+		Assert.Equal(6.5f, abyss.transform.position.z, 1);
+		Assert.Equal(6.5f, underworld.transform.position.z, 1);
+		Assert.Equal(AbyssEnemySearcher.State.InCircuit, abyss.state);
+		Assert.Equal(UnderworldEnemySearcher.State.InCircuit, underworld.state);
+	}
+
+	[Fact]
 	public void TheAuditoriumSearcherStuckOnItsCircuitPatrolsRandomGridStepsEasingItsSpeed()
 	{
 		PlayStage();
