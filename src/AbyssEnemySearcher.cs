@@ -233,13 +233,11 @@ public class AbyssEnemySearcher : Character
 						presentationEffectAtEnd.Make();
 
 					// The scan during the presentation may already have found the player. In that
-					// case the enemy chases instead of patrolling.
+					// case the enemy chases at once instead of waiting to patrol.
 					if(targetCurrentLocaliced == true)
 						RunToCurrentTarget();
-					else if(lookForCircuitAtStart == true)
-						LookForCircuit();
 					else
-						SetCurrentCircuit();
+						SetState(AbyssEnemySearcher.State.PresentingWait);
 				}
 
 				break;

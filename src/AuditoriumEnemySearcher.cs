@@ -216,7 +216,7 @@ public class AuditoriumEnemySearcher : Character {
 				if (targetCurrentLocaliced) {
 					RunToCurrentTarget ();
 				} else {
-					SetState (AuditoriumEnemyState.Patrol);
+					SetState (AuditoriumEnemyState.PresentingWait);
 				}
 			}
 			break;

@@ -211,13 +211,9 @@ public class UnderworldEnemySearcher : Character
                     {
                         RunToCurrentTarget();
                     }
-                    else if(lookForCircuitAtStart)
-                    {
-                        LookForCircuit();
-                    }
                     else
                     {
-                        SetCurrentCircuit();
+                        SetState(State.PresentingWait);
                     }
                 }
                 break;

@@ -200,12 +200,15 @@ public class EnemyTests : GameTest
 		searcher.circuits[0].steps[0].nextCircuitIndex = 1;
 		searcher.circuits[1].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
 		searcher.circuits[1].steps[0].location = path.GetCell(5, 3);
+		searcher.presentationWaitAfterDuration = 0.5f;
 		Step(1);
 		Assert.Equal(AbyssEnemySearcher.State.Freeze, searcher.state);
 
 		Run(Wake(searcher));
 		Assert.Equal(AbyssEnemySearcher.State.Presenting, searcher.state);
 		Step(70);
+		Assert.Equal(AbyssEnemySearcher.State.PresentingWait, searcher.state);
+		Step(30);
 		Assert.Equal(AbyssEnemySearcher.State.InCircuit, searcher.state);
 		Assert.True(StepUntil(() => SSUtils.GetDistance2D(searcher.transform.position, V3.SetXYZ(0, 0, 10)) < 0.5f, 180));
 		Assert.True(StepUntil(() => searcher.state == AbyssEnemySearcher.State.Warning, 120));
@@ -215,7 +218,7 @@ public class EnemyTests : GameTest
 		Assert.Equal(LevelManager.State.Idle, LevelManager.Get().state);
 		Step(30);
 		Assert.Equal(LevelManager.State.WaitAfterInstantDead, LevelManager.Get().state);
-		Assert.Equal(new[] { "animate freeze", "animate presentation", "animate walk", "animate walk", "play growl", "animate warning", "animate run", "play bite", "animate attack" }, Seen());
+		Assert.Equal(new[] { "animate freeze", "animate presentation", "animate idle", "animate walk", "animate walk", "play growl", "animate warning", "animate run", "play bite", "animate attack" }, Seen());
 	}
 
 	[Fact]
