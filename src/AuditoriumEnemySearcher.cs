@@ -322,9 +322,9 @@ public class AuditoriumEnemySearcher : Character {
 			} else if (CheckTargetOutOfRange ()) {
 				SetState (AuditoriumEnemyState.Attack);
 			} else {
-				// Stuck patrols pick a new step; this check runs even for steps that wait in
-				// place, where little movement restarts them each interval.
-				if (UpdateTravelCheck ()) {
+				// Stuck patrols pick a new step; as in the circuit, only a step that walks is
+				// checked, so one that waits in place keeps its wait.
+				if (patrolCurrentStep != null && patrolCurrentStep.gotoLocation && UpdateTravelCheck ()) {
 					StartNewPatrol ();
 				} else {
 					CheckAndPlaySoundEffects ();

@@ -331,6 +331,32 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void TheAuditoriumSearcherWaitsAfterItsPresentationAndWaitsOutAPatrolWaitInPlace()
+	{
+		PlayStage();
+		PathManager path = Grid();
+		AuditoriumEnemySearcher searcher = Searcher<AuditoriumEnemySearcher>(0, 10, 1);
+		searcher.paths = path;
+		searcher.presentationWaitAfterDuration = 0.5f;
+		searcher.patrolMoveSteps = new RangeInt(2, 2);
+		searcher.patrolChancesToMove = 0;
+		searcher.patrolWaitDuration.min = searcher.patrolWaitDuration.max = 3;
+		searcher.speedChangeAcceleration = 1;
+		Step(1);
+		Run(Wake(searcher));
+		Step(70);
+		Assert.Equal(AuditoriumEnemySearcher.AuditoriumEnemyState.PresentingWait, searcher.state);
+		Step(30);
+		Assert.Equal(AuditoriumEnemySearcher.AuditoriumEnemyState.Patrol, searcher.state);
+
+		// Its first patrol step waits three seconds in place, well past the stuck check; the next walks.
+		searcher.patrolChancesToMove = 100;
+		Step(150);
+		Assert.Equal(0, searcher.speedCurrent);
+		Assert.True(StepUntil(() => searcher.speedCurrent > 0, 60));
+	}
+
+	[Fact]
 	public void TheBossTauntsAndAttacksFarUntilItsColumnBreaksThenDies()
 	{
 		PlayStage();
