@@ -1015,11 +1015,11 @@ public class AuditoriumEnemySearcher : Character {
 
 	/// <summary>
 	/// Clamps originalValues to the overlap with restrictingValues; returns false when they do not
-	/// overlap. A min equal to the restricting max is treated as no overlap.
+	/// overlap. Ranges that only meet at an end overlap in that one value.
 	/// </summary>
 	bool GetInterpolatedValue (ref RangeInt originalValues, RangeInt restrictingValues)
 	{
-		if (originalValues.min >= restrictingValues.max)
+		if (originalValues.min > restrictingValues.max)
 			return false;
 		if (originalValues.max < restrictingValues.min)
 			return false;
