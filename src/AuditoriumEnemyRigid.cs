@@ -194,9 +194,9 @@ public class AuditoriumEnemyRigid : Character {
 				{
 					warningSoundCurrent.Play();
 				}
-				// Volume = max × (current / end) / timeToAttack. With max 1, end 1.5 and current
-				// 0.75, that is 0.5 / 1.5 ≈ 0.33.
-				warningSoundCurrent.SetVolume(AuditoriumEnemyRigidManager.GetSoundVolumeMax()*(stateTimeCurrent/stateTimeEnd)/AuditoriumEnemyRigidManager.GetTimeToAttack());
+				// Volume = max × (current / end), end being the manager's time to attack. With max 1,
+				// end 1.5 and current 0.75, that is 0.5.
+				warningSoundCurrent.SetVolume(AuditoriumEnemyRigidManager.GetSoundVolumeMax()*(stateTimeCurrent/stateTimeEnd));
 			}
 		}
 	}
