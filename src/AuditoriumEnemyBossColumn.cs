@@ -9,7 +9,8 @@ public class AuditoriumEnemyBossColumn : BasicObject {
 	{
 		Idle,
 		Damaged,
-		Breaking
+		Breaking,
+		Broken
 	}
 	
 	public Animation animator;
@@ -66,6 +67,11 @@ public class AuditoriumEnemyBossColumn : BasicObject {
 		
 			animationTimePrevious = animator[animator.clip.name].time;
 		}
+		
+		if(state == State.Breaking && !animator.isPlaying)
+		{
+			SetState(State.Broken);
+		}
 	}
 	
 	/// <summary>
@@ -94,7 +100,7 @@ public class AuditoriumEnemyBossColumn : BasicObject {
 	
 	public bool IsAlive()
 	{
-		return state != State.Breaking;
+		return state != State.Breaking && state != State.Broken;
 	}
 	
 	void SetState(State newState)
@@ -113,6 +119,11 @@ public class AuditoriumEnemyBossColumn : BasicObject {
 			whenBreak.Shoot();
 			
 			PlayAnimation(animationBreaking);
+			break;
+		case State.Broken:
+			whenBreakingEnds.Shoot();
+			
+			PlayAnimation(animationBroken);
 			break;
 		}
 		state = newState;
