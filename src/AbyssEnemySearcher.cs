@@ -233,13 +233,11 @@ public class AbyssEnemySearcher : Character
 						presentationEffectAtEnd.Make();
 
 					// The scan during the presentation may already have found the player. In that
-					// case the enemy chases instead of patrolling.
+					// case the enemy chases at once instead of waiting to patrol.
 					if(targetCurrentLocaliced == true)
 						RunToCurrentTarget();
-					else if(lookForCircuitAtStart == true)
-						LookForCircuit();
 					else
-						SetCurrentCircuit();
+						SetState(AbyssEnemySearcher.State.PresentingWait);
 				}
 
 				break;
@@ -549,7 +547,7 @@ public class AbyssEnemySearcher : Character
 				if(stepCurrent.availableWhenLost == false)
 					continue;
 
-				if(stepCurrent.gotoLocation == false)
+				if(stepCurrent.location == null || stepCurrent.gotoLocation == false)
 					continue;
 
 				float distance = SSUtils.GetDistance2D(transform.position, stepCurrent.location.transform.position);
@@ -616,10 +614,10 @@ public class AbyssEnemySearcher : Character
 		circuitCurrentIndex = newCircuitIndex;
 		circuitCurrentStep = newStep;
 
-		if(circuitCurrentStep.useDuration == true)
+		if(circuitCurrentStep != null && circuitCurrentStep.useDuration == true)
 			StartStateTimer(circuitCurrentStep.duration);
 
-		if(circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation == true)
+		if(circuitCurrentStep != null && circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation == true)
 			PlayAnimation(animationWalk);
 		else
 			PlayAnimation(animationIdle);

@@ -216,7 +216,7 @@ public class AuditoriumEnemySearcher : Character {
 				if (targetCurrentLocaliced) {
 					RunToCurrentTarget ();
 				} else {
-					SetState (AuditoriumEnemyState.Patrol);
+					SetState (AuditoriumEnemyState.PresentingWait);
 				}
 			}
 			break;
@@ -322,9 +322,9 @@ public class AuditoriumEnemySearcher : Character {
 			} else if (CheckTargetOutOfRange ()) {
 				SetState (AuditoriumEnemyState.Attack);
 			} else {
-				// Stuck patrols pick a new step; this check runs even for steps that wait in
-				// place, where little movement restarts them each interval.
-				if (UpdateTravelCheck ()) {
+				// Stuck patrols pick a new step; as in the circuit, only a step that walks is
+				// checked, so one that waits in place keeps its wait.
+				if (patrolCurrentStep != null && patrolCurrentStep.gotoLocation && UpdateTravelCheck ()) {
 					StartNewPatrol ();
 				} else {
 					CheckAndPlaySoundEffects ();
@@ -536,14 +536,13 @@ public class AuditoriumEnemySearcher : Character {
 	void StartCircuit (int newCircuitIndex)
 	{
 		circuitCurrentIndex = newCircuitIndex;
-		// GetNewStep returns null for a circuit with no steps, and the line after it then reads a
-		// null step.
+		// GetNewStep returns null for a circuit with no steps, and the enemy then stands idle.
 		circuitCurrentStep = circuits [circuitCurrentIndex].GetNewStep ();
-		if (circuitCurrentStep.useDuration) {
+		if (circuitCurrentStep != null && circuitCurrentStep.useDuration) {
 			StartStateTimer (circuitCurrentStep.duration);
 		}
 
-		if (circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation) {
+		if (circuitCurrentStep != null && circuitCurrentStep.location != null && circuitCurrentStep.gotoLocation) {
 			PlayAnimation (animationWalk);
 		} else {
 			PlayAnimation (animationIdle);
@@ -1016,11 +1015,11 @@ public class AuditoriumEnemySearcher : Character {
 
 	/// <summary>
 	/// Clamps originalValues to the overlap with restrictingValues; returns false when they do not
-	/// overlap. A min equal to the restricting max is treated as no overlap.
+	/// overlap. Ranges that only meet at an end overlap in that one value.
 	/// </summary>
 	bool GetInterpolatedValue (ref RangeInt originalValues, RangeInt restrictingValues)
 	{
-		if (originalValues.min >= restrictingValues.max)
+		if (originalValues.min > restrictingValues.max)
 			return false;
 		if (originalValues.max < restrictingValues.min)
 			return false;

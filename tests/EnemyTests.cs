@@ -97,11 +97,11 @@ public class EnemyTests : GameTest
 		Step(1);
 	}
 
-	static Action Wake(Character character)
+	static Action Wake(params Character[] characters)
 	{
 		Action wake = new Action();
 		wake.characters = new[] { new ActionsOverCharacters() };
-		wake.characters[0].characters = new[] { character };
+		wake.characters[0].characters = characters;
 		wake.characters[0].changeState = ActionsOverCharacters.ActionsOverCharactersChangeState.WakeUp;
 		return wake;
 	}
@@ -200,12 +200,15 @@ public class EnemyTests : GameTest
 		searcher.circuits[0].steps[0].nextCircuitIndex = 1;
 		searcher.circuits[1].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
 		searcher.circuits[1].steps[0].location = path.GetCell(5, 3);
+		searcher.presentationWaitAfterDuration = 0.5f;
 		Step(1);
 		Assert.Equal(AbyssEnemySearcher.State.Freeze, searcher.state);
 
 		Run(Wake(searcher));
 		Assert.Equal(AbyssEnemySearcher.State.Presenting, searcher.state);
 		Step(70);
+		Assert.Equal(AbyssEnemySearcher.State.PresentingWait, searcher.state);
+		Step(30);
 		Assert.Equal(AbyssEnemySearcher.State.InCircuit, searcher.state);
 		Assert.True(StepUntil(() => SSUtils.GetDistance2D(searcher.transform.position, V3.SetXYZ(0, 0, 10)) < 0.5f, 180));
 		Assert.True(StepUntil(() => searcher.state == AbyssEnemySearcher.State.Warning, 120));
@@ -215,7 +218,7 @@ public class EnemyTests : GameTest
 		Assert.Equal(LevelManager.State.Idle, LevelManager.Get().state);
 		Step(30);
 		Assert.Equal(LevelManager.State.WaitAfterInstantDead, LevelManager.Get().state);
-		Assert.Equal(new[] { "animate freeze", "animate presentation", "animate walk", "animate walk", "play growl", "animate warning", "animate run", "play bite", "animate attack" }, Seen());
+		Assert.Equal(new[] { "animate freeze", "animate presentation", "animate idle", "animate walk", "animate walk", "play growl", "animate warning", "animate run", "play bite", "animate attack" }, Seen());
 	}
 
 	[Fact]
@@ -247,6 +250,42 @@ public class EnemyTests : GameTest
 		EngineHost.Release(KeyCode.D);
 		Assert.True(StepUntil(() => searcher.state == UnderworldEnemySearcher.State.Attack, 120));
 		Assert.Equal(new[] { "animate freeze", "animate walk", "play growl", "animate warning", "animate run", "animate walk", "animate idle", "animate run", "play bite", "animate attack" }, Seen());
+	}
+
+	[Fact]
+	public void LostSearchersPassOverAStepWithoutAPlaceAndStandStillOnAnEmptyCircuit()
+	{
+		PlayStage();
+		PathManager path = Grid();
+		// Each has a step without a place, and a step two cells ahead that leads to an empty circuit.
+		AbyssEnemySearcher abyss = Searcher<AbyssEnemySearcher>(-4, 10, 1);
+		abyss.animationPresentation = null;
+		abyss.circuits = new[] { new AbyssEnemySearcher.Circuit(), new AbyssEnemySearcher.Circuit(), new AbyssEnemySearcher.Circuit() };
+		abyss.circuits[0].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
+		abyss.circuits[1].steps = new[] { new AbyssEnemySearcher.CircuitStep() };
+		abyss.circuits[1].steps[0].location = path.GetCell(3, 2);
+		abyss.circuits[1].steps[0].whenFinishGotoNextCircuit = true;
+		abyss.circuits[1].steps[0].nextCircuitIndex = 2;
+		UnderworldEnemySearcher underworld = Searcher<UnderworldEnemySearcher>(4, 10, 1);
+		underworld.animationPresentation = null;
+		underworld.circuits = new[] { new UnderworldEnemySearcher.Circuit(), new UnderworldEnemySearcher.Circuit(), new UnderworldEnemySearcher.Circuit() };
+		underworld.circuits[0].steps = new[] { new UnderworldEnemySearcher.CircuitStep() };
+		underworld.circuits[1].steps = new[] { new UnderworldEnemySearcher.CircuitStep() };
+		underworld.circuits[1].steps[0].location = path.GetCell(7, 2);
+		underworld.circuits[1].steps[0].whenFinishGotoNextCircuit = true;
+		underworld.circuits[1].steps[0].nextCircuitIndex = 2;
+		Step(1);
+		Run(Wake(abyss, underworld));
+		Assert.Equal(1, abyss.circuitCurrentIndex);
+		Assert.Equal(1, underworld.circuitCurrentIndex);
+		Assert.True(StepUntil(() => abyss.circuitCurrentIndex == 2 && underworld.circuitCurrentIndex == 2, 120));
+		Step(60);
+		Assert.Null(abyss.circuitCurrentStep);
+		Assert.Null(underworld.circuitCurrentStep);
+		Assert.Equal(6.5f, abyss.transform.position.z, 1);
+		Assert.Equal(6.5f, underworld.transform.position.z, 1);
+		Assert.Equal(AbyssEnemySearcher.State.InCircuit, abyss.state);
+		Assert.Equal(UnderworldEnemySearcher.State.InCircuit, underworld.state);
 	}
 
 	[Fact]
@@ -289,6 +328,32 @@ public class EnemyTests : GameTest
 		Assert.Equal(3, searcher.speedCurrent);
 		Assert.True(left < -7 && right > 7, left + " " + right);
 		Assert.Equal(AuditoriumEnemySearcher.AuditoriumEnemyState.Patrol, searcher.state);
+	}
+
+	[Fact]
+	public void TheAuditoriumSearcherWaitsAfterItsPresentationAndWaitsOutAPatrolWaitInPlace()
+	{
+		PlayStage();
+		PathManager path = Grid();
+		AuditoriumEnemySearcher searcher = Searcher<AuditoriumEnemySearcher>(0, 10, 1);
+		searcher.paths = path;
+		searcher.presentationWaitAfterDuration = 0.5f;
+		searcher.patrolMoveSteps = new RangeInt(2, 2);
+		searcher.patrolChancesToMove = 0;
+		searcher.patrolWaitDuration.min = searcher.patrolWaitDuration.max = 3;
+		searcher.speedChangeAcceleration = 1;
+		Step(1);
+		Run(Wake(searcher));
+		Step(70);
+		Assert.Equal(AuditoriumEnemySearcher.AuditoriumEnemyState.PresentingWait, searcher.state);
+		Step(30);
+		Assert.Equal(AuditoriumEnemySearcher.AuditoriumEnemyState.Patrol, searcher.state);
+
+		// Its first patrol step waits three seconds in place, well past the stuck check; the next walks.
+		searcher.patrolChancesToMove = 100;
+		Step(150);
+		Assert.Equal(0, searcher.speedCurrent);
+		Assert.True(StepUntil(() => searcher.speedCurrent > 0, 60));
 	}
 
 	[Fact]
@@ -443,5 +508,55 @@ public class EnemyTests : GameTest
 		Step(60);
 		Assert.InRange(boss.transform.position.z, 5, 8);
 		Assert.Equal(new[] { "animate freeze", "animate walk", "play thud", "play moan", "animate scream", "animate walk", "play thud", "play moan", "animate scream", "animate walk", "play thud" }, Seen());
+	}
+
+	/// <summary>
+	/// A roaming boss at x on the grid's first row, with its clips and areas: it arrives within
+	/// half a metre and counts the player close within 3 m.
+	/// </summary>
+	static UnderworldEnemyBoss Roamer(float x, params UnderworldEnemyBoss.Circuit[] circuits)
+	{
+		UnderworldEnemyBoss boss = Scenes.Make("Roamer", World(), x, 0, 10).AddComponent<UnderworldEnemyBoss>();
+		AnimationClip[] clips = Clips(boss.gameObject, "freeze", "idle", "walk");
+		boss.animator = boss.GetComponent<Animation>();
+		boss.animationFreeze = clips[0];
+		boss.animationIdle = clips[1];
+		boss.animationWalk = clips[2];
+		boss.areaWalkArrive = Area("Walk", boss.transform, 1);
+		boss.areaPlayerCollisionMin = Area("Min", boss.transform, 4);
+		boss.areaPlayerCollisionMax = Area("Max", boss.transform, 12);
+		boss.areaPlayerClose = Area("Close", boss.transform, 6);
+		boss.circuits = circuits;
+		return boss;
+	}
+
+	/// <summary>A plain leg: a walk to a place, then the next circuit.</summary>
+	static UnderworldEnemyBoss.Circuit Leg(PathCell location, int next)
+	{
+		UnderworldEnemyBoss.Circuit leg = new UnderworldEnemyBoss.Circuit();
+		leg.location = location;
+		leg.nextCircuitIndex = next;
+		return leg;
+	}
+
+	[Fact]
+	public void TheRoamingBossFarFromThePlayerWalksALoopOfPlainLegsAndStandsOnALegWithoutAPlace()
+	{
+		PlayStage();
+		PathManager path = Grid();
+		UnderworldEnemyBoss looping = Roamer(-4, Leg(path.GetCell(3, 3), 1), Leg(path.GetCell(3, 0), 0));
+		UnderworldEnemyBoss placeless = Roamer(4, Leg(null, 0));
+		Step(1);
+		Run(Wake(looping, placeless));
+		Assert.Equal(UnderworldEnemyBoss.State.InCircuit, looping.state);
+		Assert.Equal(0, looping.circuitCurrentIndex);
+		Step(60);
+		Assert.InRange(looping.transform.position.z, 5, 9);
+		Assert.True(StepUntil(() => looping.circuitCurrentIndex == 1, 240));
+		Step(60);
+		Assert.InRange(looping.transform.position.z, 5, 9);
+
+		Assert.Equal(UnderworldEnemyBoss.State.InCircuit, placeless.state);
+		Assert.Equal(V3.SetXYZ(4, 0, 10), placeless.transform.position);
 	}
 }
