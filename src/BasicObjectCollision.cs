@@ -45,12 +45,13 @@ public class BasicObjectCollision : BasicObject {
 		StartBase ();
 					
 		// The flag prevents the copies from being made again when an instance that already has it
-		// set runs Start.
+		// set runs Start. It is set before the copies are made, so that a copy of this object
+		// itself, which a layer makes when it lists a collider of this object, has it set too.
 		if(!initialized){
+			initialized = true;
 			foreach(Layer sp in layers){
 				sp.Create (transform.position);
 			}
-			initialized = true;
 		}
 	}
 	

@@ -590,6 +590,12 @@ public class WorldTests : GameTest
 		Assert.Equal(2, World().GetComponentsInChildren<Transform>().Count(t => t.parent == World() && (t.name == "Left" || t.name == "Right")));
 		Assert.Equal(new[] { 1f, 2f, 3f }, wall.Get().Select(c => c.transform.position.y).OrderBy(y => y).ToArray());
 		Assert.All(wall.Get(), c => Assert.Equal(2f, c.transform.lossyScale.x));
+
+		// A layer of the object's own collider copies the whole object once, and the copy copies nothing.
+		BasicObjectCollision fence = Put<BasicObjectCollision>("Fence", 0, 0, 12);
+		fence.layers = new[] { new BasicObjectCollision.Layer { colliders = new[] { fence.gameObject.AddComponent<Collider>() }, offsetY = 1 } };
+		Step(3);
+		Assert.Equal(new[] { "Fence", "FenceLayer1" }, EngineHost.FindAll<BasicObjectCollision>().Select(b => b.name).Where(n => n.StartsWith("Fence")).OrderBy(n => n).ToArray());
 	}
 
 	static RenderersWithFade Page(Panel panel, string text, RenderersWithFade.State state)
