@@ -86,9 +86,11 @@ public class InteractiveMovable : Interactive
 			return;
 		}
 		
-		if (rigidbody != null) {
-			rigidbody.useGravity = false;
+		// Without a rigidbody the object is never moved, so there is nothing to settle or push.
+		if (rigidbody == null) {
+			return;
 		}
+		rigidbody.useGravity = false;
 		
 		// beingHold lasts for one frame only. WorkAtHold must call Hold again each frame or the
 		// object counts as left alone next frame.
@@ -142,7 +144,7 @@ public class InteractiveMovable : Interactive
 		if (GameController.IsPlaying()) {
 			// An object hit by a held object wakes up and falls again, even if it had settled.
 			InteractiveMovable interactiveMovable = collisionInfo.gameObject.GetComponent<InteractiveMovable>();
-			if (interactiveMovable != null && interactiveMovable.beingHold) {
+			if (interactiveMovable != null && interactiveMovable.beingHold && IsMoveable()) {
 				ResetGravity();
 			}
 		}

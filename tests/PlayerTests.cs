@@ -320,6 +320,8 @@ public class PlayerTests : GameTest
 		InteractiveMovable crate = Crate(2);
 		crate.holdingSound = Scenes.SoundPrefab("drag", 5);
 		Transform t = crate.transform;
+		// A movable without a rigidbody is never moved, and its updates go on without one.
+		InteractiveMovable post = Interactive<InteractiveMovable>("Post", 3, 0, 3, 1);
 		Step(5);
 		Hold(KeyCode.Mouse0, 10);
 		Assert.Contains("play drag", EngineHost.Events);
@@ -333,6 +335,7 @@ public class PlayerTests : GameTest
 		Hold(KeyCode.Mouse1, 10);
 		Step(10);
 		Assert.InRange(t.position.z, left - 0.3f, left - 0.1f);
+		Assert.Equal(new Vector3(3, 0, 3), post.transform.position);
 	}
 
 	[Fact]
@@ -365,9 +368,13 @@ public class PlayerTests : GameTest
 		InteractiveMovable settled = Interactive<InteractiveMovable>("Settled", 0, 0, 3.7f, 1);
 		settled.gameObject.AddComponent<Rigidbody>();
 		settled.gameObject.AddComponent<BoxCollider>();
+		InteractiveMovable post = Interactive<InteractiveMovable>("Post", -1.2f, 0, 3.7f, 1);
+		post.gameObject.AddComponent<BoxCollider>();
 		Step(5);
 		EngineHost.Hold(KeyCode.Mouse0);
 		Assert.True(StepUntil(() => settled.gravityOn, 30));
+		Step(5);
+		Assert.False(post.gravityOn);
 	}
 
 	// P5
