@@ -230,9 +230,8 @@ public class ItemBase : BasicObject
 									Interpolation.GetValue(transformStyle, time, previousLocalEulerAngles.y, 0.0f, duration),
 									Interpolation.GetValue(transformStyle, time, previousLocalEulerAngles.z, 0.0f, duration));
 			// The animation time is scaled to the clip length; for example, time 1 with duration 2
-			// on a clip of 3 seconds gives 1.5. This line reads the animator and its clip before
-			// the null check below does.
-			animationTime = time * animator.clip.length / duration;
+			// on a clip of 3 seconds gives 1.5. Without an animator or a clip the length is 0.
+			animationTime = time * GetCurrentAnimationDuration() / duration;
 		}
 		
 		// Aplicamos los cambios

@@ -97,6 +97,15 @@ public class ItemTests : GameTest
 		Assert.Same(Inventory.itemGroups[0], Inventory.itemGroupCurrent);
 		Assert.Equal(0, Played("stored"));
 
+		// A turn of the view while it is shown carries the group, which has no animator, along with it.
+		Action turn = new Action();
+		turn.player = new ActionsOverPlayer();
+		turn.player.turnTo = new ActionPlayerTurnTo { target = Scenes.Make("Mark", World(), 5, 1, 5).transform };
+		Scenes.Trigger("Turn", World(), 0, 0, 2, turn);
+		float before = Inventory.itemGroupCurrent.transform.position.x;
+		Step(60);
+		Assert.InRange(Inventory.itemGroupCurrent.transform.position.x, before + 0.5f, before + 2);
+
 		Press(KeyCode.Backspace);
 		Step(60);
 		Assert.Equal(1, Played("stored"));
