@@ -240,6 +240,8 @@ public class StakesLabyrinthTrapSequence : BasicObject
     public void TurnOn()
     {
         itemCurrent = 0;
+        // A turn-off still pending from before is dropped, so the sequence loops again.
+        turnOff = false;
 
         // From Off it waits first; otherwise it restarts showing at once from the first symbol.
         if (state == State.Off)

@@ -385,6 +385,15 @@ public class PuzzleTests : GameTest
 		Assert.Equal(1, Played("sprung"));
 		Assert.True(tiles[0].IsDeactivated() && tiles[1].IsDeactivated());
 		Assert.True(tiles[2].IsActivated());
+
+		// Going to another group and back while a symbol shows leaves the sequence looping after its round.
+		Assert.True(StepUntil(() => sequence.state == StakesLabyrinthTrapSequence.State.ShowingSymbol && sequence.itemCurrent == 1, 150));
+		Vector3 at = PlayerController.Get().transform.position;
+		Scenes.Trigger("Back", World(), at.x, at.z, 2, SetTrapGroup(Part<StakesLabyrinthTrapGroup>("Other")), SetTrapGroup(group));
+		Step(1);
+		Assert.Equal(0, sequence.itemCurrent);
+		Step(110);
+		Assert.Equal(StakesLabyrinthTrapSequence.State.WaitingToShowSymbols, sequence.state);
 	}
 
 	[Fact]
