@@ -68,14 +68,18 @@ public class DynamicObject : BasicObject {
 
 	/// <summary>
 	/// Missing endpoints are filled with generated locations at the object's current position, so
-	/// that circuit stays in place until locations are assigned.
+	/// that circuit stays in place until locations are assigned. With no circuit manager none can
+	/// be generated: the endpoint stays missing and the object stays where it is.
 	/// </summary>
 	void CheckAndCreateLocations(DynamicObjectCircuit circuit){
+		CircuitLocation location;
 		if(circuit.startLocation == null){
-			circuit.startLocation = CircuitManager.CreateLocation(transform.position, transform.rotation, name + "StartLocation", CircuitManager.AutoLocation.Start).transform;
+			location = CircuitManager.CreateLocation(transform.position, transform.rotation, name + "StartLocation", CircuitManager.AutoLocation.Start);
+			circuit.startLocation = (location != null) ? location.transform : null;
 		}
 		if(circuit.endLocation == null){
-			circuit.endLocation = CircuitManager.CreateLocation(transform.position, transform.rotation, name + "EndLocation", CircuitManager.AutoLocation.End).transform;
+			location = CircuitManager.CreateLocation(transform.position, transform.rotation, name + "EndLocation", CircuitManager.AutoLocation.End);
+			circuit.endLocation = (location != null) ? location.transform : null;
 		}
 	}
 
@@ -112,7 +116,9 @@ public class DynamicObject : BasicObject {
 	}
 
 	void SetPositionFromCircuit(DynamicObjectCircuit circuit){
-		transform.position = V3.Set (circuit.GetNewPosition ());
+		if(circuit.startLocation != null && circuit.endLocation != null){
+			transform.position = V3.Set (circuit.GetNewPosition ());
+		}
 	}
 
 	public void SetCurrentCircuit(int newCircuitIndex){
@@ -146,7 +152,9 @@ public class DynamicObject : BasicObject {
 		if(CircuitIsAvailable(currentCircuitIndex)){
 			DynamicObjectCircuit circuit = circuits[currentCircuitIndex];
 			CheckAndCreateLocations (circuit);	
-			transform.position = V3.Set (circuit.GetStartPosition());
+			if(circuit.startLocation != null && circuit.endLocation != null){
+				transform.position = V3.Set (circuit.GetStartPosition());
+			}
 		}
 	}
 
@@ -154,7 +162,9 @@ public class DynamicObject : BasicObject {
 		if(CircuitIsAvailable(currentCircuitIndex)){
 			DynamicObjectCircuit circuit = circuits[currentCircuitIndex];
 			CheckAndCreateLocations (circuit);	
-			transform.position = V3.Set (circuit.GetEndPosition());
+			if(circuit.startLocation != null && circuit.endLocation != null){
+				transform.position = V3.Set (circuit.GetEndPosition());
+			}
 		}
 	}
 	

@@ -196,6 +196,22 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void CircuitWithAMissingEndpointAndNoManagerToMakeItRunsInPlace()
+	{
+		StartMainMenu();
+		DynamicObject lift = Scenes.Make("Lift", null, 2, 0, 4).AddComponent<DynamicObject>();
+		lift.updateOnlyWhenGameIsPlaying = false;
+		lift.circuits = new[] { new DynamicObjectCircuit { endLocation = Scenes.Make("Top", null, 2, 5, 4).transform, actionsWhenFinish = Group(DropSound("stay")) } };
+		Step(1);
+
+		lift.TurnOnCircuit();
+		Step(2);
+		Assert.Equal(1, Played("stay"));
+		Assert.True(lift.IsIdle());
+		Assert.Equal(new Vector3(2, 0, 4), lift.transform.position);
+	}
+
+	[Fact]
 	public void ThePlayerRidesAMovingCollisionAlongItsCircuitAndLetsGoOnAnotherGround()
 	{
 		PlayStage();
