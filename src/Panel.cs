@@ -69,9 +69,13 @@ public class Panel : BasicObject
 		if (!CheckContentIndex())
 			return;
 
+		// Acts on contentIndexNext, the page the panel shows or is changing to, so it is checked
+		// too, as UpdateContent checks it.
+		if (!CheckContentIndex(this.contentIndexNext))
+			return;
+
 		if (on)
 		{
-			// Acts on contentIndexNext while only the current index has been range-checked.
 			this.content[this.contentIndexNext].Appear();
 		}
 		else

@@ -649,5 +649,16 @@ public class WorldTests : GameTest
 		Step(60);
 		Assert.Equal(1, panel.contentIndexCurrent);
 		Assert.Equal(1f, panel.content[1].opacity);
+
+		// A next index past the pages is left alone by a state change, as by the panel's update.
+		Panel lone = Put<Panel>("Lone", 0, 2, 6);
+		lone.content = new[] { Page(lone, "Lone page", RenderersWithFade.State.Visible) };
+		lone.contentIndexNext = 1;
+		Action off = new Action();
+		off.scenary = new ActionsOverScenary { on = true };
+		off.scenary.changePanelsContentState = new[] { new ActionsOverScenary.PanelContentChangeState { panels = new[] { lone } } };
+		Run(off);
+		Step(60);
+		Assert.Contains("Lone page", Shown());
 	}
 }
