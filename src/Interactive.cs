@@ -483,7 +483,10 @@ public class Interactive : BasicObject
 				return;
 			}
 			
-			reference.gameObject.layer = Settings.Get().layers.interactivesSelectionObjects.Id();
+			if (Settings.Get() != null) 
+			{
+				reference.gameObject.layer = Settings.Get().layers.interactivesSelectionObjects.Id();
+			}
 			reference.enabled = true;
 			
 			Settings settings = Settings.Get();
