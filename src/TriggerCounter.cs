@@ -87,6 +87,12 @@ public class TriggerCounter : Trigger {
 		
 		if (Check()) {
 			
+			// While the game is not playing nothing is worked or reset, so that a later Update or
+			// checked add fires it.
+			if (workOnlyIfGameIsPlaying && !GameController.IsPlaying()) {
+				return true;
+			}
+			
 			CheckAndWork();
 			
 			if (resetWhenReachPoints) {
