@@ -196,6 +196,22 @@ public class WorldTests : GameTest
 	}
 
 	[Fact]
+	public void CircuitWithAMissingEndpointAndNoManagerToMakeItRunsInPlace()
+	{
+		StartMainMenu();
+		DynamicObject lift = Scenes.Make("Lift", null, 2, 0, 4).AddComponent<DynamicObject>();
+		lift.updateOnlyWhenGameIsPlaying = false;
+		lift.circuits = new[] { new DynamicObjectCircuit { endLocation = Scenes.Make("Top", null, 2, 5, 4).transform, actionsWhenFinish = Group(DropSound("stay")) } };
+		Step(1);
+
+		lift.TurnOnCircuit();
+		Step(2);
+		Assert.Equal(1, Played("stay"));
+		Assert.True(lift.IsIdle());
+		Assert.Equal(new Vector3(2, 0, 4), lift.transform.position);
+	}
+
+	[Fact]
 	public void ThePlayerRidesAMovingCollisionAlongItsCircuitAndLetsGoOnAnotherGround()
 	{
 		PlayStage();
@@ -597,6 +613,12 @@ public class WorldTests : GameTest
 		Assert.Equal(2, World().GetComponentsInChildren<Transform>().Count(t => t.parent == World() && (t.name == "Left" || t.name == "Right")));
 		Assert.Equal(new[] { 1f, 2f, 3f }, wall.Get().Select(c => c.transform.position.y).OrderBy(y => y).ToArray());
 		Assert.All(wall.Get(), c => Assert.Equal(2f, c.transform.lossyScale.x));
+
+		// A layer of the object's own collider copies the whole object once, and the copy copies nothing.
+		BasicObjectCollision fence = Put<BasicObjectCollision>("Fence", 0, 0, 12);
+		fence.layers = new[] { new BasicObjectCollision.Layer { colliders = new[] { fence.gameObject.AddComponent<Collider>() }, offsetY = 1 } };
+		Step(3);
+		Assert.Equal(new[] { "Fence", "FenceLayer1" }, EngineHost.FindAll<BasicObjectCollision>().Select(b => b.name).Where(n => n.StartsWith("Fence")).OrderBy(n => n).ToArray());
 	}
 
 	static RenderersWithFade Page(Panel panel, string text, RenderersWithFade.State state)
@@ -634,5 +656,16 @@ public class WorldTests : GameTest
 		Step(60);
 		Assert.Equal(1, panel.contentIndexCurrent);
 		Assert.Equal(1f, panel.content[1].opacity);
+
+		// A next index past the pages is left alone by a state change, as by the panel's update.
+		Panel lone = Put<Panel>("Lone", 0, 2, 6);
+		lone.content = new[] { Page(lone, "Lone page", RenderersWithFade.State.Visible) };
+		lone.contentIndexNext = 1;
+		Action off = new Action();
+		off.scenary = new ActionsOverScenary { on = true };
+		off.scenary.changePanelsContentState = new[] { new ActionsOverScenary.PanelContentChangeState { panels = new[] { lone } } };
+		Run(off);
+		Step(60);
+		Assert.Contains("Lone page", Shown());
 	}
 }
