@@ -290,20 +290,9 @@ public class LevelFlowTests : GameTest
 		Assert.Equal(Scenes.Stage, EngineHost.LoadedScene);
 	}
 
-	[Fact]
-	public void ReplayingAStageMergesItsPickupsIntoTheSavesAndEndsInTheMainMenu()
+	/// <summary>Replays the stage from the main menu, with a trigger on the way that gives note 3.</summary>
+	private void ReplayStageWithNoteThreeOnTheWay()
 	{
-		RecordSaves.Data saved = new RecordSaves.Data();
-		saved.location = new RecordSaves.Data.Location();
-		saved.location.sceneId = 1;
-		saved.location.checkpointIndex = 1;
-		saved.player = new RecordSaves.Data.Player();
-		saved.player.inventory = new RecordSaves.Data.Player.Inventory();
-		saved.player.inventory.itemNotesId = new[] { 1 };
-		saved.player.inventory.itemToolsId = new int[0];
-		saved.player.inventory.itemCollectiblesId = new int[0];
-		RecordSaves.Save(saved);
-
 		StartMainMenu();
 		for (int i = 0; i < 4; i++)
 		{
@@ -320,6 +309,23 @@ public class LevelFlowTests : GameTest
 		give.player.giveItems.on = true;
 		give.player.giveItems.items = new[] { Settings.Get().items.referencesNotes[3] };
 		Trigger("Trigger Note", 5, give);
+	}
+
+	[Fact]
+	public void ReplayingAStageMergesItsPickupsIntoTheSavesAndEndsInTheMainMenu()
+	{
+		RecordSaves.Data saved = new RecordSaves.Data();
+		saved.location = new RecordSaves.Data.Location();
+		saved.location.sceneId = 1;
+		saved.location.checkpointIndex = 1;
+		saved.player = new RecordSaves.Data.Player();
+		saved.player.inventory = new RecordSaves.Data.Player.Inventory();
+		saved.player.inventory.itemNotesId = new[] { 1 };
+		saved.player.inventory.itemToolsId = new int[0];
+		saved.player.inventory.itemCollectiblesId = new int[0];
+		RecordSaves.Save(saved);
+
+		ReplayStageWithNoteThreeOnTheWay();
 		ActionMakeGlobalChange end = EngineHost.FindAll<TriggerCylinder>().First(t => t.name == "Trigger Exit").actions.actions[0].makeGlobalChange;
 		end.nextSceneIfChange = Scenes.ScenePrefab(2, Scenes.Stage);
 		PlotEffect effect = EngineHost.CreatePrefab("Plot effect").AddComponent<PlotEffect>();
@@ -342,20 +348,7 @@ public class LevelFlowTests : GameTest
 	[Fact]
 	public void ReplayingAStageWithNoSavesYetCountsItsPickupsAndEndsInTheMainMenu()
 	{
-		StartMainMenu();
-		for (int i = 0; i < 4; i++)
-		{
-			Press(KeyCode.DownArrow);
-		}
-		Press(KeyCode.Return);
-		Step(150);
-		Assert.True(Settings.Get().game.IsReplaying());
-		Action give = new Action();
-		give.player = new ActionsOverPlayer();
-		give.player.giveItems = new ActionPlayerGiveItems();
-		give.player.giveItems.on = true;
-		give.player.giveItems.items = new[] { Settings.Get().items.referencesNotes[3] };
-		Trigger("Trigger Note", 5, give);
+		ReplayStageWithNoteThreeOnTheWay();
 
 		EngineHost.Hold(KeyCode.W);
 		Assert.True(StepUntil(() => EngineHost.LoadedScene == Scenes.MainMenu, 600));
